@@ -1,0 +1,9 @@
+using UnityEngine;
+using Rewired;
+
+namespace Landetor
+{
+	public class ArtifactPopupContext : PopupContext
+	{
+	}
+}

@@ -1,0 +1,645 @@
+using System.Collections.Generic;
+using DG.Tweening;
+using FMODUnity;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace Landetor
+{
+	/// <summary>
+	/// Browsable list of every familiar, with tabs that switch between info and abilities views of
+	/// the selected one.
+	/// </summary>
+	public class FamiliarChapter : Chapter
+	{
+		[System.Serializable]
+		public class TitleData
+		{
+			public string tag;
+
+			public LocID locID;
+		}
+
+		[SerializeField]
+		private UIButtonGroup m_buttonGroup;
+
+		[SerializeField]
+		private RectTransform m_content;
+
+		[SerializeField]
+		private EntityListItem m_itemTemplate;
+
+		[SerializeField]
+		private ScrollRect m_scrollRect;
+
+		[SerializeField]
+		private ItemInfoPanel m_infoPanel;
+
+		[SerializeField]
+		private CanvasGroup m_infoContent;
+
+		[SerializeField]
+		private CanvasGroup m_abilitiesContent;
+
+		[SerializeField]
+		private LocalizedText m_titleText;
+
+		[SerializeField]
+		private List<TitleData> m_titles;
+
+		[SerializeField]
+		[EventRef]
+		private string m_navigateAudio;
+
+		/// <summary>
+		/// Builds one list item per familiar by cloning the template; the first item becomes the
+		/// default focus.
+		/// </summary>
+		public override void Initialize(Entity avatar)
+		{
+			foreach (DataObject item in GameData.Instance.FamiliarCollection)
+			{
+				EntityData entityData = item as EntityData;
+				EntityListItem entityListItem = Object.Instantiate(m_itemTemplate, m_content, false);
+				entityListItem.Initialize(entityData);
+				entityListItem.OnClicked.AddListener(OnClick);
+				// Focus also fires OnClick, so moving the selection with a controller updates the
+				// info panel without a press.
+				entityListItem.OnFocused.AddListener(OnClick);
+				entityListItem.OnFocused.AddListener(OnFocus);
+				if (m_focus == null)
+				{
+					m_focus = entityListItem.gameObject;
+				}
+			}
+			// The template is destroyed only after the loop, because every clone is made from it;
+			// it must not stay as an extra item in the list.
+			Object.Destroy(m_itemTemplate.gameObject);
+			// Forces layout now so item offsets are valid before OnFocus reads them to scroll.
+			LayoutRebuilder.ForceRebuildLayoutImmediate(m_content);
+		}
+
+		public void CycleTabs(int direction)
+		{
+			m_buttonGroup.Cycle(direction);
+		}
+
+		public void TabSelected(UIButton button)
+		{
+			// Tabs hide content by alpha only, so hidden content stays laid out and its objects
+			// stay active.
+			m_infoContent.alpha = ((button.UserData == "info") ? 1 : 0);
+			m_abilitiesContent.alpha = ((button.UserData == "abilities") ? 1 : 0);
+			foreach (TitleData title in m_titles)
+			{
+				// Only the first title whose tag matches is used; with no match the title text
+				// keeps its previous LocID.
+				if (title.tag == button.UserData)
+				{
+					m_titleText.LocID = title.locID;
+					break;
+				}
+			}
+			RuntimeManager.PlayOneShot(m_navigateAudio);
+		}
+
+		private void OnClick(UIButton button)
+		{
+			UIListItem uIListItem = button as UIListItem;
+			m_infoPanel.Initialize(uIListItem.Data as EntityData, GameData.Instance.FamiliarCollection);
+		}
+
+		protected override void OnActivate()
+		{
+			// Resets to the first tab each time the chapter opens.
+			m_buttonGroup.Select(0);
+		}
+
+		private void OnFocus(UIButton button)
+		{
+			RectTransform component = button.GetComponent<RectTransform>();
+			float verticalNormalizedPosition = 1f;
+			// The distance the item's bottom edge sits below the first viewport height. It is
+			// positive only when the item is out of view from the top.
+			float num = 0f - (component.offsetMin.y + m_scrollRect.viewport.sizeDelta.y);
+			if (num > 0f)
+			{
+				// Maps that distance into the scrollable range, plus 0.2 so the item lands inside
+				// the view. For example, with content 1000, viewport 400 and a distance of 300,
+				// this gives 300/600 + 0.2 = 0.7, so the position is 0.3.
+				float num2 = Mathf.Clamp01(num / (m_scrollRect.content.sizeDelta.y - m_scrollRect.viewport.sizeDelta.y) + 0.2f);
+				verticalNormalizedPosition = 1f - num2;
+			}
+			m_scrollRect.DOVerticalNormalizedPos(verticalNormalizedPosition, 0.1f);
+		}
+	}
+	/// <summary>
+	/// Hero summary page: stats, resources, familiar level, time, relics, potions, blessings and
+	/// curses, and mode-specific upgrades.
+	/// </summary>
+	public class PlayerChapter : Chapter
+	{
+		[SerializeField]
+		private LocalizedText m_nameText;
+
+		[SerializeField]
+		private LocalizedText m_healthText;
+
+		[SerializeField]
+		private LocalizedText m_meleeDamageText;
+
+		[SerializeField]
+		private LocalizedText m_rangedDamageText;
+
+		[SerializeField]
+		private LocalizedText m_bombDamageText;
+
+		[SerializeField]
+		private LocalizedText m_goldIntegrityText;
+
+		[SerializeField]
+		private LocalizedText m_timeText;
+
+		[SerializeField]
+		private LocalizedText m_goldText;
+
+		[SerializeField]
+		private LocalizedText m_thoriumText;
+
+		[SerializeField]
+		private LocalizedText m_netherText;
+
+		[Header("Conditional")]
+		[SerializeField]
+		private GameObject m_netherIndicator;
+
+		[SerializeField]
+		private GameObject m_integrityIndicator;
+
+		[SerializeField]
+		private GameObject m_timeLabel;
+
+		[SerializeField]
+		private GameObject m_rogueModeTimeLabel;
+
+		[SerializeField]
+		private GameObject m_goldLabel;
+
+		[SerializeField]
+		private GameObject m_rogueModeGoldLabel;
+
+		[SerializeField]
+		private GameObject m_debtLabel;
+
+		[Header("Upgrades")]
+		[SerializeField]
+		private UpgradePanelStory m_storyUpgradePanel;
+
+		[SerializeField]
+		private UpgradePanelRogue m_rogueUpgradePanel;
+
+		[Header("Peasant")]
+		[SerializeField]
+		private Selectable m_peon;
+
+		[SerializeField]
+		private RectTransform m_sack;
+
+		[SerializeField]
+		private Image m_bodyIcon;
+
+		[SerializeField]
+		private PeonPaletteSource m_body;
+
+		[SerializeField]
+		private RectTransform m_weapon;
+
+		[SerializeField]
+		private Image m_bird;
+
+		[SerializeField]
+		private Image m_crown;
+
+		[SerializeField]
+		private LocalizedText m_crownText;
+
+		[Header("Familiar")]
+		[SerializeField]
+		private GameObject m_petIndicator;
+
+		[SerializeField]
+		private LocalizedText m_maxLevelText;
+
+		[SerializeField]
+		private LocalizedText m_levelText;
+
+		[SerializeField]
+		private LocalizedText m_xpText;
+
+		[SerializeField]
+		private Image m_xpBar;
+
+		[SerializeField]
+		private float m_fillSpeed;
+
+		[SerializeField]
+		private LocID m_levelLocID;
+
+		[Header("Relics")]
+		[SerializeField]
+		private Transform m_relicLayout;
+
+		[SerializeField]
+		private EntityListItem m_relicTemplate;
+
+		[SerializeField]
+		private GameObject m_noRelics;
+
+		[Header("Potions")]
+		[SerializeField]
+		private Transform m_potionLayout;
+
+		[SerializeField]
+		private EntityListItem m_potionTemplate;
+
+		[SerializeField]
+		private GameObject m_noPotions;
+
+		[Header("Blessings")]
+		[SerializeField]
+		private Transform m_blessingLayout;
+
+		[SerializeField]
+		private BlessingListItem m_blessingTemplate;
+
+		[SerializeField]
+		private GameObject m_noBlessings;
+
+		[Header("Misc")]
+		[SerializeField]
+		private ScrollRect m_scrollRect;
+
+		public override void Initialize(Entity avatar)
+		{
+			VisualExt extension = avatar.GetExtension<VisualExt>();
+			InventoryExt extension2 = avatar.GetExtension<InventoryExt>();
+			HealthExt extension3 = avatar.GetExtension<HealthExt>();
+			DamageExt extension4 = avatar.GetExtension<DamageExt>();
+			StatsExt extension5 = avatar.GetExtension<StatsExt>();
+			PetOwnerExt extension6 = avatar.GetExtension<PetOwnerExt>();
+			m_nameText.Text = Localizer.instance.GetLocString(avatar.Data.DisplayName);
+			m_bodyIcon.sprite = avatar.Data.Icon;
+			m_body.SetColor(GameData.Instance.PeonColor);
+			EquipmentExt equipment = extension2.GetEquipment("weapon", 0);
+			m_weapon.gameObject.SetActive(equipment != null);
+			EquipmentExt equipment2 = extension2.GetEquipment("sack", 0);
+			m_sack.gameObject.SetActive(equipment2 != null);
+			// Padding is shown only when the max padding is above zero; otherwise the text is
+			// plain current/max HP.
+			if (extension3.MaxPadding > 0)
+			{
+				m_healthText.Text = string.Format("{0}/{1} <color=#31D6A5>+{2}</color>", extension3.CurrentHP, extension3.MaxHP, extension3.Padding);
+			}
+			else
+			{
+				m_healthText.Text = $"{extension3.CurrentHP}/{extension3.MaxHP}";
+			}
+			m_meleeDamageText.Text = $"{extension4.DamageCategory1}";
+			m_rangedDamageText.Text = $"{extension4.DamageCategory3}";
+			m_bombDamageText.Text = $"{extension4.DamageCategory4}";
+			m_goldIntegrityText.Text = $"{Game.Instance.ResourceManager.GoldKeepPercent}%";
+			int resource = extension2.GetResource(GameData.Instance.GoldResource);
+			int resource2 = extension2.GetResource(GameData.Instance.ThoriumResource);
+			int resource3 = extension2.GetResource(GameData.Instance.NetherResource);
+			int goldRetainAmount = Game.Instance.ResourceManager.GetGoldRetainAmount(resource);
+			// A negative gold value is treated as debt. The retained amount is shown only in Story
+			// mode and only when there is no debt.
+			m_goldText.Text = ((resource >= 0 && Game.Instance.Mode == Game.GameMode.Story) ? $"{resource} ({goldRetainAmount})" : resource.ToString());
+			m_thoriumText.Text = $"{resource2}";
+			m_netherText.Text = $"{resource3}";
+			m_integrityIndicator.SetActive(Game.Instance.Mode == Game.GameMode.Story);
+			m_rogueModeGoldLabel.SetActive(Game.Instance.Mode == Game.GameMode.Rogue && resource >= 0);
+			m_timeLabel.SetActive(Game.Instance.Mode == Game.GameMode.Story);
+			m_rogueModeTimeLabel.SetActive(Game.Instance.Mode == Game.GameMode.Rogue);
+			m_goldLabel.SetActive(Game.Instance.Mode == Game.GameMode.Story && resource >= 0);
+			m_debtLabel.SetActive(resource < 0);
+			m_netherIndicator.SetActive(GameData.Instance.GetUpgradeValue(Upgrade.othermine_unlocked) > 0);
+			Entity pet = extension6.GetPet(PetOwnerExt.PetSlotType.Primary);
+			if (pet != null)
+			{
+				FamiliarData obj = pet.Data as FamiliarData;
+				m_bird.sprite = obj.Portrait;
+				m_bird.SetNativeSize();
+				InventoryExt extension7 = pet.GetExtension<InventoryExt>();
+				if (extension7 != null)
+				{
+					int resource4 = extension7.GetResource(GameData.Instance.XPResource);
+					if (obj != null)
+					{
+						int num = 1;
+						int num2 = 1;
+						int num3 = 0;
+						// The levels hold ascending XP thresholds. num ends as the current level
+						// (starting at 1), num2 as the next threshold and num3 as the last
+						// threshold reached. For example, with levels {10, 30} and 15 XP, this
+						// gives level 2, the bar goes from 10 to 30, and the fill is 5/20 = 0.25.
+						foreach (int level in obj.Levels)
+						{
+							num2 = level;
+							if (resource4 < level)
+							{
+								break;
+							}
+							num++;
+							num3 = level;
+						}
+						// Past every threshold means max level: the XP text is blanked and the bar
+						// is filled to 1.
+						bool flag = num == obj.Levels.Count + 1;
+						m_maxLevelText.gameObject.SetActive(flag);
+						m_levelText.Text = $"{Localizer.instance.GetLocString(obj.DisplayName)} - {Localizer.instance.FormatLocString(m_levelLocID, num)}";
+						m_xpText.Text = ((!flag) ? $"{resource4}/{num2}" : string.Empty);
+						m_xpBar.DOFillAmount((float)(flag ? 1.0 : ((float)(resource4 - num3) / (float)(num2 - num3))), m_fillSpeed);
+					}
+				}
+			}
+			m_petIndicator.SetActive(pet != null);
+			System.TimeSpan timeSpan = System.TimeSpan.FromSeconds(extension5.Timer);
+			string timeFormatString = Util.GetTimeFormatString(timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
+			// Hours are passed only when there are any, so the format string and the argument
+			// count must match.
+			if (timeSpan.Hours > 0)
+			{
+				m_timeText.FormatText(timeFormatString, timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
+			}
+			else
+			{
+				m_timeText.FormatText(timeFormatString, timeSpan.Minutes, timeSpan.Seconds);
+			}
+			List<ItemData> list = new List<ItemData>();
+			InventoryExt.GetItems(avatar, list, includeEquippedItems: true);
+			EntityListItem entityListItem = null;
+			foreach (ItemData item in list)
+			{
+				if ((item.Hint & ItemData.ItemHint.Relic) != 0)
+				{
+					// The first match reuses the template itself; later matches are clones. This
+					// way, an empty list leaves only the template, and it gets hidden.
+					entityListItem = ((!(entityListItem == null)) ? Object.Instantiate(m_relicTemplate, m_relicLayout, false) : m_relicTemplate);
+					entityListItem.Initialize(item);
+					entityListItem.OnFocused.AddListener(OnFocus);
+				}
+			}
+			// The template is hidden and made non-interactable when nothing matched, and the
+			// "none" label is shown instead.
+			m_relicTemplate.gameObject.SetActive(entityListItem != null);
+			m_relicTemplate.interactable = entityListItem != null;
+			m_noRelics.SetActive(entityListItem == null);
+			EntityListItem entityListItem2 = null;
+			foreach (ItemData item2 in list)
+			{
+				if ((item2.Hint & ItemData.ItemHint.Potion) != 0)
+				{
+					entityListItem2 = ((!(entityListItem2 == null)) ? Object.Instantiate(m_potionTemplate, m_potionLayout, false) : m_potionTemplate);
+					entityListItem2.Initialize(item2);
+					entityListItem2.OnFocused.AddListener(OnFocus);
+				}
+			}
+			m_potionTemplate.gameObject.SetActive(entityListItem2 != null);
+			m_potionTemplate.interactable = entityListItem2 != null;
+			m_noPotions.SetActive(entityListItem2 == null);
+			BlessingListItem blessingListItem = null;
+			// Blessings, then major curses, then minor curses, all share one list in this order.
+			// The chain keeps going from the last item, so the template is reused only once across
+			// all three.
+			foreach (ItemData item3 in list)
+			{
+				if (item3.IsBlessing)
+				{
+					blessingListItem = ((!(blessingListItem == null)) ? Object.Instantiate(m_blessingTemplate, m_blessingLayout, false) : m_blessingTemplate);
+					blessingListItem.Initialize(item3);
+					StatusEffectExt statusEffect = extension3.GetStatusEffect(item3);
+					blessingListItem.SetMetaData(statusEffect.Level, statusEffect.Sticky);
+					blessingListItem.OnFocused.AddListener(OnFocus);
+				}
+			}
+			foreach (ItemData item4 in list)
+			{
+				if (item4.IsCurse && !item4.IsMinor)
+				{
+					blessingListItem = ((!(blessingListItem == null)) ? Object.Instantiate(m_blessingTemplate, m_blessingLayout, false) : m_blessingTemplate);
+					blessingListItem.Initialize(item4);
+					StatusEffectExt statusEffect2 = extension3.GetStatusEffect(item4);
+					// Major curses always show level 0.
+					blessingListItem.SetMetaData(0, statusEffect2.Sticky);
+					blessingListItem.OnFocused.AddListener(OnFocus);
+				}
+			}
+			foreach (ItemData item5 in list)
+			{
+				if (item5.IsCurse && item5.IsMinor)
+				{
+					blessingListItem = ((!(blessingListItem == null)) ? Object.Instantiate(m_blessingTemplate, m_blessingLayout, false) : m_blessingTemplate);
+					blessingListItem.Initialize(item5);
+					StatusEffectExt statusEffect3 = extension3.GetStatusEffect(item5);
+					blessingListItem.SetMetaData(statusEffect3.Level, statusEffect3.Sticky);
+					blessingListItem.OnFocused.AddListener(OnFocus);
+				}
+			}
+			m_blessingTemplate.gameObject.SetActive(blessingListItem != null);
+			m_blessingTemplate.interactable = blessingListItem != null;
+			m_noBlessings.SetActive(blessingListItem == null);
+			m_storyUpgradePanel.Initialize(avatar, OnSackFocused);
+			m_rogueUpgradePanel.Initialize(avatar, OnSackFocused);
+			// In Rogue mode, any direction from the peasant goes to the bottle upgrade.
+			if (Game.Instance.Mode == Game.GameMode.Rogue)
+			{
+				Navigation navigation = m_peon.navigation;
+				navigation.selectOnDown = m_rogueUpgradePanel.BottleUpgrade;
+				navigation.selectOnLeft = m_rogueUpgradePanel.BottleUpgrade;
+				navigation.selectOnRight = m_rogueUpgradePanel.BottleUpgrade;
+				navigation.selectOnUp = m_rogueUpgradePanel.BottleUpgrade;
+				m_peon.navigation = navigation;
+				ItemData itemData = null;
+				int upgradeValue = GameData.Instance.GetUpgradeValue(Upgrade.othermine_count);
+				// The crown collection is ordered by UserData thresholds. This picks the last
+				// crown whose threshold does not pass the count, and it needs at least one entry
+				// at or below the count.
+				foreach (ItemData item6 in GameData.Instance.CrownCollection)
+				{
+					if (item6.UserData > upgradeValue)
+					{
+						break;
+					}
+					itemData = item6;
+				}
+				m_crown.sprite = itemData.Icon;
+				if (upgradeValue > 0)
+				{
+					m_crownText.Text = $"{upgradeValue}";
+					// The crown count text is set only when the count is above zero.
+					return;
+				}
+			}
+			else
+			{
+				m_crown.gameObject.SetActive(value: false);
+				m_crownText.gameObject.SetActive(value: false);
+			}
+		}
+
+		private void SetSprite(RectTransform transform, Sprite sprite)
+		{
+			Image[] componentsInChildren = transform.GetComponentsInChildren<Image>();
+			Image[] array = componentsInChildren;
+			foreach (Image image in array)
+			{
+				image.sprite = sprite;
+				image.SetNativeSize();
+			}
+		}
+
+		/// <summary>
+		/// Runs once for each sack button. It disables the current focus object, and that button
+		/// becomes the new focus.
+		/// </summary>
+		private void OnSackFocused(UIButton button)
+		{
+			button.OnFocused.RemoveListener(OnSackFocused);
+			m_focus.GetComponent<UIButton>().interactable = false;
+			m_focus = button.gameObject;
+		}
+
+		private void OnFocus(UIButton button)
+		{
+			RectTransform component = button.GetComponent<RectTransform>();
+			GridLayoutGroup componentInParent = button.GetComponentInParent<GridLayoutGroup>();
+			RectTransform component2 = componentInParent.GetComponent<RectTransform>();
+			float verticalNormalizedPosition = 1f;
+			// Works like the list chapters' scroll, but it adds the parent grid's offset, because
+			// items sit inside grids within the scrolled content. The position is set at once,
+			// with no tween.
+			float num = 0f - (component2.offsetMax.y + component.offsetMin.y + m_scrollRect.viewport.sizeDelta.y);
+			if (num > 0f)
+			{
+				float num2 = Mathf.Clamp01(num / (m_scrollRect.content.sizeDelta.y - m_scrollRect.viewport.sizeDelta.y) + 0.2f);
+				verticalNormalizedPosition = 1f - num2;
+			}
+			m_scrollRect.verticalNormalizedPosition = verticalNormalizedPosition;
+		}
+	}
+	/// <summary>
+	/// Browsable list of all potions; the build and scroll logic is the same as for the familiar
+	/// list.
+	/// </summary>
+	public class PotionChapter : Chapter
+	{
+		[SerializeField]
+		private RectTransform m_content;
+
+		[SerializeField]
+		private EntityListItem m_itemTemplate;
+
+		[SerializeField]
+		private ScrollRect m_scrollRect;
+
+		[SerializeField]
+		private ItemInfoPanel m_infoPanel;
+
+		public override void Initialize(Entity avatar)
+		{
+			foreach (DataObject item in GameData.Instance.PotionCollection)
+			{
+				EntityData entityData = item as EntityData;
+				EntityListItem entityListItem = Object.Instantiate(m_itemTemplate, m_content, false);
+				entityListItem.Initialize(entityData);
+				entityListItem.OnClicked.AddListener(OnClick);
+				entityListItem.OnFocused.AddListener(OnClick);
+				entityListItem.OnFocused.AddListener(OnFocus);
+				if (m_focus == null)
+				{
+					m_focus = entityListItem.gameObject;
+				}
+			}
+			// Destroyed after cloning, so the template does not appear as an item.
+			Object.Destroy(m_itemTemplate.gameObject);
+			LayoutRebuilder.ForceRebuildLayoutImmediate(m_content);
+		}
+
+		private void OnClick(UIButton button)
+		{
+			UIListItem uIListItem = button as UIListItem;
+			m_infoPanel.Initialize(uIListItem.Data as EntityData, GameData.Instance.PotionCollection);
+		}
+
+		private void OnFocus(UIButton button)
+		{
+			RectTransform component = button.GetComponent<RectTransform>();
+			float verticalNormalizedPosition = 1f;
+			float num = 0f - (component.offsetMin.y + m_scrollRect.viewport.sizeDelta.y);
+			if (num > 0f)
+			{
+				float num2 = Mathf.Clamp01(num / (m_scrollRect.content.sizeDelta.y - m_scrollRect.viewport.sizeDelta.y) + 0.2f);
+				verticalNormalizedPosition = 1f - num2;
+			}
+			m_scrollRect.DOVerticalNormalizedPos(verticalNormalizedPosition, 0.1f);
+		}
+	}
+	/// <summary>
+	/// Browsable list of all relics; the build and scroll logic is the same as for the familiar
+	/// list.
+	/// </summary>
+	public class RelicChapter : Chapter
+	{
+		[SerializeField]
+		private RectTransform m_content;
+
+		[SerializeField]
+		private EntityListItem m_itemTemplate;
+
+		[SerializeField]
+		private ScrollRect m_scrollRect;
+
+		[SerializeField]
+		private ItemInfoPanel m_infoPanel;
+
+		public override void Initialize(Entity avatar)
+		{
+			foreach (DataObject item in GameData.Instance.RelicCollection)
+			{
+				EntityData entityData = item as EntityData;
+				EntityListItem entityListItem = Object.Instantiate(m_itemTemplate, m_content, false);
+				entityListItem.Initialize(entityData);
+				entityListItem.OnClicked.AddListener(OnClick);
+				entityListItem.OnFocused.AddListener(OnClick);
+				entityListItem.OnFocused.AddListener(OnFocus);
+				if (m_focus == null)
+				{
+					m_focus = entityListItem.gameObject;
+				}
+			}
+			Object.Destroy(m_itemTemplate.gameObject);
+			LayoutRebuilder.ForceRebuildLayoutImmediate(m_content);
+		}
+
+		private void OnClick(UIButton button)
+		{
+			UIListItem uIListItem = button as UIListItem;
+			m_infoPanel.Initialize(uIListItem.Data as EntityData, GameData.Instance.RelicCollection);
+		}
+
+		private void OnFocus(UIButton button)
+		{
+			RectTransform component = button.GetComponent<RectTransform>();
+			float verticalNormalizedPosition = 1f;
+			float num = 0f - (component.offsetMin.y + m_scrollRect.viewport.sizeDelta.y);
+			if (num > 0f)
+			{
+				float num2 = Mathf.Clamp01(num / (m_scrollRect.content.sizeDelta.y - m_scrollRect.viewport.sizeDelta.y) + 0.2f);
+				verticalNormalizedPosition = 1f - num2;
+			}
+			m_scrollRect.DOVerticalNormalizedPos(verticalNormalizedPosition, 0.1f);
+		}
+	}
+}

@@ -1,0 +1,83 @@
+using DG.Tweening;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Landetor
+{
+  /// <summary>
+  /// Shows a UIDropdown's options as buttons built from a template and scrolls to keep the focused
+  /// item in view.
+  /// </summary>
+  public class DropdownPopup : Popup
+  {
+    [SerializeField]
+    private UIButton m_listItemTemplate;
+    [SerializeField]
+    private RectTransform m_container;
+    [SerializeField]
+    private RectTransform m_layout;
+    [SerializeField]
+    private ScrollRect m_scrollRect;
+    [SerializeField]
+    private float m_scrollPadding = 10f;
+    private float mScrollSpeed;
+    private List<UIButton> mListItems = new List<UIButton>();
+
+    public override void Initialize(object data, Entity owner)
+    {
+      base.Initialize(data, owner);
+      UIDropdown data1 = this.Data as UIDropdown;
+      // Matches the dropdown's own width and its Height value.
+      this.m_container.sizeDelta = new Vector2(data1.RectTransform.rect.width, data1.Height);
+      UIButton uiButton = (UIButton) null;
+      for (int index = 0; index < data1.Options.Count; ++index)
+      {
+        // The first option reuses the template itself; later ones are clones of it placed in the
+        // layout.
+        uiButton = !((Object) uiButton == (Object) null) ? Object.Instantiate<UIButton>(this.m_listItemTemplate, (Transform) this.m_layout, false) : this.m_listItemTemplate;
+        uiButton.Selected = data1.SelectedIndex == index;
+        uiButton.name = string.Format("ListItem{0}", (object) index);
+        uiButton.OnClicked.AddListener(new UnityEngine.Events.UnityAction<UIButton>(this.OnClick));
+        uiButton.OnFocused.AddListener(new UnityEngine.Events.UnityAction<UIButton>(this.OnFocus));
+        this.mListItems.Add(uiButton);
+        LocalizedText componentInChildren = uiButton.GetComponentInChildren<LocalizedText>();
+        if ((Object) componentInChildren != (Object) null)
+        {
+          UIDropdown.Option option = data1.Options[index];
+          if (option.locID != Localizer.InvalidLocID)
+            componentInChildren.LocID = option.locID;
+          else
+            componentInChildren.Text = option.text;
+        }
+      }
+      // Layout sizes must be final before focus moves to the selected item, since scrolling reads
+      // them.
+      LayoutRebuilder.ForceRebuildLayoutImmediate(this.m_layout);
+      foreach (UIButton mListItem in this.mListItems)
+      {
+        if (mListItem.Selected)
+          EventSystem.current.SetSelectedGameObject(mListItem.gameObject, (BaseEventData) null);
+      }
+      this.mScrollSpeed = 0.1f;
+    }
+
+    private void OnClick(UIButton button)
+    {
+      (this.Data as UIDropdown).SelectedIndex = this.mListItems.IndexOf(button);
+      this.Close("");
+    }
+
+    private void OnFocus(UIButton button)
+    {
+      RectTransform component = button.GetComponent<RectTransform>();
+      float num1 = 1f;
+      // A positive value means the item sits below the visible area, padding included.
+      float num2 = -((double) component.offsetMin.y + (double) this.m_scrollRect.viewport.rect.height - (double) this.m_scrollPadding);
+      if ((double) num2 > 0.0)
+        num1 = 1f - Mathf.Clamp01(num2 / (this.m_scrollRect.content.sizeDelta.y - this.m_scrollRect.viewport.rect.height - this.m_scrollPadding));
+      this.m_scrollRect.DOVerticalNormalizedPos(num1, this.mScrollSpeed, false);
+    }
+  }
+}

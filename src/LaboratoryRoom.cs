@@ -1,0 +1,10 @@
+namespace Landetor
+{
+    /// <summary>
+    /// All behavior comes from CraftingRoom.
+    /// </summary>
+    public class LaboratoryRoom : CraftingRoom
+    {
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace Landetor
+{
+    /// <summary>
+    /// Adds nothing to Room.
+    /// </summary>
+    public class LibraryRoom : Room
+    {
+
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+using UnityEngine;
+
+namespace Landetor
+{
+	/// <summary>
+	/// Marker attribute with no members. Only its presence on a declaration carries meaning.
+	/// </summary>
+	public class RestorableAttribute : Attribute
+	{
+	}
+}

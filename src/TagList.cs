@@ -1,0 +1,13 @@
+using System;
+using UnityEngine;
+using BehaviorDesigner.Runtime.Tasks;
+
+namespace Landetor
+{
+	/// <summary>
+	/// Marker attribute with no members. Only its presence on a declaration carries meaning.
+	/// </summary>
+	public class TagList : Attribute
+	{
+	}
+}
