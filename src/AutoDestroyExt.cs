@@ -1,5 +1,5 @@
-using Eu;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Landetor

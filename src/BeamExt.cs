@@ -170,7 +170,7 @@ namespace Landetor
                                     {
                                         beam.AutoSortOrder = true;
                                         beam.Start = entity;
-                                        beam.End = Simulation.Spawn(kGenericEndpoint, entity.transform.TransformPoint(dir * refract.Distance));
+                                        beam.End = Simulation.Spawn(kGenericEndpoint, entity.transform.TransformPoint(dir * refract.Distance), Quaternion.identity, -1);
                                     }
                                     subBeams.Add(extra);
                                 }

@@ -1,7 +1,7 @@
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
 using UnityEngine;
-using static HealthExt;
+using static Landetor.HealthExt;
 
 namespace Landetor
 {

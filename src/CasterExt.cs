@@ -361,6 +361,56 @@ namespace Landetor
             return false;
         }
         /// <summary>
+        /// Gets the ability whose entity carries this item data.
+        /// </summary>
+        public AbilityExt GetAbility(ItemData data)
+        {
+            foreach (AbilitySlot asl in mAbilitySlots)
+            {
+                if (asl.ability != null && asl.ability.Entity.Data == data)
+                    return asl.ability;
+            }
+
+            return null;
+        }
+        /// <summary>
+        /// Removes the ability whose entity this is, as RemoveAbility(slot) does. When drop is
+        /// true, a relic scatter is made from its item data, as InventoryExt.RemoveEquipment does.
+        /// </summary>
+        public bool RemoveAbility(Entity entity, bool drop, out Entity dropped)
+        {
+            dropped = null;
+
+            foreach (AbilitySlot asl in mAbilitySlots)
+            {
+                if (asl.ability != null && asl.ability.Entity == entity)
+                {
+                    var dataItem = entity.Data as ItemData;
+                    if (drop && dataItem != null)
+                    {
+                        dropped = ItemExt.ScatterItem(GameData.Instance.DropRelicTemplate, dataItem, Entity.Position);
+                    }
+
+                    Entity.FireEvent(new EntityEvent.LosesAbility(Vector3.zero, asl.ability.Entity, asl.slot));
+                    Game.Instance.Simulation.DestroyEntity(asl.ability.Entity);
+                    asl.ability = null;
+                    return true;
+                }
+            }
+            return false;
+        }
+        /// <summary>
+        /// Adds the item data of every slotted ability; data that isn't ItemData is added as null.
+        /// </summary>
+        public void GetAbilityData(List<ItemData> output)
+        {
+            foreach (AbilitySlot asl in mAbilitySlots)
+            {
+                if (asl.ability != null && asl.ability.Entity.Data != null)
+                    output.Add(asl.ability.Entity.Data as ItemData);
+            }
+        }
+        /// <summary>
         /// Uses the ability in the specified slot.
         /// </summary>
         /// <param name="slot">Name of the slot.</param>

@@ -9,7 +9,7 @@ namespace Landetor
     /// succeeds; OnEnd clears the done flag.
     /// </summary>
     [TaskCategory("Landetor")]
-    public class Chance : Decorator
+    public class Chance : BehaviorDesigner.Runtime.Tasks.Decorator
     {
         [SerializeField]
         public SharedFloat m_chance;

@@ -1,7 +1,7 @@
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
 using UnityEngine;
-using static ResourceManager;
+using static Landetor.ResourceManager;
 
 namespace Landetor
 {

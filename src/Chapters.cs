@@ -378,7 +378,7 @@ namespace Landetor
 				m_timeText.FormatText(timeFormatString, timeSpan.Minutes, timeSpan.Seconds);
 			}
 			List<ItemData> list = new List<ItemData>();
-			InventoryExt.GetItems(avatar, list, includeEquippedItems: true);
+			InventoryExt.GetItems(avatar, list);
 			EntityListItem entityListItem = null;
 			foreach (ItemData item in list)
 			{

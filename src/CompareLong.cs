@@ -1,6 +1,6 @@
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
-using BehaviorDesigner.Runtime.Tasks.Unity.Math.IntComparison;
+using static BehaviorDesigner.Runtime.Tasks.Unity.Math.IntComparison;
 using UnityEngine;
 
 namespace Landetor

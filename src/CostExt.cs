@@ -121,7 +121,7 @@ namespace Landetor
 				resourceCost = Game.Instance.ResourceManager.GetModifiedCost(ref data, resourceCost, modifierKeys);
 				resourceCost = Mathf.FloorToInt(resourceCost * multiplier);
 
-				if (data.Type == ResourceData.ResourceType.Currency)
+				if (data.Type == ResourceData.ResourceType.Resource)
 				{
 					if ((inventory != null) && (inventory.CanChangeResource(data, -resourceCost, modifierKeys)))
 						continue;
@@ -169,7 +169,7 @@ namespace Landetor
 					resourceCost = Game.Instance.ResourceManager.GetModifiedCost(ref data, resourceCost, modifierKeys);
 					resourceCost = Mathf.FloorToInt(resourceCost * multiplier);
 
-					if (data.Type == ResourceData.ResourceType.Currency)
+					if (data.Type == ResourceData.ResourceType.Resource)
 					{
 						if (inventory != null)
 							inventory.ChangeResource(data, -resourceCost, modifierKeys, source: source);
@@ -188,10 +188,10 @@ namespace Landetor
 					else if ((data.Type == ResourceData.ResourceType.MinorCurse) || (data.Type == ResourceData.ResourceType.MajorCurse))
 					{
 						// Adds one random curse per unit of cost, so a zero or negative cost adds
-						// none. Minor curses map to Disadvantage and major curses to Punish.
+						// none. A minor curse cost adds Minor curses and a major one Major curses.
 						if (health != null)
 							for (int i = 0; i < resourceCost; i++)
-								health.AddRandomCurse((data.Type == ResourceData.ResourceType.MinorCurse) ? HealthExt.CurseType.Disadvantage : HealthExt.CurseType.Punish, source);
+								health.AddRandomCurse((data.Type == ResourceData.ResourceType.MinorCurse) ? HealthExt.CurseType.Minor : HealthExt.CurseType.Major, source);
 					}
 				}
 
@@ -215,7 +215,7 @@ namespace Landetor
 				int resourceCost = Game.Instance.Simulation.Zone.Data.GetModifiedCost(ref data, cost.Amount, modifierKeys);
 				resourceCost = Game.Instance.ResourceManager.GetModifiedCost(ref data, resourceCost, modifierKeys);
 
-				if (data.Type == ResourceData.ResourceType.Currency)
+				if (data.Type == ResourceData.ResourceType.Resource)
 				{
 					if (inventory != null)
 						inventory.ChangeResource(data, resourceCost, modifierKeys, source: source);
@@ -235,7 +235,7 @@ namespace Landetor
 					// is discarded.
 					if (health != null)
 						for (int i = 0; i < resourceCost; i++)
-							health.RemoveRandomCurse((data.Type == ResourceData.ResourceType.MinorCurse) ? HealthExt.CurseType.Disadvantage : HealthExt.CurseType.Punish, out Entity anyEntity);
+							health.RemoveRandomCurse((data.Type == ResourceData.ResourceType.MinorCurse) ? HealthExt.CurseType.Minor : HealthExt.CurseType.Major, out Entity anyEntity);
 				}
 			}
 		}
@@ -254,7 +254,7 @@ namespace Landetor
 				int resourceCost = Game.Instance.Simulation.Zone.Data.GetModifiedCost(ref data, c.Amount, modifierKeys);
 				resourceCost = Game.Instance.ResourceManager.GetModifiedCost(ref data, resourceCost, modifierKeys);
 
-				if (data.Type == ResourceData.ResourceType.Currency || data.Type == ResourceData.ResourceType.Health || data.Type == ResourceData.ResourceType.MinorCurse || data.Type == ResourceData.ResourceType.MajorCurse)
+				if (data.Type == ResourceData.ResourceType.Resource || data.Type == ResourceData.ResourceType.Health || data.Type == ResourceData.ResourceType.MinorCurse || data.Type == ResourceData.ResourceType.MajorCurse)
 					cost += Mathf.FloorToInt(resourceCost * multiplier);
 
 				if (data.Type == ResourceData.ResourceType.Upgrade)
@@ -352,7 +352,7 @@ namespace Landetor
 			mCosts.Add(cost);
 		}
 
-		public bool							Charge(Entity entity, bool allowPartial)
+		public bool							Charge(Entity entity, bool allowPartial = false)
 		{
 			// A free price short-circuits, so nothing is debited. This entity is passed as the
 			// source of the charge.

@@ -5,7 +5,7 @@ using BehaviorDesigner.Runtime.Tasks;
 namespace Landetor
 {
     [TaskCategory("Landetor")]
-    public class Count : Decorator
+    public class Count : BehaviorDesigner.Runtime.Tasks.Decorator
     {
         [SerializeField]
         public SharedInt m_count;

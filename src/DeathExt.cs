@@ -211,18 +211,18 @@ namespace Landetor
 									// Needs a KillerSource; the spawned prefab faces away from the
 									// killer.
 									Quaternion rotation = Quaternion.LookRotation( this.Entity.Position - this.Entity.KillerSource.Position, Vector3.up );
-									Eu.Game.Instance.Simulation.SpawnEntity( deathData.prefab, Entity.Position, rotation );
+									Game.Instance.Simulation.SpawnEntity( deathData.prefab, Entity.Position, rotation );
 									break;
 								}
 							case DeathType.Emit:
 								{
 									if ( visual != null )
 									{
-										Eu.Game.Instance.FxManager.Emit( deathData.emit, visual.Position + deathData.offset );
+										Game.Instance.FxManager.Emit( deathData.emit, visual.Position + deathData.offset );
 									}
 									else
 									{
-										Eu.Game.Instance.FxManager.Emit( deathData.emit, Entity.Position + deathData.offset );
+										Game.Instance.FxManager.Emit( deathData.emit, Entity.Position + deathData.offset );
 									}
 									break;
 								}
@@ -231,7 +231,7 @@ namespace Landetor
 									if ( visual != null )
 									{
 										SpriteRenderer sr = visual.GetComponentInChildren<SpriteRenderer>(true) as SpriteRenderer;										
-										Eu.Game.Instance.FxManager.Disperse( sr, visual.Visual.sortingLayerID, visual.Visual.sortingOrder );
+										Game.Instance.FxManager.Disperse( sr, visual.Visual.sortingLayerID, visual.Visual.sortingOrder );
 									}
 									break;
 								}
@@ -260,7 +260,7 @@ namespace Landetor
 				// extension is Disabled.
 				if ( m_destroy )
 				{
-					Eu.Game.Instance.Simulation.DestroyEntity( Entity );
+					Game.Instance.Simulation.DestroyEntity( Entity );
 				}
 			}
 		}

@@ -23,7 +23,7 @@ namespace Landetor
             if (extension != null)
             {
                 SpriteRenderer spriteRenderer = extension.Visual.GetComponentInChildren<SpriteRenderer>();
-                Renderer[] renderers = extension.Renderers;
+                var renderers = extension.Renderers;
                 foreach (Renderer renderer in renderers)
                 {
                     // A sprite named DeathSprite takes priority over the first child

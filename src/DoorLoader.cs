@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Landetor
@@ -129,8 +130,8 @@ namespace Landetor
 						}
 
 						// Enable the cost decorator if there are keys to add to the door
-						c.DecoratorBehavior = c.Costs.Count > 0 ? CostExt.DecoratorBehaviorType.All : CostExt.DecoratorBehaviorType.None;
-						c.Type = c.Costs.Count > 0 ? CostExt.CostType.Target : CostExt.CostType.None;
+						c.DecoratorBehavior = c.Costs.Count > 0 ? CostExt.DecoratorBehaviorType.Show : CostExt.DecoratorBehaviorType.Hide;
+						c.Type = c.Costs.Count > 0 ? CostExt.CostType.Purchase : CostExt.CostType.Free;
 
 						// Ensure the door is interactive if it has costs
 						InteractableExt interactable = Door.Entity.GetExtension<InteractableExt>();

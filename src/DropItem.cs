@@ -1,3 +1,4 @@
+using Action = BehaviorDesigner.Runtime.Tasks.Action;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
 using System;
@@ -127,7 +128,7 @@ namespace Landetor
                 using (new ItemExt.ItemDataScope(item_data, loot_table))
                 {
                     // Spawn
-                    Entity item = Game.Instance.Simulation.SpawnEntity(spawn_template_to_use, m_target.Value.Position + m_offset.Value);
+                    Entity item = Game.Instance.Simulation.SpawnEntity(spawn_template_to_use, m_target.Value.Position + m_offset.Value, Quaternion.identity);
 
                     // Reset the persistence population counter
                     ItemExt.sGeneration = 0;

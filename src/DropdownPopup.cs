@@ -74,7 +74,7 @@ namespace Landetor
       RectTransform component = button.GetComponent<RectTransform>();
       float num1 = 1f;
       // A positive value means the item sits below the visible area, padding included.
-      float num2 = -((double) component.offsetMin.y + (double) this.m_scrollRect.viewport.rect.height - (double) this.m_scrollPadding);
+      float num2 = (float) -((double) component.offsetMin.y + (double) this.m_scrollRect.viewport.rect.height - (double) this.m_scrollPadding);
       if ((double) num2 > 0.0)
         num1 = 1f - Mathf.Clamp01(num2 / (this.m_scrollRect.content.sizeDelta.y - this.m_scrollRect.viewport.rect.height - this.m_scrollPadding));
       this.m_scrollRect.DOVerticalNormalizedPos(num1, this.mScrollSpeed, false);

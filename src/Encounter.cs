@@ -153,6 +153,10 @@ namespace Landetor
         private Sprite m_icon;
         public Sprite Icon { get { return m_icon; } set { m_icon = value; } }
 
+        [SerializeField]
+        private MapHintType m_mapHint;
+        public MapHintType MapHint { get { return m_mapHint; } set { m_mapHint = value; } }
+
         /// <summary>
         /// -1 sets every bit, so all auto-spawn kinds are enabled unless turned off.
         /// </summary>

@@ -148,7 +148,7 @@ namespace Landetor
 		{
 			switch(mode)
 			{
-				case Game.GameMode.Normal:
+				case Game.GameMode.Story:
 				{
 					return m_difficulty;
 				}

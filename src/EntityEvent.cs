@@ -901,7 +901,7 @@ namespace Landetor
 			/// Data is an Entity rather than a general payload, so custom events can carry only one
 			/// entity besides the Name string.
 			/// </summary>
-			public Custom(Vector3 position, string name, Entity data) : base(EventType.Custom, position)
+			public Custom(Vector3 position, string name, Entity data = null) : base(EventType.Custom, position)
 			{
 				this.Name = name;
 				this.Data = data;

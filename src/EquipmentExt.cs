@@ -167,7 +167,7 @@ namespace Landetor
 				dropped = null;
 			}
 
-			Eu.Game.Instance.Simulation.DestroyEntity( Entity );
+			Game.Instance.Simulation.DestroyEntity( Entity );
 		}
 		#endregion
 

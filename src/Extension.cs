@@ -125,6 +125,16 @@ namespace Landetor
 			return MemberwiseClone();
 		}
 
+		/// <summary>
+		/// GetComponent that gives a true null when the component is missing, so ?. on the result
+		/// is safe.
+		/// </summary>
+		protected T GetComponentSafe<T>() where T : Component
+		{
+			T component = GetComponent<T>();
+			return component != null ? component : null;
+		}
+
 		#endregion
 	}
 }

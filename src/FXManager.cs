@@ -32,6 +32,12 @@ namespace Landetor
         private int m_freezeFrameCount = 8;
 
         [SerializeField]
+        private float m_slowMotionScale = 0.25f;
+
+        [SerializeField]
+        private float m_slowMotionDuration = 1f;
+
+        [SerializeField]
         private Transform m_container;
 
         [SerializeField]
@@ -225,7 +231,7 @@ namespace Landetor
         /// Matches by name in list order, so with duplicate names only the first entry emits;
         /// returns false for an unknown name.
         /// </summary>
-        public bool Emit(string name, Vector3 position, float scale)
+        public bool Emit(string name, Vector3 position, float scale = 1f)
         {
             foreach(var fx in m_fx)
             {
@@ -396,6 +402,31 @@ namespace Landetor
                 }
                 // Time scale is restored only if nothing else changed it during the freeze.
                 if(Time.timeScale == 0f)
+                {
+                    Time.timeScale = temp;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Slows time to m_slowMotionScale of its current rate for m_slowMotionDuration real
+        /// seconds. As with the freeze, nothing happens while paused, and the old rate comes back
+        /// only if nothing else changed the time scale meanwhile.
+        /// </summary>
+        public void SlowMotion()
+        {
+            StartCoroutine(SlowMotionCoroutine());
+        }
+
+        IEnumerator SlowMotionCoroutine()
+        {
+            if(Time.timeScale != 0f)
+            {
+                float temp = Time.timeScale;
+                float slow = temp * m_slowMotionScale;
+                Time.timeScale = slow;
+                yield return new WaitForSecondsRealtime(m_slowMotionDuration);
+                if(Time.timeScale == slow)
                 {
                     Time.timeScale = temp;
                 }

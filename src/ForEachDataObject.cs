@@ -10,7 +10,7 @@ namespace Landetor
     /// output before each run, and null is written after the last one.
     /// </summary>
     [TaskCategory("Landetor")]
-    public class ForEachDataObject : Decorator
+    public class ForEachDataObject : BehaviorDesigner.Runtime.Tasks.Decorator
     {
         [RequiredField]
         [SerializeField]

@@ -10,7 +10,7 @@ namespace Landetor
     /// </summary>
     [TaskDescription("Runs each child Task one time for each Entity in the Input list.  Always returns Success.")]
     [TaskCategory("Landetor")]
-    public class ForEachEntity : Decorator
+    public class ForEachEntity : BehaviorDesigner.Runtime.Tasks.Decorator
     {
         [RequiredField]
         [SerializeField]

@@ -6,7 +6,7 @@ using BehaviorDesigner.Runtime.Tasks;
 namespace Landetor
 {
     [TaskCategory("Landetor")]
-    public class ForEachPointBetween : Decorator
+    public class ForEachPointBetween : BehaviorDesigner.Runtime.Tasks.Decorator
     {
         [RequiredField]
         [SerializeField] private SharedVector3 m_begin;

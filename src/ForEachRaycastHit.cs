@@ -11,7 +11,7 @@ namespace Landetor
     /// that is also in the input list, together with its closest point, and then iterates over
     /// them.
     /// </summary>
-    public class ForEachRaycastHit : Decorator
+    public class ForEachRaycastHit : BehaviorDesigner.Runtime.Tasks.Decorator
     {
         public enum Shape { Cone, Rectangle, Line, Sphere }
         public enum CoordinateSpace { World, Local }

@@ -8,7 +8,7 @@ namespace Landetor
     /// Runs the child as many times as the target's scratch value, rounded to the nearest integer,
     /// and can stop at the first failure. The result is always Success.
     /// </summary>
-    public class ForEachScratchValue : Decorator
+    public class ForEachScratchValue : BehaviorDesigner.Runtime.Tasks.Decorator
     {
         [RequiredField]
         [SerializeField]

@@ -8,7 +8,7 @@ namespace Landetor
     /// Runs the child as many times as the upgrade value gives, reading that value again on every
     /// check. It can stop at the first failure and always reports Success.
     /// </summary>
-    public class ForEachUpgradeValue : Decorator
+    public class ForEachUpgradeValue : BehaviorDesigner.Runtime.Tasks.Decorator
     {
         [UpgradeKey]
         [SerializeField]

@@ -7,7 +7,7 @@ using UnityEngine.AI;
 namespace Landetor
 {
     [TaskCategory("Landetor")]
-    public class ForEachVector3 : Decorator
+    public class ForEachVector3 : BehaviorDesigner.Runtime.Tasks.Decorator
     {
         [RequiredField]
         [SerializeField]

@@ -1,6 +1,7 @@
 using System.IO;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 
@@ -1677,7 +1678,7 @@ namespace Landetor
 
             public AutoSaveData ClearAutoSave(Game.GameMode mode)
             {
-                if(mode == Game.GameMode.eNormal)
+                if(mode == Game.GameMode.Story)
                 {
                     autoSaveData = new AutoSaveData();
                     return autoSaveData;

@@ -102,7 +102,7 @@ namespace Landetor
             }
         }
 
-        public bool Initialize(Entity entity, int level)
+        public bool Initialize(Entity entity, int level = 0)
         {
             if (mEntity != null && mEntity != entity)
             {

@@ -69,11 +69,10 @@ namespace Landetor
 			m_hudCamera.orthographicSize = UnityEngine.Camera.main.orthographicSize * finalScale;
 			RectTransform rectTransform = m_resourcePanel.EnemyHPBarContainer.GetComponent<RectTransform>();
 
-			// Modes other than Disabled and Expanded leave the enemy bar wherever it was last
-			// placed.
+			// Places the enemy bar beside the minimap, further left while it is expanded.
 			switch (m_miniMap.Mode)
 			{
-				case MiniMap.ModeType.Disabled:
+				case MiniMap.ModeType.Normal:
 					rectTransform.anchoredPosition = new Vector2(-250f, 20f);
 					break;
 

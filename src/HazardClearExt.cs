@@ -1,4 +1,3 @@
-using Eu;
 using UnityEngine;
 
 namespace Landetor

@@ -45,7 +45,7 @@ namespace Landetor
                     // Auto-fill fills only cells whose grid type already shares a bit with the
                     // fill type.
                     if ((m_grid.GetType(c) & m_fillData.Type) != 0)
-                        m_grid.Fill(c, m_fillData.Type);
+                        m_grid.Fill(c, m_fillData.Type, 0f);
                 }
             }
         }
@@ -145,7 +145,7 @@ namespace Landetor
             if (m_autoFill && (type & m_fillData.Type) != 0)
             {
                 InitSource();
-                if (m_grid.Fill(coordinate, type))
+                if (m_grid.Fill(coordinate, type, 0f))
                     mSource[coordinate.x, coordinate.y] = sourceID;
             }
         }

@@ -558,7 +558,7 @@ namespace Landetor
                             data.modifiedDuration += instance.RemainingDuration;
                         }
                     }
-                    else if (statusEffectPrefab.StackPolicy == StatusEffectExt.StackPolicyType.NoStack)
+                    else if (statusEffectPrefab.StackPolicy == StatusEffectExt.StackPolicyType.None)
                     {
                         return AddStatusEffectResult.NonStacking;
                     }

@@ -1,3 +1,4 @@
+using Action = BehaviorDesigner.Runtime.Tasks.Action;
 using UnityEngine;
 using BehaviorDesigner;
 using BehaviorDesigner.Runtime;

@@ -8,7 +8,7 @@ namespace Landetor
     [TaskCategory("Landetor")]
     [TaskDescription("Interpolates over a distance, returning success at periodic steps (ticks) along the way based on distance traveled or time passed. " +
                      "Returns Running until interpolation finished. Additional actions can be performed on the list of hit entities.")]
-    public class InterpolatedAction : Decorator
+    public class InterpolatedAction : BehaviorDesigner.Runtime.Tasks.Decorator
     {
         [Tooltip("Entity, GameObject, Transform, or Vector3 origin point")]
         [SerializeField] private SharedVariable m_origin;

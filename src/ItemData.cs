@@ -18,6 +18,7 @@ namespace Landetor
         [Flags]
         public enum ItemHint
         {
+            None = 0,
             Technique = 1<<0,
             Schematic = 1<<1,
             Recipe = 1<<2,

@@ -43,14 +43,14 @@ namespace Landetor
             m_itemNumberText.Text = $"{itemNumber}";
             if (m_unlockCostText != null)
             {
-                string unlockCostText = ResourceManager.ToString(itemData.GetCosts(CostExt.CostType.Unlock));
+                string unlockCostText = ResourceManager.ToString(itemData.GetCosts(CostExt.CostType.Unlock), 1f, ResourceManager.kEmpty, ResourceManager.kEmpty);
                 // An item with no unlock cost shows "-". Undiscovered items show the placeholder
                 // text instead of any cost.
                 m_unlockCostText.Text = itemData.IsDiscovered ? (string.IsNullOrEmpty(unlockCostText) ? "-" : unlockCostText) : Localizer.instance.GetLocString(m_undiscoveredNameLocID);
             }
             if (m_purchaseCostText != null)
             {
-                string purchaseCostText = ResourceManager.ToString(itemData.GetCosts(CostExt.CostType.Purchase));
+                string purchaseCostText = ResourceManager.ToString(itemData.GetCosts(CostExt.CostType.Purchase), 1f, ResourceManager.kEmpty, ResourceManager.kEmpty);
                 m_purchaseCostText.Text = itemData.IsDiscovered ? (string.IsNullOrEmpty(purchaseCostText) ? "-" : purchaseCostText) : Localizer.instance.GetLocString(m_undiscoveredNameLocID);
             }
             if (m_foundCountText != null)

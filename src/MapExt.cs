@@ -70,7 +70,7 @@ namespace Landetor
             if (itemExt != null)
             {
                 // Clearing first keeps stale bits from remaining after the item's type changes.
-                m_mapHint = Room.MapHintType.Nothing;
+                m_mapHint = Room.MapHintType.None;
 
                 // A relic gets only the Relic flag. For other items, the first matching check
                 // wins, so at most one flag is set.

@@ -167,7 +167,7 @@ namespace Landetor
 				AbilityExt abilityExt = potionCaster.GetAbility("drink");
 
 				// Potions change only while drinking is idle or the drink ability is missing.
-				if (abilityExt == null || abilityExt.AbilityState == Ability.State.Ready) {
+				if (abilityExt == null || abilityExt.AbilityState == AbilityState.Inactive) {
 					if (player.Input.GetButtonDown(50)) {
 						inventory.CyclePotion(-1);
 					}

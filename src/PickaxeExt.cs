@@ -82,9 +82,9 @@ public class PickaxeExt : WeaponExt
             AbilityExt secondaryAbility = glovesCasterExt.GetAbility("secondary");
             // Needs gloves whose secondary ability is ready and that have mana, and only reacts on
             // the first activation stage.
-            if (secondaryAbility != null && glovesCasterExt.CurrentMana > 0 && activationStage == ActivationStage.Stage1 && secondaryAbility.AbilityState == AbilityExt.State.Ready)
+            if (secondaryAbility != null && glovesCasterExt.CurrentMana > 0 && activationStage == ActivationStage.Stage1 && secondaryAbility.AbilityState == AbilityState.Inactive)
             {
-                if (mLight.AbilityState == AbilityExt.State.Ready && mMedium.AbilityState == AbilityExt.State.Ready)
+                if (mLight.AbilityState == AbilityState.Inactive && mMedium.AbilityState == AbilityState.Inactive)
                 {
                     if (mIndex == 0)
                     {

@@ -46,7 +46,7 @@ namespace Landetor
                     Entity dropped;
                     // Picks one blessing uniformly; Rand.Range with integer bounds excludes the
                     // upper bound so the index stays in range.
-                    if(health.RemoveStatusEffect(sBlessings[Rand.Range(0, sBlessings.Count)], true, out dropped))
+                    if(health.RemoveStatusEffect(sBlessings[Rand.Range(0, sBlessings.Count)], true, true, out dropped))
                     {
                         m_droppedOutput.SetValue(dropped);
                         return TaskStatus.Success;

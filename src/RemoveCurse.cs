@@ -43,7 +43,7 @@ namespace Landetor
 					Entity dropped;
 					// Uniform random pick among the collected curses; the dropped entity goes to
 					// the shared output.
-					if(health.RemoveStatusEffect(sCurses[Rand.Range(0, sCurses.Count)], true, out dropped))
+					if(health.RemoveStatusEffect(sCurses[Rand.Range(0, sCurses.Count)], true, true, out dropped))
 					{
 						m_droppedOutput.SetValue(dropped);
 						return TaskStatus.Success;

@@ -32,7 +32,7 @@ namespace Landetor
 
             // All three calls append to the same list, which OnEnd empties so entries from one run
             // do not leak into the next.
-            health.GetStatusEffectData(mItems);
+            health.GetStatusEffectData(mItems, true);
             caster.GetAbilityData(mItems);
             inventory.GetEquipmentData(mItems);
 
@@ -55,7 +55,7 @@ namespace Landetor
                 Entity dropped = null;
                 if(status != null)
                 {
-                    if(health.RemoveStatusEffect(status.Entity, true, out dropped))
+                    if(health.RemoveStatusEffect(status.Entity, true, true, out dropped))
                     {
                         m_droppedOutput.SetValue(dropped);
                         return TaskStatus.Success;

@@ -1,3 +1,4 @@
+using Action = BehaviorDesigner.Runtime.Tasks.Action;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
 using System;

@@ -10,7 +10,7 @@ namespace Landetor
     /// </summary>
     [TaskCategory("Landetor")]
     [TaskIcon("{SkinColor}RepeaterIcon.png")]
-    public class RepeatFor : Decorator
+    public class RepeatFor : BehaviorDesigner.Runtime.Tasks.Decorator
     {
 		[SerializeField] private SharedFloat m_duration;
 		[SerializeField] private SharedBool m_endOnFailure;

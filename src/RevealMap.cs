@@ -1,3 +1,4 @@
+using Action = BehaviorDesigner.Runtime.Tasks.Action;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
 using System;
@@ -12,9 +13,9 @@ namespace Landetor
         {
             foreach (var room in Game.Instance.Simulation.Zone.Rooms)
             {
-                // Marks every room discovered except those with Entrance or Hidden doors, which
+                // Marks every room discovered except those with Unused or Hidden doors, which
                 // stay as they were.
-                if (room.Encounter.DoorType != DoorExt.DoorType.Entrance && room.Encounter.DoorType != DoorExt.DoorType.Hidden)
+                if (room.Encounter.DoorType != DoorExt.DoorType.Unused && room.Encounter.DoorType != DoorExt.DoorType.Hidden)
                 {
                     room.Discovered = true;
                 }

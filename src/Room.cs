@@ -49,6 +49,7 @@ namespace Landetor
         [Flags]
         public enum MapHintType
         {
+            None        = 0,
             Chest       = 1,
             Altar       = 2,
             Relic       = 4,
@@ -663,7 +664,7 @@ namespace Landetor
             return startPosition;
         }
 
-        public Vector3 GetRandomPosition(bool walkable, int agentTypeID)
+        public Vector3 GetRandomPosition(bool walkable, int agentTypeID = 0)
         {
             Vector3 position = transform.position;
             if (mFloorMesh != null)

@@ -8,7 +8,7 @@ namespace Landetor
     /// ending or restarting the tree does not reset it.
     /// </summary>
     [TaskCategory("Landetor")]
-    public class RunOnce : Decorator
+    public class RunOnce : BehaviorDesigner.Runtime.Tasks.Decorator
     {
         private bool mRun;
 

@@ -28,7 +28,7 @@ namespace Landetor
         {
             base.Setup();
 
-            if (Game.Instance.Mode == Game.GameMode.Campaign)
+            if (Game.Instance.Mode == Game.GameMode.Story)
             {
                 int upgradeValue = GameData.Instance.GetUpgradeValue(m_upgrade);
 

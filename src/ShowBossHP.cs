@@ -21,8 +21,8 @@ namespace Landetor {
 
 		public override TaskStatus OnUpdate() {
 			int level = 0;
-			// The level is read from the upgrade only in Map mode. Otherwise it stays 0.
-			if ( Game.Instance.Mode == PlayMode.Map ) {
+			// The level is read from the upgrade only in Story mode. Otherwise it stays 0.
+			if ( Game.Instance.Mode == Game.GameMode.Story ) {
 				level = GameData.Instance.GetUpgradeValue(m_levelUpgrade.Value);
 			}
 

@@ -331,7 +331,7 @@ namespace Landetor
       return index < Players.Count ? Players[index] : null;
     }
 
-    public Entity SpawnEntity(Entity prefab, Vector3 position, Quaternion rotation, int playerID,
+    public Entity SpawnEntity(Entity prefab, Vector3 position, Quaternion rotation, int playerID = -1,
       Entity owner = null, Transform parent = null)
     {
       parent = parent ?? SpawnParent;
@@ -419,7 +419,7 @@ namespace Landetor
       return (SpawnEntity(blueprint, marker.position, Quaternion.identity, -1 /*NonPlayer*/, null, marker));
     }
 
-    public T SpawnEntity<T>(Entity blueprint, Vector3 position, Quaternion rotation, int playerID,
+    public T SpawnEntity<T>(Entity blueprint, Vector3 position, Quaternion rotation, int playerID = -1,
        Entity owner = null, Transform parent = null) where T : Extension
     {
       Entity entity = SpawnEntity(blueprint, position, rotation, playerID, owner, parent);
@@ -745,7 +745,7 @@ namespace Landetor
 
       if(zone.Data.Achievement != null)
       {
-        Game.Instance.AchievementManager.SetCompleted(zone.Data.Achievement);
+        Game.Instance.AchievementManager.SetCompleted(zone.Data.Achievement, true);
       }
       yield return new WaitForSecondsRealtime(1.4f);
 

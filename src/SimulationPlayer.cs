@@ -317,7 +317,7 @@ namespace Landetor
             // CrownCollection sorted by UserData ascending; e.g. UserData 0,1,3 with count 2 picks
             // the crown with 1. If even the first exceeds the count, crownItem stays null and the
             // Run call throws.
-            foreach (var oc in GameData.Instance.CrownCollection)
+            foreach (ItemData oc in GameData.Instance.CrownCollection)
             {
                if (oc.UserData > otherMineCount)
                {
@@ -516,7 +516,7 @@ namespace Landetor
 
          // Upgrade modifiers stack once per level, e.g. pickaxe_upgrade 3 gives +12 damage to both
          // category 1 and category 2.
-         if (Game.Instance.Mode == Game.GameMode.Main)
+         if (Game.Instance.Mode == Game.GameMode.Story)
          {
             // pickaxe upgrade damage
             for (int i = 0; i < GameData.Instance.GetUpgradeValue(Upgrade.pickaxe_upgrade); ++i)
@@ -609,7 +609,7 @@ namespace Landetor
                if (statusEffect.Key.LoadOrder < 2) // altar_potion/collectors_thirst last
                {
                   // add without stats overrides
-                  health.AddStatusEffect(statusEffect.Key, new StatusEffectExt.StatusEffectData(statusEffect.Value.level, statusEffect.Value.duration, statusEffect.Value.userData, statusEffect.Value.userString, string.Empty, statusEffect.Value.sticky));
+                  health.AddStatusEffect(statusEffect.Key, new StatusEffectExt.StatusEffectData(statusEffect.Value.level, statusEffect.Value.duration, statusEffect.Value.userData, statusEffect.Value.userString, string.Empty, statusEffect.Value.sticky), Avatar);
                }
             }
 
@@ -704,7 +704,7 @@ namespace Landetor
             {
                if (statusEffect.Key.LoadOrder >= 2) // altar_potion/collectors_thirst go next
                {
-                  health.AddStatusEffect(statusEffect.Key, new StatusEffectExt.StatusEffectData(statusEffect.Value.level, statusEffect.Value.duration, statusEffect.Value.userData, statusEffect.Value.userString, string.Empty, statusEffect.Value.sticky));
+                  health.AddStatusEffect(statusEffect.Key, new StatusEffectExt.StatusEffectData(statusEffect.Value.level, statusEffect.Value.duration, statusEffect.Value.userData, statusEffect.Value.userString, string.Empty, statusEffect.Value.sticky), Avatar);
                }
             }
 

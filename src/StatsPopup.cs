@@ -148,7 +148,7 @@ namespace Landetor
                 int streakCount = GameData.Instance.GetUpgradeValue(m_streakUpgrade);
                 // Takes the icon of the last crown whose threshold is within the streak; this
                 // relies on the collection being ordered by rising threshold.
-                foreach (var itemData in GameData.Instance.CrownCollection)
+                foreach (ItemData itemData in GameData.Instance.CrownCollection)
                 {
                     if (itemData.UserData > streakCount)
                         break;
@@ -176,10 +176,10 @@ namespace Landetor
             var thorium = new ResourceManager.Resource(GameData.Instance.ThoriumResource) { Amount = GameData.Instance.GetUpgradeValue(Upgrade.thorium_collected) };
             // In normal mode the retained gold is shown in brackets; a negative total, shown as
             // debt, gets no brackets.
-            m_goldText.Text = gold.Amount >= 0 && Game.Instance.Mode == Game.GameMode.Normal ? string.Format("{0} ({1})", gold, goldRetained) : gold.ToString();
+            m_goldText.Text = gold.Amount >= 0 && Game.Instance.Mode == Game.GameMode.Story ? string.Format("{0} ({1})", gold, goldRetained) : gold.ToString();
             m_thoriumText.Text = thorium.ToString();
             m_rogueModeGoldLabel.SetActive(Game.Instance.Mode == Game.GameMode.Rogue && gold.Amount >= 0);
-            m_goldLabel.SetActive(Game.Instance.Mode == Game.GameMode.Normal && gold.Amount >= 0);
+            m_goldLabel.SetActive(Game.Instance.Mode == Game.GameMode.Story && gold.Amount >= 0);
             // Exactly one of the three gold labels is active for the usual mode and sign
             // combinations.
             m_debtLabel.SetActive(gold.Amount < 0);

@@ -292,12 +292,12 @@ namespace Landetor
 			}
 
 			// The cells shrink only when the shown count is strictly greater than m_threshold.
-			// With the default 10, the eleventh item switches every item to Small.
+			// With the default 10, the eleventh item switches every item to Compact.
 			m_layout.cellSize = count > m_threshold ? m_cellSizeAboveThreshold : m_cellSizeBelowThreshold;
 
 			foreach(var item in mListItems)
 			{
-				item.SetSize(count > m_threshold ? StatusPanelItem.SizeType.Small : StatusPanelItem.SizeType.Normal);
+				item.SetSize(count > m_threshold ? StatusPanelItem.SizeType.Compact : StatusPanelItem.SizeType.Full);
 			}
 		}
 	}

@@ -86,7 +86,7 @@ namespace Landetor
                     mFacingExt.LookAt(mForward);
                 }
                 m_target.Value.SetAnimationState("talking", false);
-                if (mPopup.Result != PopupResult.Success)
+                if (mPopup.Result != TalkPopupBase.ResultType.Success)
                 {
                     return TaskStatus.Failure;
                 }

@@ -25,7 +25,7 @@ namespace Landetor
             if(m_transform != null && m_text != null) 
             {
 			    // Keeps the width and sets height to the text's measured height plus padding.
-			    m_transform.sizeDelta = new Vector2(m_transform.sizeDelta.x, m_text.Size.height + m_padding);
+			    m_transform.sizeDelta = new Vector2(m_transform.sizeDelta.x, m_text.Size.y + m_padding);
             }
 
             // Rebuilds layout so parent layout groups pick up the new height on the same pass.

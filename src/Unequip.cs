@@ -28,7 +28,7 @@ namespace Landetor
                     // comes off.
                     equipment.AutoDrop = m_drop.Value;
                 }
-                if (inventory.UnequipEquipment(m_slot.Value, out var removed))
+                if (inventory.UnequipEquipment(m_slot.Value, 0, out var removed))
                 {
                     // The removed item goes to the shared output only on success; on failure the
                     // output keeps its old value.

@@ -37,7 +37,7 @@ namespace Landetor
                 {
                     CasterExt gauntletCasterExt = gauntlet.Entity.GetExtension<CasterExt>();
                     AbilityExt secondary = gauntletCasterExt.GetAbility("secondary");
-                    if (secondary != null && gauntletCasterExt.CurrentMana > 0 && secondary.AbilityState == AbilityState.Ready && mPrimary.AbilityState == AbilityState.Ready)
+                    if (secondary != null && gauntletCasterExt.CurrentMana > 0 && secondary.AbilityState == AbilityState.Inactive && mPrimary.AbilityState == AbilityState.Inactive)
                     {
                         float range = mOwnerDamageExt.AttackRange;
                         var main = m_slashEmitter.main;

@@ -10,7 +10,7 @@ namespace Landetor
 	/// Decorator that queues matching events from m_target and runs its child once per event, in
 	/// arrival order.
 	/// </summary>
-	public abstract class WaitForEvent : Decorator
+	public abstract class WaitForEvent : BehaviorDesigner.Runtime.Tasks.Decorator
 	{
 		[RequiredField]
 		[SerializeField]

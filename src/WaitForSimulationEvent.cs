@@ -9,7 +9,7 @@ namespace Landetor
     /// Decorator that queues each accepted simulation event of mType and runs its child once per
     /// queued event, in arrival order.
     /// </summary>
-    public abstract class WaitForSimulationEvent : Decorator
+    public abstract class WaitForSimulationEvent : BehaviorDesigner.Runtime.Tasks.Decorator
     {
         [SerializeField]
         protected SharedBool m_endOnFailure;

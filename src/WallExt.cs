@@ -30,7 +30,7 @@ namespace Landetor
                 var collidedHealth = collidesEvent.Collider.GetExtension<HealthExt>();
                 if(collidedHealth != null)
                 {
-                    long amtDamaged;
+                    int amtDamaged;
                     // The wall is passed as both source and attacker, and -10 is a fixed physical
                     // hit regardless of launch speed.
                     var result = collidedHealth.ChangeHP(Entity, Entity, HealthExt.DamageType.Physical, true, -10, out amtDamaged);
@@ -47,9 +47,9 @@ namespace Landetor
 
                     // A popup shows for absorbed and blocked hits too, so the player sees that the
                     // wall struck even when no HP was lost.
-                    if(result == HealthExt.ChangeHPResult.Damaged || result == HealthExt.ChangeHPResult.Killed || result == HealthExt.ChangeHPResult.Absorbed || result == HealthExt.ChangeHPResult.Blocked)
+                    if(result == HealthExt.ChangeHPResult.Success || result == HealthExt.ChangeHPResult.Dead || result == HealthExt.ChangeHPResult.Absorbed || result == HealthExt.ChangeHPResult.Blocked)
                     {
-                        Game.Instance.PopupManager.CreatePopup(kDamagePopupPrefab, new DamagePopup.DamageData(false, amtDamaged, HealthExt.DamageType.Physical, Entity), Landetor.Entity.kNone, popupPosition, null);
+                        Game.Instance.PopupManager.CreatePopup(kDamagePopupPrefab, new DamagePopup.DamageData(false, amtDamaged, HealthExt.DamageType.Physical, DamagePopup.HintType.Auto, Entity), Landetor.Entity.kNone, popupPosition, null);
                     }
                 }
 

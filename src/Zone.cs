@@ -284,7 +284,7 @@ namespace Landetor
 
                 switch (Data.LayoutType)
                 {
-                    case ZoneData.ZoneLayoutType.Generated:
+                    case ZoneData.ZoneLayoutType.Random:
                         // Up to kLayoutRetryCount (10) attempts. Each attempt anchors Rooms[0] at
                         // its current Position and places the other rooms in list order, so a room
                         // with a PreviousRoom is always placed after that room.
@@ -428,7 +428,7 @@ namespace Landetor
                         requirement.SpawnTable.Spawn(delegate (Spawner.SpawnData spawnData, out Vector3 position, out Transform parent)
                         {
                             Room location = null;
-                            if (requirement.Location == RequireExt.SpawnLocation.OtherRoom)
+                            if (requirement.Location == RequireExt.SpawnLocation.RandomRoom)
                             {
                                 // A copy is shuffled so the shared Rooms order is left alone. The
                                 // first room that accepts extras and is not the requiring room is

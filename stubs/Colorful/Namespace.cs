@@ -1,0 +1,7 @@
+// Stand-in for the Colorful namespace, so `using Colorful;` compiles; src uses nothing in it, and it does nothing.
+namespace Colorful
+{
+	internal static class NamespacePlaceholder
+	{
+	}
+}

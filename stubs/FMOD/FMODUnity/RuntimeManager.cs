@@ -1,0 +1,60 @@
+// Stand-in for FMODUnity's RuntimeManager: plays no sound; creates event instances that keep their state, hands out the studio system, and lists the one-shots played.
+using System.Collections.Generic;
+using FMOD.Studio;
+using UnityEngine;
+
+namespace FMODUnity
+{
+	public class RuntimeManager : MonoBehaviour
+	{
+		private static FMOD.Studio.System.State sSystemState = new FMOD.Studio.System.State();
+		private static readonly List<string> sPlayedOneShots = new List<string>();
+
+		public static FMOD.Studio.System StudioSystem { get { return new FMOD.Studio.System(sSystemState); } }
+
+		/// <summary>
+		/// The paths of the one-shots played so far, in order (stand-in helper for tests).
+		/// </summary>
+		public static IList<string> PlayedOneShots { get { return sPlayedOneShots.AsReadOnly(); } }
+
+		/// <summary>
+		/// Forgets the one-shots played and every bus setting (stand-in helper for tests).
+		/// </summary>
+		public static void ClearState()
+		{
+			sPlayedOneShots.Clear();
+			sSystemState = new FMOD.Studio.System.State();
+		}
+
+		/// <summary>
+		/// A new instance, not started. Throws EventNotFoundException for an empty path, which names no event.
+		/// </summary>
+		public static EventInstance CreateInstance(string path)
+		{
+			CheckPath(path);
+			return new EventInstance(path);
+		}
+
+		public static void PlayOneShot(string path)
+		{
+			PlayOneShot(path, Vector3.zero);
+		}
+
+		/// <summary>
+		/// Records the path; nothing is heard. Throws EventNotFoundException for an empty path.
+		/// </summary>
+		public static void PlayOneShot(string path, Vector3 position)
+		{
+			CheckPath(path);
+			sPlayedOneShots.Add(path);
+		}
+
+		private static void CheckPath(string path)
+		{
+			if (string.IsNullOrEmpty(path))
+			{
+				throw new EventNotFoundException(path);
+			}
+		}
+	}
+}

@@ -1,0 +1,15 @@
+// Stand-in for FMOD.Studio's EVENT_CALLBACK delegate and TIMELINE_MARKER_PROPERTIES; the stand-in plays no timeline, so no callback is ever made.
+using System;
+using System.Runtime.InteropServices;
+
+namespace FMOD.Studio
+{
+	public delegate RESULT EVENT_CALLBACK(EVENT_CALLBACK_TYPE type, IntPtr eventInstance, IntPtr parameters);
+
+	[StructLayout(LayoutKind.Sequential)]
+	public struct TIMELINE_MARKER_PROPERTIES
+	{
+		public StringWrapper name;
+		public int position;
+	}
+}

@@ -1,0 +1,43 @@
+// Stand-in for UnityEngine.UI's Button: a Selectable whose click or submit invokes onClick.
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+	{
+		[Serializable]
+		public class ButtonClickedEvent : UnityEvent
+		{
+		}
+
+		[SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+		public ButtonClickedEvent onClick
+		{
+			get { return m_OnClick ?? (m_OnClick = new ButtonClickedEvent()); }
+			set { m_OnClick = value; }
+		}
+
+		/// <summary>Only an active, interactable button fires.</summary>
+		private void Press()
+		{
+			if (!IsActive() || !IsInteractable())
+				return;
+			onClick.Invoke();
+		}
+
+		public virtual void OnPointerClick(PointerEventData eventData)
+		{
+			if (eventData.button != PointerEventData.InputButton.Left)
+				return;
+			Press();
+		}
+
+		public virtual void OnSubmit(BaseEventData eventData)
+		{
+			Press();
+		}
+	}
+}

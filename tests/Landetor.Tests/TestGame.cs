@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using Landetor.Example;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Landetor.Tests
+{
+	/// <summary>
+	/// Boots the game the way the example does, in a data folder of the test's own.
+	/// </summary>
+	public static class TestGame
+	{
+		public static string NewDataPath()
+		{
+			string path = Path.Combine(Path.GetTempPath(), "landetor-tests", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(path);
+			return path;
+		}
+
+		public static Game Boot(string dataPath = null)
+		{
+			Host.Reset();
+			Host.DataPath = dataPath ?? NewDataPath();
+			Game game = Startup.Build();
+			RunUntil(() => game.LoadStatus == Game.LoadStatusType.Complete);
+			return game;
+		}
+
+		public static void RunUntil(Func<bool> condition, int maxFrames = 600)
+		{
+			for (int i = 0; i < maxFrames; i++)
+			{
+				if (condition())
+				{
+					return;
+				}
+				Host.Frame();
+			}
+			Assert.True(condition(), "condition not reached in " + maxFrames + " frames");
+		}
+
+		public static void Frames(int count)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				Host.Frame();
+			}
+		}
+
+		public static void Quit()
+		{
+			Application.Quit();
+			RunUntil(() => Host.HasQuit, 5);
+		}
+	}
+}
