@@ -38,6 +38,8 @@ namespace Landetor.Example
 				Host.Frame();
 				Thread.Sleep(16);
 			}
+			// The process ends here, as the engine's does, with any threads the game started.
+			Environment.Exit(0);
 			return 0;
 		}
 	}

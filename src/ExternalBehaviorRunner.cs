@@ -74,7 +74,8 @@ namespace Landetor
 
             // Initialize has to come before Setup, which reads the variables it looks up.
             behaviorTree.Initialize();
-            behaviorTree.Setup(self);
+            if (self != null)
+                behaviorTree.Setup(self);
             behaviorTree.SetVariableValue("Target", target);
             behaviorTree.EnableBehavior();
 

@@ -226,6 +226,7 @@ namespace Landetor
       }
       mShutdownEntities.Clear();
 
+      FireEvent(new SimulationEvent.Tick(FrameCount));
       FrameCount = FrameCount + 1;
     }
 

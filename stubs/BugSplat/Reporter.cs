@@ -1,4 +1,4 @@
-// Stand-in for BugSplat's crash Reporter behaviour: turns a reported exception into a Report for the game's callback; Send sends nothing (no crash service here) and marks the BugSplatApiClient done with a failure note.
+// Stand-in for BugSplat's crash Reporter behaviour: turns each logged exception (Application.logMessageReceived) into a Report for the game's callback; Send sends nothing (no crash service here) and marks the BugSplatApiClient done with a failure note.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -8,6 +8,7 @@ namespace BugSplat
 	public class Reporter : MonoBehaviour
 	{
 		private static readonly List<Reporter> sReporters = new List<Reporter>();
+		private static bool sListening;
 
 		/// <summary>
 		/// The game version, put on every report.
@@ -18,7 +19,7 @@ namespace BugSplat
 		private Action<Report> mOnCrash;
 
 		/// <summary>
-		/// Starts listening: each exception passed to ReportException becomes a Report for onCrash. The
+		/// Starts listening: each exception logged from now on becomes a Report for onCrash. The
 		/// owner's BugSplatApiClient, if it has one, is the one Send completes.
 		/// </summary>
 		public void Initialize(GameObject owner, Action<Report> onCrash)
@@ -28,6 +29,11 @@ namespace BugSplat
 			if (!sReporters.Contains(this))
 			{
 				sReporters.Add(this);
+			}
+			if (!sListening)
+			{
+				sListening = true;
+				Application.logMessageReceived += OnLogMessage;
 			}
 		}
 
@@ -49,12 +55,15 @@ namespace BugSplat
 		}
 
 		/// <summary>
-		/// Where Unity's log hook would hand an unhandled exception to every initialized reporter: each
-		/// builds a Report (version, exception text, stack trace, no files yet) for its callback. The host
-		/// calls it, as the UnityEngine stand-in has no log callback.
+		/// Unity's log hook: each logged exception becomes a Report (version, exception text, stack trace,
+		/// no files yet) for the callback of every initialized reporter.
 		/// </summary>
-		public static void ReportException(Exception exception)
+		private static void OnLogMessage(string condition, string stackTrace, LogType type)
 		{
+			if (type != LogType.Exception)
+			{
+				return;
+			}
 			foreach (Reporter reporter in sReporters.ToArray())
 			{
 				if (reporter == null)
@@ -66,8 +75,8 @@ namespace BugSplat
 				{
 					Report report = new Report();
 					report.version = reporter.version;
-					report.condition = exception.GetType().FullName + ": " + exception.Message;
-					report.stackTrace = exception.StackTrace ?? string.Empty;
+					report.condition = condition;
+					report.stackTrace = stackTrace;
 					reporter.mOnCrash(report);
 				}
 			}

@@ -8,6 +8,9 @@ namespace DG.Tweening
 {
 	public static class DOTween
 	{
+		/// <summary>The settings' default for new tweens: true makes them move with unscaled time, as SetUpdate(true) does.</summary>
+		public static bool defaultTimeScaleIndependent;
+
 		public static TweenerCore<float, float, FloatOptions> To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
 		{
 			return new TweenerCore<float, float, FloatOptions>(getter, setter, endValue, duration, new FloatPlugin());

@@ -21,7 +21,7 @@ namespace DG.Tweening
 		internal LoopType loopType = LoopType.Restart;
 		internal Ease easeType = Ease.OutQuad;
 		internal bool isRelative;
-		internal bool isIndependentUpdate;
+		internal bool isIndependentUpdate = DOTween.defaultTimeScaleIndependent;
 		internal bool autoKill = true;
 
 		internal TweenCallback onStart;

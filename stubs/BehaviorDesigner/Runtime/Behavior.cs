@@ -131,7 +131,7 @@ namespace BehaviorDesigner.Runtime
 		internal List<Task> mTasks = new List<Task>();
 		internal List<SharedVariable> mVariables = new List<SharedVariable>();
 		internal List<object> mInitialValues = new List<object>();
-		internal bool mEnabled;
+		internal bool mTreeEnabled;
 		internal bool mPaused;
 		internal bool mPendingRestart;
 		internal bool mTicking;
@@ -182,7 +182,7 @@ namespace BehaviorDesigner.Runtime
 			get { return externalBehavior; }
 			set
 			{
-				bool wasEnabled = mEnabled;
+				bool wasEnabled = mTreeEnabled;
 				if (wasEnabled)
 				{
 					BehaviorManager.instance.DisableBehavior(this);
@@ -342,7 +342,7 @@ namespace BehaviorDesigner.Runtime
 
 		void OnDisable()
 		{
-			if (mEnabled)
+			if (mTreeEnabled)
 			{
 				BehaviorManager.instance.DisableBehavior(this, pauseWhenDisabled);
 			}
@@ -350,7 +350,7 @@ namespace BehaviorDesigner.Runtime
 
 		void OnDestroy()
 		{
-			if (mEnabled)
+			if (mTreeEnabled)
 			{
 				BehaviorManager.instance.DisableBehavior(this, false);
 			}

@@ -46,7 +46,7 @@ namespace BehaviorDesigner.Runtime
 
 		public bool IsBehaviorEnabled(Behavior behavior)
 		{
-			return behavior != null && behavior.mEnabled && !behavior.mPaused;
+			return behavior != null && behavior.mTreeEnabled && !behavior.mPaused;
 		}
 
 		/// <summary>
@@ -61,7 +61,7 @@ namespace BehaviorDesigner.Runtime
 			}
 
 			behavior.Bind();
-			if (behavior.mEnabled)
+			if (behavior.mTreeEnabled)
 			{
 				if (behavior.mPaused)
 				{
@@ -78,7 +78,7 @@ namespace BehaviorDesigner.Runtime
 				return;
 			}
 
-			behavior.mEnabled = true;
+			behavior.mTreeEnabled = true;
 			behavior.mPaused = false;
 			behavior.mPendingRestart = false;
 			behavior.mGeneration++;
@@ -99,7 +99,7 @@ namespace BehaviorDesigner.Runtime
 		/// </summary>
 		public void DisableBehavior(Behavior behavior, bool pause)
 		{
-			if ((object)behavior == null || !behavior.mEnabled)
+			if ((object)behavior == null || !behavior.mTreeEnabled)
 			{
 				return;
 			}
@@ -118,7 +118,7 @@ namespace BehaviorDesigner.Runtime
 			bool wasRunning = !behavior.mPendingRestart;
 			behavior.mGeneration++;
 			Abort(behavior.mRoot);
-			behavior.mEnabled = false;
+			behavior.mTreeEnabled = false;
 			behavior.mPaused = false;
 			behavior.mPendingRestart = false;
 			ForAll(behavior, task => task.OnBehaviorComplete());
@@ -136,7 +136,7 @@ namespace BehaviorDesigner.Runtime
 		/// </summary>
 		public void RestartBehavior(Behavior behavior)
 		{
-			if (behavior != null && behavior.mEnabled)
+			if (behavior != null && behavior.mTreeEnabled)
 			{
 				Restart(behavior);
 			}
@@ -145,7 +145,7 @@ namespace BehaviorDesigner.Runtime
 		/// <summary>Runs one pass of the tree. Ignored while the tree is stopped, paused or already ticking.</summary>
 		public void Tick(Behavior behavior)
 		{
-			if (behavior == null || !behavior.mEnabled || behavior.mPaused || behavior.mTicking || behavior.mRoot == null)
+			if (behavior == null || !behavior.mTreeEnabled || behavior.mPaused || behavior.mTicking || behavior.mRoot == null)
 			{
 				return;
 			}
@@ -153,7 +153,7 @@ namespace BehaviorDesigner.Runtime
 			if (behavior.mPendingRestart)
 			{
 				Restart(behavior);
-				if (!behavior.mEnabled || behavior.mPaused)
+				if (!behavior.mTreeEnabled || behavior.mPaused)
 				{
 					return;
 				}
@@ -184,7 +184,7 @@ namespace BehaviorDesigner.Runtime
 			}
 			else
 			{
-				behavior.mEnabled = false;
+				behavior.mTreeEnabled = false;
 				behavior.mGeneration++;
 				ForAll(behavior, task => task.OnBehaviorComplete());
 			}

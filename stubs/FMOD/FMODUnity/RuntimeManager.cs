@@ -9,6 +9,7 @@ namespace FMODUnity
 	{
 		private static FMOD.Studio.System.State sSystemState = new FMOD.Studio.System.State();
 		private static readonly List<string> sPlayedOneShots = new List<string>();
+		private static readonly List<EventInstance> sInstances = new List<EventInstance>();
 
 		public static FMOD.Studio.System StudioSystem { get { return new FMOD.Studio.System(sSystemState); } }
 
@@ -18,11 +19,17 @@ namespace FMODUnity
 		public static IList<string> PlayedOneShots { get { return sPlayedOneShots.AsReadOnly(); } }
 
 		/// <summary>
-		/// Forgets the one-shots played and every bus setting (stand-in helper for tests).
+		/// The instances created so far, in order (stand-in helper for tests).
+		/// </summary>
+		public static IList<EventInstance> Instances { get { return sInstances.AsReadOnly(); } }
+
+		/// <summary>
+		/// Forgets the one-shots played, the instances created and every bus setting (stand-in helper for tests).
 		/// </summary>
 		public static void ClearState()
 		{
 			sPlayedOneShots.Clear();
+			sInstances.Clear();
 			sSystemState = new FMOD.Studio.System.State();
 		}
 
@@ -32,7 +39,9 @@ namespace FMODUnity
 		public static EventInstance CreateInstance(string path)
 		{
 			CheckPath(path);
-			return new EventInstance(path);
+			EventInstance instance = new EventInstance(path);
+			sInstances.Add(instance);
+			return instance;
 		}
 
 		public static void PlayOneShot(string path)

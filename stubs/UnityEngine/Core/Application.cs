@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application: paths under Host.DataPath, version, Quit (ends the host's frame loop); OpenURL opens nothing.
+// Stand-in for UnityEngine.Application: paths under Host.DataPath, version, Quit (ends the host's frame loop), logMessageReceived (every Debug.Log*); OpenURL opens nothing.
 using System.IO;
 
 namespace UnityEngine
@@ -14,6 +14,16 @@ namespace UnityEngine
 	public static class Application
 	{
 		internal static bool sQuitRequested;
+
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+		/// <summary>Every Debug.Log* message, as it is logged.</summary>
+		public static event LogCallback logMessageReceived;
+
+		internal static void SendLog(string condition, string stackTrace, LogType type)
+		{
+			logMessageReceived?.Invoke(condition, stackTrace, type);
+		}
 
 		public static bool isPlaying { get { return true; } }
 

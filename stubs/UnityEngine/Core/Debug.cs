@@ -1,9 +1,17 @@
-// Stand-in for UnityEngine.Debug: logs to the console (warnings and errors marked, errors on stderr); DrawLine/DrawRay draw nothing.
+// Stand-in for UnityEngine.Debug: logs to the console (warnings and errors marked, errors on stderr) and to Application.logMessageReceived; DrawLine/DrawRay draw nothing.
 using System;
 using System.Globalization;
 
 namespace UnityEngine
 {
+	public enum LogType
+	{
+		Error = 0,
+		Warning = 2,
+		Log = 3,
+		Exception = 4
+	}
+
 	public static class Debug
 	{
 		public static bool isDebugBuild { get { return false; } }
@@ -12,7 +20,7 @@ namespace UnityEngine
 
 		static string Format(string format, object[] args) { return string.Format(CultureInfo.InvariantCulture, format, args); }
 
-		public static void Log(object message) { Console.Out.WriteLine(Text(message)); }
+		public static void Log(object message) { Console.Out.WriteLine(Text(message)); Application.SendLog(Text(message), "", LogType.Log); }
 
 		public static void Log(object message, Object context) { Log(message); }
 
@@ -20,7 +28,7 @@ namespace UnityEngine
 
 		public static void LogFormat(Object context, string format, params object[] args) { Log(Format(format, args)); }
 
-		public static void LogWarning(object message) { Console.Out.WriteLine("Warning: " + Text(message)); }
+		public static void LogWarning(object message) { Console.Out.WriteLine("Warning: " + Text(message)); Application.SendLog(Text(message), "", LogType.Warning); }
 
 		public static void LogWarning(object message, Object context) { LogWarning(message); }
 
@@ -28,7 +36,7 @@ namespace UnityEngine
 
 		public static void LogWarningFormat(Object context, string format, params object[] args) { LogWarning(Format(format, args)); }
 
-		public static void LogError(object message) { Console.Error.WriteLine("Error: " + Text(message)); }
+		public static void LogError(object message) { Console.Error.WriteLine("Error: " + Text(message)); Application.SendLog(Text(message), "", LogType.Error); }
 
 		public static void LogError(object message, Object context) { LogError(message); }
 
@@ -36,7 +44,11 @@ namespace UnityEngine
 
 		public static void LogErrorFormat(Object context, string format, params object[] args) { LogError(Format(format, args)); }
 
-		public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
+		public static void LogException(Exception exception)
+		{
+			Console.Error.WriteLine("Exception: " + exception);
+			Application.SendLog(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
+		}
 
 		public static void LogException(Exception exception, Object context) { LogException(exception); }
 

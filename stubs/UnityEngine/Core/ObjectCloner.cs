@@ -74,7 +74,7 @@ namespace UnityEngine
 				rootTransform.position = originalTransform.position;
 				rootTransform.rotation = originalTransform.rotation;
 				if (parent != null)
-					rootTransform.localScale = TransformMath.Div(originalTransform.lossyScale, parent.lossyScale);
+					rootTransform.localScale = Transform.DivideScale(originalTransform.lossyScale, parent.lossyScale);
 			}
 
 			bool before = Engine.IsRunning(root);

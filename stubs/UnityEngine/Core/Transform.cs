@@ -50,7 +50,7 @@ namespace UnityEngine
 		public Quaternion localRotation
 		{
 			get { return mLocalRotation; }
-			set { mLocalRotation = TransformMath.Normalize(value); hasChanged = true; }
+			set { mLocalRotation = Quaternion.Normalize(value); hasChanged = true; }
 		}
 
 		public Vector3 localScale
@@ -75,8 +75,8 @@ namespace UnityEngine
 
 		public Quaternion rotation
 		{
-			get { return mParent != null ? TransformMath.Multiply(mParent.rotation, mLocalRotation) : mLocalRotation; }
-			set { localRotation = mParent != null ? TransformMath.Multiply(TransformMath.Inverse(mParent.rotation), value) : value; }
+			get { return mParent != null ? mParent.rotation * mLocalRotation : mLocalRotation; }
+			set { localRotation = mParent != null ? Quaternion.Inverse(mParent.rotation) * value : value; }
 		}
 
 		public Vector3 eulerAngles
@@ -87,56 +87,62 @@ namespace UnityEngine
 
 		public Vector3 lossyScale
 		{
-			get { return mParent != null ? TransformMath.Mul(mParent.lossyScale, mLocalScale) : mLocalScale; }
+			get { return mParent != null ? Vector3.Scale(mParent.lossyScale, mLocalScale) : mLocalScale; }
 		}
 
 		public Vector3 forward
 		{
-			get { return TransformMath.Rotate(rotation, new Vector3(0f, 0f, 1f)); }
-			set { rotation = TransformMath.LookRotation(value, new Vector3(0f, 1f, 0f)); }
+			get { return rotation * new Vector3(0f, 0f, 1f); }
+			set { rotation = Quaternion.LookRotation(value, new Vector3(0f, 1f, 0f)); }
 		}
 
-		public Vector3 right { get { return TransformMath.Rotate(rotation, new Vector3(1f, 0f, 0f)); } }
+		public Vector3 right { get { return rotation * new Vector3(1f, 0f, 0f); } }
 
-		public Vector3 up { get { return TransformMath.Rotate(rotation, new Vector3(0f, 1f, 0f)); } }
+		public Vector3 up { get { return rotation * new Vector3(0f, 1f, 0f); } }
 
-		public Matrix4x4 localToWorldMatrix { get { return TransformMath.ToMatrix(LocalToWorld()); } }
+		public Matrix4x4 localToWorldMatrix { get { return LocalToWorld(); } }
 
-		public Matrix4x4 worldToLocalMatrix { get { return TransformMath.ToMatrix(TransformMath.Invert(LocalToWorld())); } }
+		public Matrix4x4 worldToLocalMatrix { get { return LocalToWorld().inverse; } }
 
-		float[] LocalToWorld()
+		Matrix4x4 LocalToWorld()
 		{
-			var local = TransformMath.TRS(LocalPos, mLocalRotation, mLocalScale);
-			return mParent != null ? TransformMath.Multiply(mParent.LocalToWorld(), local) : local;
+			var local = Matrix4x4.TRS(LocalPos, mLocalRotation, mLocalScale);
+			return mParent != null ? mParent.LocalToWorld() * local : local;
+		}
+
+		/// <summary>a / b per component, with 0 where b is 0.</summary>
+		internal static Vector3 DivideScale(Vector3 a, Vector3 b)
+		{
+			return new Vector3(b.x != 0f ? a.x / b.x : 0f, b.y != 0f ? a.y / b.y : 0f, b.z != 0f ? a.z / b.z : 0f);
 		}
 
 		// Conversions -----------------------------------------------------------------------------
 
 		public Vector3 TransformPoint(Vector3 position)
 		{
-			var p = TransformMath.Rotate(mLocalRotation, TransformMath.Mul(mLocalScale, position)) + LocalPos;
+			var p = mLocalRotation * Vector3.Scale(mLocalScale, position) + LocalPos;
 			return mParent != null ? mParent.TransformPoint(p) : p;
 		}
 
 		public Vector3 InverseTransformPoint(Vector3 position)
 		{
 			var p = mParent != null ? mParent.InverseTransformPoint(position) : position;
-			return TransformMath.Div(TransformMath.Rotate(TransformMath.Inverse(mLocalRotation), p - LocalPos), mLocalScale);
+			return DivideScale(Quaternion.Inverse(mLocalRotation) * (p - LocalPos), mLocalScale);
 		}
 
 		public Vector3 TransformDirection(Vector3 direction)
 		{
-			return TransformMath.Rotate(rotation, direction);
+			return rotation * direction;
 		}
 
 		public Vector3 InverseTransformDirection(Vector3 direction)
 		{
-			return TransformMath.Rotate(TransformMath.Inverse(rotation), direction);
+			return Quaternion.Inverse(rotation) * direction;
 		}
 
 		public Vector3 TransformVector(Vector3 vector)
 		{
-			var v = TransformMath.Rotate(mLocalRotation, TransformMath.Mul(mLocalScale, vector));
+			var v = mLocalRotation * Vector3.Scale(mLocalScale, vector);
 			return mParent != null ? mParent.TransformVector(v) : v;
 		}
 
@@ -151,16 +157,16 @@ namespace UnityEngine
 		{
 			var delta = Quaternion.Euler(eulers);
 			if (relativeTo == Space.Self)
-				localRotation = TransformMath.Multiply(mLocalRotation, delta);
+				localRotation = mLocalRotation * delta;
 			else
-				rotation = TransformMath.Multiply(delta, rotation);
+				rotation = delta * rotation;
 		}
 
 		public void RotateAround(Vector3 point, Vector3 axis, float angle)
 		{
-			var q = TransformMath.AngleAxis(angle, axis);
-			position = point + TransformMath.Rotate(q, position - point);
-			rotation = TransformMath.Multiply(q, rotation);
+			var q = Quaternion.AngleAxis(angle, axis);
+			position = point + q * (position - point);
+			rotation = q * rotation;
 		}
 
 		public void LookAt(Transform target)
@@ -184,7 +190,7 @@ namespace UnityEngine
 		{
 			var direction = worldPosition - position;
 			if (direction.x != 0f || direction.y != 0f || direction.z != 0f)
-				rotation = TransformMath.LookRotation(direction, worldUp);
+				rotation = Quaternion.LookRotation(direction, worldUp);
 		}
 
 		// Hierarchy -------------------------------------------------------------------------------
@@ -235,7 +241,7 @@ namespace UnityEngine
 			{
 				position = worldPosition;
 				rotation = worldRotation;
-				localScale = parent != null ? TransformMath.Div(worldScale, parent.lossyScale) : worldScale;
+				localScale = parent != null ? DivideScale(worldScale, parent.lossyScale) : worldScale;
 			}
 			hasChanged = true;
 			Engine.OnActivationChanged(go, before);

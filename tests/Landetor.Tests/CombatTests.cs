@@ -1,0 +1,147 @@
+using System.Collections.Generic;
+using BehaviorDesigner.Runtime;
+using BehaviorDesigner.Runtime.Tasks;
+using Landetor.Example;
+using UnityEngine;
+using Xunit;
+using DamageType = Landetor.HealthExt.DamageType;
+using Result = Landetor.HealthExt.ChangeHPResult;
+
+namespace Landetor.Tests
+{
+	public class CombatTests
+	{
+		[Fact]
+		public void HitsGoThroughTheShieldAndArmourAndAKillFiresTheDeathEventsAndDestroysTheEntity()
+		{
+			Game game = Scenes.Boot();
+			Entity hero = Spawn(game, Prefabs.Entity("Hero", AllianceManager.Team.Team1));
+			Entity prefab = Target(10, typeof(ShieldExt), typeof(DeathExt));
+			Startup.Set(prefab.GetComponent<HealthExt>(), "m_armor", new List<HealthExt.Armor> { new HealthExt.Armor { id = "fireproof", damageType = DamageType.Fire, percent = 0.5f } });
+			Startup.Set(prefab.GetComponent<ShieldExt>(), "m_shield", new List<ShieldExt.Shield> { new ShieldExt.Shield { shieldType = ShieldExt.Shield.ShieldType.DamageType, damageType = DamageType.Physical } });
+			Startup.Set(prefab.GetComponent<ShieldExt>(), "m_charges", 1);
+			Startup.Set(prefab.GetComponent<ShieldExt>(), "m_showImmuneKicker", false);
+			Entity golem = Spawn(game, prefab);
+			HealthExt health = golem.GetExtension<HealthExt>();
+			List<EntityEvent.EventType> golemEvents = Record(golem, EntityEvent.EventType.Shield, EntityEvent.EventType.TakesDamage, EntityEvent.EventType.Dies, EntityEvent.EventType.Despawns);
+			List<EntityEvent.EventType> heroEvents = Record(hero, EntityEvent.EventType.DealsDamage, EntityEvent.EventType.Kills);
+			List<SimulationEvent.EventType> events = Scenes.Record(game, SimulationEvent.EventType.EntityDies, SimulationEvent.EventType.EntityDestroyed);
+
+			Assert.Equal(Result.Blocked, health.ChangeHP(hero, hero, DamageType.Physical, false, -4, out int result));
+			Assert.Equal(Result.Success, health.ChangeHP(hero, hero, DamageType.Fire, false, -5, out result));
+			Assert.Equal(-2, result);
+			Assert.Equal(8, health.CurrentHP);
+			Assert.Equal(Result.Success, health.ChangeHP(hero, hero, DamageType.Physical, false, -20, out result));
+			Assert.Equal(0, health.CurrentHP);
+			Assert.False(golem.Alive);
+			Assert.Same(hero, golem.KillerSource);
+
+			TestGame.Frames(2);
+			Assert.True(golem.IsShutdown);
+			Assert.Equal(new[] { EntityEvent.EventType.Shield, EntityEvent.EventType.TakesDamage, EntityEvent.EventType.TakesDamage, EntityEvent.EventType.Dies, EntityEvent.EventType.Despawns }, golemEvents);
+			Assert.Equal(new[] { EntityEvent.EventType.DealsDamage, EntityEvent.EventType.DealsDamage, EntityEvent.EventType.Kills }, heroEvents);
+			Assert.Equal(new[] { SimulationEvent.EventType.EntityDies, SimulationEvent.EventType.EntityDestroyed }, events);
+		}
+
+		[Fact]
+		public void PaddingTakesAWholeHitGraceIgnoresTheNextAndTheSourcesAmpScalesTheRest()
+		{
+			Game game = Scenes.Boot();
+			Entity prefab = Target(10);
+			Startup.Set(prefab.GetComponent<HealthExt>(), "m_maxPadding", 1);
+			Startup.Set(prefab.GetComponent<HealthExt>(), "m_gracePeriod", 0.5f);
+			HealthExt health = Spawn(game, prefab).GetExtension<HealthExt>();
+			Entity brute = Spawn(game, Prefabs.Entity("Brute", AllianceManager.Team.Team2, typeof(DamageExt)));
+			Startup.Set(brute.GetExtension<DamageExt>(), "m_damageAmp", new List<DamageExt.DamageAmpData> { new DamageExt.DamageAmpData { type = DamageType.Physical, amount = 2f } });
+
+			Assert.Equal(Result.Success, health.ChangeHP(brute, brute, DamageType.Physical, false, -3, out int result));
+			Assert.Equal(0, result);
+			Assert.Equal(0, health.Padding);
+			Assert.Equal(Result.Grace, health.ChangeHP(brute, brute, DamageType.Physical, false, -3, out result));
+			Assert.Equal(10, health.CurrentHP);
+
+			TestGame.Frames(40);
+			Assert.Equal(Result.Success, health.ChangeHP(brute, brute, DamageType.Physical, false, -3, out result));
+			Assert.Equal(4, health.CurrentHP);
+			health.Invulnerable = true;
+			Assert.Equal(Result.Invulnerable, health.ChangeHP(null, null, DamageType.Fire, true, -1, out result));
+			Assert.Equal(Result.Success, health.ChangeHP(null, null, DamageType.Direct, true, -1, out result));
+			Assert.Equal(3, health.CurrentHP);
+		}
+
+		[Fact]
+		public void TheAvatarsDeathEndsTheRunThroughItsDiesEventTree()
+		{
+			Game game = Scenes.Boot();
+			game.Simulation.SpawnAvatars();
+			Entity avatar = game.Simulation.GetPlayerByIndex(0).Avatar;
+			List<SimulationEvent.EventType> events = Scenes.Record(game, SimulationEvent.EventType.GameOver);
+			game.BehaviorTreeRunner.Run(Tree(new WaitForDiesEvent { new GameOver() }.Ref("m_target", "Self").Ref("m_positionOutput", "Position")), avatar, null);
+			Assert.Equal(Game.GameState.Playing, game.State);
+
+			HealthExt health = avatar.GetExtension<HealthExt>();
+			health.ChangeHP(null, null, DamageType.Direct, true, -health.MaxHP, out int result);
+			TestGame.Frames(2);
+			Assert.Equal(Game.GameState.GameOver, game.State);
+			Assert.Equal(new[] { SimulationEvent.EventType.GameOver }, events);
+		}
+
+		[Fact]
+		public void AnAvatarInACutsceneIsInactiveSoHitsMissUntilTheCutsceneEnds()
+		{
+			Game game = Scenes.Boot();
+			game.Simulation.SpawnAvatars();
+			Entity avatar = game.Simulation.GetPlayerByIndex(0).Avatar;
+			HealthExt health = avatar.GetExtension<HealthExt>();
+
+			game.BehaviorTreeRunner.Run(Tree(new Sequence { new StartNIS().Ref("m_target", "Self"), new Wait(0.2f, 0.2f, false), new EndNIS().Ref("m_target", "Self") }), avatar, null);
+			Assert.False(avatar.Active);
+			Assert.Equal(Result.Inactive, health.ChangeHP(null, null, DamageType.Physical, true, -1, out int result));
+			TestGame.RunUntil(() => avatar.Active, 30);
+			Assert.Equal(Result.Success, health.ChangeHP(null, null, DamageType.Physical, true, -1, out result));
+			Assert.Equal(health.MaxHP - 1, health.CurrentHP);
+		}
+
+		/// <summary>
+		/// A tree asset declaring the variables the game's trees declare.
+		/// </summary>
+		static ExtendedExternalBehaviorTree Tree(Task root)
+		{
+			ExtendedExternalBehaviorTree tree = ScriptableObject.CreateInstance<ExtendedExternalBehaviorTree>();
+			foreach (string name in new[] { "Self", "Owner", "Root", "Target" })
+			{
+				tree.BehaviorSource.SetVariable(name, new SharedEntity());
+			}
+			tree.BehaviorSource.SetVariable("Position", new SharedVector3());
+			tree.BehaviorSource.RootTask = root;
+			return tree;
+		}
+
+		/// <summary>
+		/// A Team2 prefab with health (max HP as given) and the extensions named.
+		/// </summary>
+		static Entity Target(int maxHP, params System.Type[] extensions)
+		{
+			Entity prefab = Prefabs.Entity("Golem", AllianceManager.Team.Team2, extensions);
+			HealthExt health = prefab.gameObject.AddComponent<HealthExt>();
+			Startup.Set(health, "m_maxHP", maxHP);
+			Startup.Set(health, "m_currentHP", maxHP);
+			return prefab;
+		}
+
+		static Entity Spawn(Game game, Entity prefab)
+		{
+			return game.Simulation.SpawnEntity(prefab, Vector3.zero, Quaternion.identity);
+		}
+
+		static List<EntityEvent.EventType> Record(Entity entity, params EntityEvent.EventType[] types)
+		{
+			List<EntityEvent.EventType> fired = new List<EntityEvent.EventType>();
+			foreach (EntityEvent.EventType type in types)
+			{
+				entity.RegisterEvent(type, (target, entityEvent) => fired.Add(entityEvent.Type));
+			}
+			return fired;
+		}
+	}
+}

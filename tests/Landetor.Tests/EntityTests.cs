@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using Landetor.Example;
+using UnityEngine;
+using Xunit;
+
+namespace Landetor.Tests
+{
+	public class EntityTests
+	{
+		[Fact]
+		public void ASpawnedEntityIsProcessedDestroyedAndComesBackFromThePoolReset()
+		{
+			Game game = Scenes.Boot();
+			List<SimulationEvent.EventType> events = Scenes.Record(game, SimulationEvent.EventType.EntitySpawned, SimulationEvent.EventType.EntityDestroyed);
+			Entity prefab = Prefabs.Entity("Crate", AllianceManager.Team.Team3, typeof(PoolExt), typeof(HealthExt));
+			Startup.Set(prefab.GetComponent<PoolExt>(), "m_id", "crate");
+
+			Entity crate = game.Simulation.SpawnEntity(prefab, new Vector3(2, 0, 1), Quaternion.identity);
+			Assert.Same(prefab, crate.Prefab);
+			Assert.Same(game.Simulation.Zone.CurrentRoom.transform, crate.transform.parent);
+			TestGame.Frames(2);
+			Assert.True(crate.Age > 0);
+			HealthExt health = crate.GetExtension<HealthExt>();
+			health.Invulnerable = true;
+			crate.AddTag("marked");
+
+			game.Simulation.DestroyEntity(crate);
+			Assert.False(crate.gameObject.activeSelf);
+			TestGame.Frames(1);
+			Assert.Same(game.PoolManager.transform, crate.transform.parent);
+			Assert.Equal(0, game.Simulation.Team3.Count);
+
+			Entity again = game.Simulation.SpawnEntity(prefab, Vector3.zero, Quaternion.identity);
+			Assert.Same(crate, again);
+			Assert.True(again.gameObject.activeInHierarchy);
+			Assert.False(health.Invulnerable);
+			Assert.False(again.HasTag("marked"));
+			Assert.Equal(0f, again.Age);
+			Assert.Equal(new[] { SimulationEvent.EventType.EntitySpawned, SimulationEvent.EventType.EntityDestroyed, SimulationEvent.EventType.EntitySpawned }, events);
+		}
+
+		[Fact]
+		public void EntitiesSortIntoTheirTeamsWhileActiveAndTheTeamTableSaysHowTheyRelate()
+		{
+			Game game = Scenes.Boot();
+			Entity hero = game.Simulation.SpawnEntity(Prefabs.Entity("Hero", AllianceManager.Team.Team1), Vector3.zero, Quaternion.identity);
+			Entity goblin = game.Simulation.SpawnEntity(Prefabs.Entity("Goblin", AllianceManager.Team.Team2), Vector3.zero, Quaternion.identity);
+			Entity bat = game.Simulation.SpawnEntity(Prefabs.Entity("Bat", AllianceManager.Team.Team2), Vector3.zero, Quaternion.identity);
+			Entity sheep = game.Simulation.SpawnEntity(Prefabs.Entity("Sheep", AllianceManager.Team.Team3), Vector3.zero, Quaternion.identity);
+			bat.AddModifier(Modifier.Create<Entity>("Active", Modifier.And, false));
+			TestGame.Frames(1);
+
+			Assert.Contains(hero, game.Simulation.Team1);
+			Assert.Equal(new[] { goblin }, game.Simulation.Team2);
+			Assert.Equal(new[] { sheep }, game.Simulation.Team3);
+			AllianceManager alliances = game.AllianceManager;
+			Assert.Equal(AllianceManager.Alliance.Hostile, alliances.GetAlliance(goblin, hero));
+			Assert.Equal(AllianceManager.Alliance.Friendly, alliances.GetAlliance(goblin, bat));
+			Assert.Equal(AllianceManager.Alliance.Neutral, alliances.GetAlliance(hero, sheep));
+			Assert.Equal(AllianceManager.Alliance.Self, alliances.GetAlliance(hero, hero));
+		}
+	}
+
+	/// <summary>
+	/// Entity prefabs made in code: each kept under an inactive holder, as a prefab asset is never
+	/// awake or processed itself.
+	/// </summary>
+	internal static class Prefabs
+	{
+		public static Entity Entity(string name, AllianceManager.Team team, params Type[] extensions)
+		{
+			GameObject holder = new GameObject(name + " Prefab");
+			holder.SetActive(false);
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(holder.transform, false);
+			Entity entity = go.AddComponent<Entity>();
+			Startup.Set(entity, "m_guid", name);
+			Startup.Set(entity, "m_team", team);
+			foreach (Type extension in extensions)
+			{
+				go.AddComponent(extension);
+			}
+			return entity;
+		}
+	}
+}

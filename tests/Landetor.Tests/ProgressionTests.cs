@@ -1,0 +1,102 @@
+using System.Collections.Generic;
+using Landetor.Example;
+using UnityEngine;
+using Xunit;
+
+namespace Landetor.Tests
+{
+	public class ProgressionTests
+	{
+		[Fact]
+		public void UpgradeValuesClampAndResetOnlyForTheirLifetime()
+		{
+			Kit.Boot();
+			GameData data = GameData.Instance;
+			data.Upgrades.Add(new GameData.UpgradeData("test_pickaxe", 1) { clamp = true, min = 0, max = 3, lifetime = GameData.UpgradeData.Lifetime.GameOver });
+			data.Upgrades.Add(new GameData.UpgradeData("test_delves", 0) { lifetime = GameData.UpgradeData.Lifetime.Never });
+
+			Assert.Equal(1, data.GetUpgradeValue("test_pickaxe"));
+			Assert.Equal(3, data.IncrementUpgradeValue("test_pickaxe", 5));
+			Assert.Equal(2, data.GetUpgradeDelta("test_pickaxe"));
+			Assert.Equal(7, data.IncrementUpgradeValue("test_delves", 7));
+
+			data.ResetUpgrades(GameData.UpgradeData.Lifetime.GameOver);
+			Assert.Equal(1, data.GetUpgradeValue("test_pickaxe"));
+			Assert.Equal(7, data.GetUpgradeValue("test_delves"));
+		}
+
+		[Fact]
+		public void AnItemIsDiscoveredOnceItsRequirementsAreMetAndAutoUnlocksThenDrops()
+		{
+			Kit.Boot();
+			GameData data = GameData.Instance;
+			ItemData lantern = Kit.Data<ItemData>("lantern-test");
+			Startup.Set(lantern, "m_autoUnlock", true);
+			Startup.Set(lantern, "m_dropRequirements", new List<Requirement>());
+			Startup.Set(lantern, "m_discoverRequirements", new List<Requirement>
+			{
+				new Requirement { type = Requirement.RequirementType.Upgrade, key = "test_lantern_forge", comparison = ">=", value = 1 }
+			});
+
+			Assert.False(lantern.CanDiscover(out ItemData.DiscoverResult discover));
+			Assert.Equal(ItemData.DiscoverResult.RequirementsNotMet, discover);
+			data.SetUpgradeValue("test_lantern_forge", 1);
+			Assert.True(lantern.CanDiscover(out discover));
+			Assert.False(lantern.CanDrop(out ItemData.DropResult drop));
+			Assert.Equal(ItemData.DropResult.Locked, drop);
+
+			Assert.True(data.Discover(lantern));
+			Assert.True(lantern.IsUnlocked);
+			Assert.False(lantern.CanDiscover(out discover));
+			Assert.Equal(ItemData.DiscoverResult.AlreadyDiscovered, discover);
+			Assert.True(lantern.CanDrop(out drop));
+		}
+
+		[Fact]
+		public void RequirementsCombineStrictlyLeftToRight()
+		{
+			Kit.Boot();
+			ItemData candle = Kit.Item("candle-test", ItemData.ItemHint.Misc);
+			var unlocked = new Requirement { type = Requirement.RequirementType.Unlocked, entityData = candle, operation = Requirement.OperationType.Or };
+			var discovered = new Requirement { type = Requirement.RequirementType.Discovered, entityData = candle, operation = Requirement.OperationType.And };
+			var forge = new Requirement { type = Requirement.RequirementType.Upgrade, key = "test_forge", comparison = "==", value = 2 };
+
+			Assert.False(Requirement.CheckAll(new List<Requirement> { unlocked, discovered, forge }));
+			GameData.Instance.SetUpgradeValue("test_forge", 2);
+			Assert.True(Requirement.CheckAll(new List<Requirement> { unlocked, discovered, forge }));
+			Assert.True(Requirement.CheckAll(new List<Requirement>()));
+		}
+
+		[Fact]
+		public void AnEquippedFamiliarLevelsUpFromTheXPInItsInventory()
+		{
+			Kit.Boot();
+			Entity avatar = Kit.SpawnAvatar(GameData.Instance.GoldResource, 0);
+			ResourceData xp = GameData.Instance.XPResource;
+			FamiliarData bat = Kit.Item<FamiliarData>("bat-test", ItemData.ItemHint.Familiar);
+			Startup.Set(bat, "m_levels", new List<int> { 0, 10, 30 });
+			GameObject go = Kit.Prefab("Bat");
+			Kit.Entity(go, "familiar-bat-test", bat);
+			Kit.Inventory(go, new ResourceManager.Resource(xp, 0));
+			go.AddComponent<MoverExt>();
+			Startup.Set(go.AddComponent<PetExt>(), "m_autoAdjustVisualLayer", false);
+			int levelUps = 0;
+
+			Entity familiar = Kit.Spawn(go.GetComponent<Entity>(), avatar);
+			avatar.GetExtension<PetOwnerExt>().EquipPet(familiar, PetOwnerExt.PetSlotType.Primary);
+			familiar.RegisterEvent(EntityEvent.EventType.LevelUp, (target, e) => levelUps++);
+			PetExt pet = familiar.GetExtension<PetExt>();
+			Assert.Equal(bat.guid, GameData.Instance.Familiar);
+
+			familiar.GetExtension<InventoryExt>().ChangeResource(xp, 15);
+			TestGame.Frames(2);
+			Assert.Equal(2, pet.CurrentLevel);
+			Assert.Equal(1, levelUps);
+			Assert.Equal(0.25f, pet.XPRatio);
+
+			familiar.GetExtension<InventoryExt>().ChangeResource(xp, 40);
+			Assert.True(pet.IsMaxLevel);
+			Assert.Same(familiar, avatar.GetExtension<PetOwnerExt>().GetPet(bat));
+		}
+	}
+}

@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using Xunit;
+
+namespace Landetor.Tests
+{
+	public class ShopTests
+	{
+		[Fact]
+		public void APurchaseDebitsTheGoldAndOneWithTooLittleGoldIsRefused()
+		{
+			Kit.Boot();
+			ResourceData gold = GameData.Instance.GoldResource;
+			ItemData food = Kit.Item("food-test", ItemData.ItemHint.Health, Kit.Cost(gold, 10));
+			Entity avatar = Kit.SpawnAvatar(gold, 12);
+			InventoryExt inventory = avatar.GetExtension<InventoryExt>();
+			Entity template = Kit.ItemTemplate(food, CostExt.CostType.Purchase);
+			ItemExt first = Kit.Spawn(template).GetExtension<ItemExt>();
+			ItemExt second = Kit.Spawn(template).GetExtension<ItemExt>();
+
+			Assert.False(first.Pickup(avatar, false, InventoryExt.slot_food));
+			Assert.True(first.Pickup(avatar, true, InventoryExt.slot_food));
+			Assert.Equal(2, inventory.GetResource(gold));
+
+			Assert.False(second.Pickup(avatar, true, InventoryExt.slot_food));
+			Assert.Equal(2, inventory.GetResource(gold));
+			TestGame.Frames(2);
+			Assert.False(first.Entity.IsValid);
+			Assert.True(second.Entity.IsValid);
+		}
+
+		[Fact]
+		public void GlobalCostModifiersCutPricesNoLowerThanAFifthAndCreditRefundsTheModifiedPrice()
+		{
+			Game game = Kit.Boot();
+			ResourceData gold = GameData.Instance.GoldResource;
+			ItemData relic = Kit.Item("sale-test", ItemData.ItemHint.Relic, Kit.Cost(gold, 10));
+			Entity avatar = Kit.SpawnAvatar(gold, 100);
+			InventoryExt inventory = avatar.GetExtension<InventoryExt>();
+			CostExt cost = Kit.Spawn(Kit.ItemTemplate(relic, CostExt.CostType.Purchase)).GetExtension<CostExt>();
+			cost.AddCostModifierKey("shop");
+
+			game.ResourceManager.AddGlobalCostModifier(Kit.CostModifier("shop", gold, "-=", 3));
+			Assert.True(cost.Charge(avatar));
+			Assert.Equal(93, inventory.GetResource(gold));
+
+			game.ResourceManager.AddGlobalCostModifier(Kit.CostModifier("*", gold, "*=", 0.1f));
+			Assert.True(cost.Charge(avatar));
+			Assert.Equal(91, inventory.GetResource(gold));
+			CostExt.Credit(avatar, cost.Entity, cost.Costs, cost.CostModifierKeys);
+			Assert.Equal(93, inventory.GetResource(gold));
+
+			ResourceData data = gold;
+			Assert.Equal(10, game.ResourceManager.GetModifiedCost(ref data, 10, ResourceManager.kEmpty));
+			game.ResourceManager.AddGlobalCostModifier(Kit.CostModifier("shop", gold, "=", 0));
+			Assert.True(cost.IsFree);
+		}
+	}
+}

@@ -1,0 +1,211 @@
+using System.IO;
+using BehaviorDesigner.Runtime;
+using Landetor.Example;
+using Rewired;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Landetor.Tests
+{
+	public class UITests
+	{
+		/// <summary>
+		/// Boots and waits for the title zone to be in play (its load closes every popup), its room
+		/// laid out as a plain room when nothing else lays it out.
+		/// </summary>
+		static Game BootToTitle(string dataPath = null)
+		{
+			if (!Application.CanStreamedLevelBeLoaded("TitleRoom"))
+			{
+				Scenes.Room("TitleRoom");
+			}
+			Game game = TestGame.Boot(dataPath);
+			TestGame.RunUntil(() => game.Simulation.Zone.CurrentRoom != null && !game.Simulation.IsPaused);
+			return game;
+		}
+
+		/// <summary>
+		/// A press and a release of a Rewired action on player 0, a frame each, as the input contexts read it.
+		/// </summary>
+		static void Press(int action)
+		{
+			Player player = ReInput.players.GetPlayer(0);
+			player.SetButton(action, true);
+			TestGame.Frames(1);
+			player.SetButton(action, false);
+			TestGame.Frames(1);
+		}
+
+		static void Select(Component popup, string path)
+		{
+			EventSystem.current.SetSelectedGameObject(popup.transform.Find(path).gameObject);
+		}
+
+		[Fact]
+		public void PauseGiveUpAskedAndConfirmedEndsTheRun()
+		{
+			Game game = BootToTitle();
+			SimulationPlayer player = game.Simulation.GetPlayerByIndex(0);
+			player.SpawnAvatar(Vector3.zero, new SharedEntity());
+			player.EnableInput();
+			Entity avatar = player.Avatar;
+			game.State = Game.GameState.Playing;
+			bool gameOver = false;
+			game.Simulation.RegisterEvent(SimulationEvent.EventType.GameOver, e => gameOver = true);
+
+			Assert.False(game.Simulation.IsPaused);
+			Press(RewiredConsts.Action.system_start);
+			PausePopup pause = Object.FindObjectOfType<PausePopup>();
+			Assert.NotNull(pause);
+			Assert.True(game.Simulation.IsPaused);
+
+			Select(pause, "Buttons/GiveUp");
+			Press(RewiredConsts.Action.menu_confirm);
+			ConfirmationPopup confirmation = Object.FindObjectOfType<ConfirmationPopup>();
+			Assert.NotNull(confirmation);
+			Assert.Equal(Game.GameState.Playing, game.State);
+
+			Select(confirmation, "Confirm");
+			Press(RewiredConsts.Action.menu_confirm);
+
+			Assert.Equal(Game.GameState.GameOver, game.State);
+			Assert.True(gameOver);
+			Assert.False(avatar.Alive);
+		}
+
+		[Fact]
+		public void PlayPopupDeletesASlotOnlyWhenTheConfirmationIsConfirmed()
+		{
+			Game game = BootToTitle();
+			GameData.Instance.GetSaveData(1).Save();
+			string file = Path.Combine(Host.DataPath, "Saves", "Save1.json");
+			Assert.True(File.Exists(file));
+
+			Popup play = game.PopupManager.CreatePopup(Resources.Load<Popup>("UI/Popups/Play/PlayPopup"), null, Entity.kNone, Vector3.zero);
+			SaveSlotListItem slot = System.Array.Find(play.GetComponentsInChildren<SaveSlotListItem>(), s => s.SlotIndex == 1);
+			Assert.True(slot.SaveData.IsValid);
+
+			EventSystem.current.SetSelectedGameObject(slot.gameObject);
+			Press(RewiredConsts.Action.interact);
+			Assert.NotNull(Object.FindObjectOfType<ConfirmationPopup>());
+			Press(RewiredConsts.Action.menu_cancel);
+			TestGame.RunUntil(() => Object.FindObjectOfType<ConfirmationPopup>() == null, 60);
+			Assert.True(File.Exists(file));
+
+			EventSystem.current.SetSelectedGameObject(slot.gameObject);
+			Press(RewiredConsts.Action.interact);
+			ConfirmationPopup confirmation = Object.FindObjectOfType<ConfirmationPopup>();
+			Select(confirmation, "Confirm");
+			Press(RewiredConsts.Action.menu_confirm);
+			Assert.False(File.Exists(file));
+			Assert.False(GameData.Instance.GetSaveData(1).IsValid);
+		}
+
+		[Fact]
+		public void OptionsFromThePauseMenuAreAppliedAndSavedInTheConfig()
+		{
+			string data = TestGame.NewDataPath();
+			Game game = BootToTitle(data);
+			game.Hud.ShowPausePopup(Entity.kNone);
+			Select(Object.FindObjectOfType<PausePopup>(), "Buttons/Options");
+			Press(RewiredConsts.Action.menu_confirm);
+			OptionsPopup options = Object.FindObjectOfType<OptionsPopup>();
+
+			options.transform.Find("Tabs/Audio").GetComponent<UIButton>().DoClick();
+			Assert.True(options.transform.Find("Pages/Audio").gameObject.activeSelf);
+			options.transform.Find("Pages/Audio/MusicVolume").GetComponent<UISlider>().value = 40f;
+			Assert.Equal(0.4f, game.AudioManager.MusicVolume, 3);
+			options.transform.Find("Pages/Gameplay/ScreenShake").GetComponent<UIButton>().DoClick();
+			Assert.False(GameData.Instance.ScreenShake);
+
+			TestGame.Quit();
+			string config = File.ReadAllText(Path.Combine(data, "Config.json"));
+			Assert.Contains("\"screenShake\": false", config);
+			TestGame.Boot(data);
+			Assert.Equal(0.4f, GameData.Instance.MusicVolume, 3);
+			Assert.False(GameData.Instance.ScreenShake);
+		}
+
+		[Fact]
+		public void AKickerShowsItsTextAndClosesByItself()
+		{
+			Game game = BootToTitle();
+			ShowKicker kicker = new ShowKicker();
+			TargetData target = new TargetData { type = TargetData.TargetType.Position };
+			target.position.Value = new Vector3(2f, 0f, 1f);
+			Startup.Set(kicker, "m_target", target);
+			LocID text = "KICKER_TEST";
+			Startup.Set(kicker, "m_locID", text);
+
+			kicker.OnUpdate();
+			StatusPopup popup = Object.FindObjectOfType<StatusPopup>();
+			Assert.NotNull(popup);
+			TestGame.Frames(2);
+			Assert.True(popup.GetComponentInChildren<LocalizedText>().LocID == text);
+
+			TestGame.RunUntil(() => popup == null, 120);
+		}
+
+		[Fact]
+		public void AListRowShowsItsTooltipWhileThePointerIsOverIt()
+		{
+			Game game = BootToTitle();
+			UIListItem row = Startup.Add<UIListItem>(game.Hud.gameObject, "Row");
+			UITooltipable tooltipable = row.gameObject.AddComponent<UITooltipable>();
+			Startup.Set(tooltipable, "m_tooltipPrefab", Resources.Load<Tooltip>("UI/Tooltips/EntityTooltip"));
+			EntityData data = GameData.Instance.PCCollection[0] as EntityData;
+			row.Initialize(data);
+
+			tooltipable.OnPointerEnter(new PointerEventData(EventSystem.current));
+			EntityTooltip tooltip = Object.FindObjectOfType<EntityTooltip>();
+			Assert.NotNull(tooltip);
+			Assert.True(tooltip.transform.Find("Name").GetComponent<LocalizedText>().LocID == data.DisplayName);
+
+			tooltipable.OnPointerExit(new PointerEventData(EventSystem.current));
+			TestGame.Frames(1);
+			Assert.Null(Object.FindObjectOfType<EntityTooltip>());
+		}
+
+		[Fact]
+		public void TheBookOpensOnlyOnceTheTomeIsUnlockedAndShowsTheChosenChapter()
+		{
+			Game game = BootToTitle();
+			// Data the player chapter reads that the project does not ship yet: a first level in
+			// each equipment upgrade list, and the avatar's damage extension.
+			foreach (DataObjectCollection upgrades in new[] { GameData.Instance.WeaponUpgrades, GameData.Instance.TunicUpgrades, GameData.Instance.GloveUpgrades,
+				GameData.Instance.RangeUpgrades, GameData.Instance.BombUpgrades, GameData.Instance.SackUpgrades })
+			{
+				UpgradeData level = ScriptableObject.CreateInstance<UpgradeData>();
+				Startup.Set(level, "m_upgrade", upgrades.name + "_level");
+				upgrades.Add(level);
+			}
+			foreach (string avatarPath in new[] { "Entities/Avatars/Peon", "Entities/Avatars/PeonF" })
+			{
+				Resources.Load<Entity>(avatarPath).gameObject.AddComponent<DamageExt>();
+			}
+			SimulationPlayer player = game.Simulation.GetPlayerByIndex(0);
+			player.SpawnAvatar(Vector3.zero, new SharedEntity());
+			player.EnableInput();
+
+			Press(RewiredConsts.Action.system_select);
+			Assert.Null(Object.FindObjectOfType<BookPopup>());
+
+			GameData.Instance.SetUpgradeValue(Upgrade.tome_unlocked, 1);
+			Assert.False(game.Simulation.IsPaused);
+			Press(RewiredConsts.Action.system_select);
+			BookPopup book = Object.FindObjectOfType<BookPopup>();
+			Assert.NotNull(book);
+			Assert.True(game.Simulation.IsPaused);
+			Assert.Equal(GameData.Instance.PeonName, book.transform.Find("Chapters/Player/Name").GetComponent<LocalizedText>().Text);
+
+			book.transform.Find("Tabs/Bestiary").GetComponent<UIButton>().DoClick();
+			Assert.Equal(1f, book.transform.Find("Chapters/Bestiary").GetComponent<CanvasGroup>().alpha);
+			Assert.Equal(0f, book.transform.Find("Chapters/Player").GetComponent<CanvasGroup>().alpha);
+
+			Press(RewiredConsts.Action.system_select);
+			TestGame.RunUntil(() => Object.FindObjectOfType<BookPopup>() == null, 60);
+			Assert.False(game.Simulation.IsPaused);
+		}
+	}
+}
