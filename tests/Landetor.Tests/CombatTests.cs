@@ -70,13 +70,38 @@ namespace Landetor.Tests
 		}
 
 		[Fact]
+		public void AStatusEffectIsAbsorbedByArmourBlockedByAShieldAndOtherwiseTakenOnceWhenItDoesNotStack()
+		{
+			Game game = Scenes.Boot();
+			Entity hero = Spawn(game, Prefabs.Entity("Hero", AllianceManager.Team.Team1));
+			StatusEffectExt burning = Prefabs.Entity("Burning", AllianceManager.Team.Team3, typeof(StatusEffectExt)).GetComponent<StatusEffectExt>();
+			Startup.Set(burning.Entity, "m_tags", new List<Tag> { "fire" });
+			Startup.Set(burning, "m_defaultDuration", 5f);
+			Entity fireproof = Target(10);
+			Startup.Set(fireproof.GetComponent<HealthExt>(), "m_armor", new List<HealthExt.Armor> { new HealthExt.Armor { id = "asbestos", armorType = HealthExt.Armor.ArmorType.StatusTag, tag = "fire" } });
+			Entity warded = Target(10, typeof(ShieldExt));
+			Startup.Set(warded.GetComponent<ShieldExt>(), "m_shield", new List<ShieldExt.Shield> { new ShieldExt.Shield { shieldType = ShieldExt.Shield.ShieldType.StatusTag, tag = "fire" } });
+
+			Assert.Equal(HealthExt.AddStatusEffectResult.Absorbed, Spawn(game, fireproof).GetExtension<HealthExt>().AddStatusEffect(burning, new StatusEffectExt.StatusEffectData(), hero));
+			Assert.Equal(HealthExt.AddStatusEffectResult.Blocked, Spawn(game, warded).GetExtension<HealthExt>().AddStatusEffect(burning, new StatusEffectExt.StatusEffectData(), hero));
+			HealthExt health = Spawn(game, Target(10)).GetExtension<HealthExt>();
+			Assert.Equal(HealthExt.AddStatusEffectResult.Success, health.AddStatusEffect(burning, new StatusEffectExt.StatusEffectData(), hero));
+			Assert.Equal(HealthExt.AddStatusEffectResult.NonStacking, health.AddStatusEffect(burning, new StatusEffectExt.StatusEffectData(), hero));
+			StatusEffectExt effect = Assert.Single(health.StatusEffects);
+			Assert.True(health.HasStatusEffect(burning.Entity));
+			Assert.Equal(5f, effect.RemainingDuration);
+			Assert.Equal(AllianceManager.Team.Team1, effect.Entity.Team);
+			Assert.Same(health.Entity, effect.Entity.Owner);
+		}
+
+		[Fact]
 		public void TheAvatarsDeathEndsTheRunThroughItsDiesEventTree()
 		{
 			Game game = Scenes.Boot();
 			game.Simulation.SpawnAvatars();
 			Entity avatar = game.Simulation.GetPlayerByIndex(0).Avatar;
 			List<SimulationEvent.EventType> events = Scenes.Record(game, SimulationEvent.EventType.GameOver);
-			game.BehaviorTreeRunner.Run(Tree(new WaitForDiesEvent { new GameOver() }.Ref("m_target", "Self").Ref("m_positionOutput", "Position")), avatar, null);
+			game.BehaviorTreeRunner.Run(Prefabs.Tree(new WaitForDiesEvent { new GameOver() }.Ref("m_target", "Self").Ref("m_positionOutput", "Position")), avatar, null);
 			Assert.Equal(Game.GameState.Playing, game.State);
 
 			HealthExt health = avatar.GetExtension<HealthExt>();
@@ -87,34 +112,78 @@ namespace Landetor.Tests
 		}
 
 		[Fact]
-		public void AnAvatarInACutsceneIsInactiveSoHitsMissUntilTheCutsceneEnds()
+		public void AnAvatarInALetterboxedCutsceneIsInactiveSoHitsMissUntilTheCutsceneEnds()
 		{
 			Game game = Scenes.Boot();
 			game.Simulation.SpawnAvatars();
 			Entity avatar = game.Simulation.GetPlayerByIndex(0).Avatar;
 			HealthExt health = avatar.GetExtension<HealthExt>();
+			Transform letterBox = game.Hud.transform.Find("LetterBox");
 
-			game.BehaviorTreeRunner.Run(Tree(new Sequence { new StartNIS().Ref("m_target", "Self"), new Wait(0.2f, 0.2f, false), new EndNIS().Ref("m_target", "Self") }), avatar, null);
+			game.BehaviorTreeRunner.Run(Prefabs.Tree(new Sequence
+			{
+				new StartNIS().Ref("m_target", "Self"),
+				new LetterBox().With("m_state", true).With("m_speed", 0.1f),
+				new Wait(0.3f, 0.3f, false),
+				new LetterBox().With("m_state", false).With("m_speed", 0.1f),
+				new EndNIS().Ref("m_target", "Self"),
+			}), avatar, null);
 			Assert.False(avatar.Active);
 			Assert.Equal(Result.Inactive, health.ChangeHP(null, null, DamageType.Physical, true, -1, out int result));
+			TestGame.Frames(12);
+			Assert.Equal(0.8f, letterBox.localScale.y, 3);
 			TestGame.RunUntil(() => avatar.Active, 30);
+			TestGame.Frames(7);
+			Assert.Equal(1f, letterBox.localScale.y, 3);
 			Assert.Equal(Result.Success, health.ChangeHP(null, null, DamageType.Physical, true, -1, out result));
 			Assert.Equal(health.MaxHP - 1, health.CurrentHP);
 		}
 
-		/// <summary>
-		/// A tree asset declaring the variables the game's trees declare.
-		/// </summary>
-		static ExtendedExternalBehaviorTree Tree(Task root)
+		[Fact]
+		public void TheHydraRisesAHeadToBeginItsFightAndItsDeathPutsTheHeadsDownAndEndsIt()
 		{
-			ExtendedExternalBehaviorTree tree = ScriptableObject.CreateInstance<ExtendedExternalBehaviorTree>();
-			foreach (string name in new[] { "Self", "Owner", "Root", "Target" })
+			Game game = Scenes.Boot();
+			Scenes.Room("HydraRoom", build: root =>
 			{
-				tree.BehaviorSource.SetVariable(name, new SharedEntity());
-			}
-			tree.BehaviorSource.SetVariable("Position", new SharedVector3());
-			tree.BehaviorSource.RootTask = root;
-			return tree;
+				// The boss room holds the Hydra with its four heads, each with its base and gem.
+				Entity boss = Startup.Add<Entity>(root, "Hydra");
+				Startup.Set(boss, "m_team", AllianceManager.Team.Team2);
+				Startup.Set(boss, "m_sortingType", Entity.SortType.Boss);
+				HealthExt health = boss.gameObject.AddComponent<HealthExt>();
+				Startup.Set(health, "m_maxHP", 20);
+				Hydra hydra = boss.gameObject.AddComponent<Hydra>();
+				foreach (string corner in new[] { "nw", "sw", "ne", "se" })
+				{
+					HydraController head = Startup.Add<HydraController>(boss.gameObject, corner.ToUpperInvariant());
+					Startup.Set(head, "m_hydra", boss);
+					Startup.Set(head, "m_animator", head.gameObject.AddComponent<Animator>());
+					Startup.Set(head, "m_head", Startup.Add<ColliderExt>(head.gameObject, "Head").Entity);
+					Startup.Set(head.GetComponentInChildren<ColliderExt>(), "m_enabled", false);
+					Startup.Set(head, "m_base", Startup.Add<Entity>(head.gameObject, "Base"));
+					Startup.Set(head, "m_gem", Startup.Add<BehaviorExt>(head.gameObject, "Gem").Entity);
+					Startup.Set(hydra, "m_" + corner + "Hydra", head);
+				}
+				Startup.Set(hydra, "m_riseDelay", 0.5f);
+				Startup.Set(hydra, "m_hideDelay", 0.5f);
+				Startup.Set(hydra, "m_slamDelay", 0.5f);
+				Startup.Set(hydra, "m_scaleTag", "scale");
+			});
+			Zone zone = Scenes.Load(game, Scenes.Zone("Lair", ZoneData.ZoneLayoutType.Fixed, new[] { "HydraRoom" }));
+			game.Simulation.SpawnAvatars();
+			Entity boss = zone.CurrentRoom.GetComponentInChildren<Hydra>().GetComponent<Entity>();
+			List<string> custom = new List<string>();
+			boss.RegisterEvent(EntityEvent.EventType.Custom, (target, entityEvent) => custom.Add(((EntityEvent.Custom)entityEvent).Name));
+			TestGame.Frames(1);
+			Assert.Contains(boss, game.Simulation.Bosses);
+
+			TestGame.RunUntil(() => custom.Count == 2, 300);
+			Assert.Equal(new[] { "intro", "begin" }, custom);
+			Assert.True(boss.transform.Find("SW").gameObject.activeSelf);
+			boss.GetExtension<HealthExt>().ChangeHP(null, null, DamageType.Direct, true, -20, out int result);
+			TestGame.RunUntil(() => custom.Count == 3, 300);
+			Assert.Equal("end", custom[2]);
+			Assert.False(boss.transform.Find("SW").gameObject.activeSelf);
+			Assert.True(boss.transform.Find("SW/Head").GetComponent<Entity>().IsShutdown);
 		}
 
 		/// <summary>

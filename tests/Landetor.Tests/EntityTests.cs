@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using BehaviorDesigner.Runtime;
+using BehaviorDesigner.Runtime.Tasks;
 using Landetor.Example;
 using UnityEngine;
 using Xunit;
@@ -60,11 +62,55 @@ namespace Landetor.Tests
 			Assert.Equal(AllianceManager.Alliance.Neutral, alliances.GetAlliance(hero, sheep));
 			Assert.Equal(AllianceManager.Alliance.Self, alliances.GetAlliance(hero, hero));
 		}
+
+		[Fact]
+		public void AnNpcsTalkShowsItsPopupAndGoesOnOnceThePlayerConfirmsThroughIt()
+		{
+			Game game = Scenes.Boot();
+			game.Simulation.SpawnAvatars();
+			Entity avatar = game.Simulation.GetPlayerByIndex(0).Avatar;
+			Entity prefab = Prefabs.Entity("Priest", AllianceManager.Team.Team3);
+			EntityData data = ScriptableObject.CreateInstance<EntityData>();
+			Startup.Set(data, "m_displayName", (LocID)"PRIEST");
+			Startup.Set(prefab, "m_data", data);
+			Entity priest = game.Simulation.SpawnEntity(prefab, new Vector3(3, 0, 0), Quaternion.identity);
+			Talk talk = new Talk().Ref("m_avatar", "Target").Ref("m_target", "Self").With("m_locID", (LocID)"PRIEST_HELLO");
+			game.BehaviorTreeRunner.Run(Prefabs.Tree(new Sequence { talk, new IncrementUpgrade().With("m_upgrade", "priest_talked").With("m_amount", 1) }), priest, avatar);
+			TestGame.Frames(1);
+			TalkPopup popup = game.PopupManager.GetComponentInChildren<TalkPopup>();
+			Assert.NotNull(popup);
+
+			Rewired.Player input = game.Simulation.Players[0].Input;
+			for (int i = 0; i < 2; i++)
+			{
+				Assert.Equal(0, GameData.Instance.GetUpgradeValue("priest_talked"));
+				input.SetButton(RewiredConsts.Action.menu_confirm, true);
+				TestGame.Frames(1);
+				input.SetButton(RewiredConsts.Action.menu_confirm, false);
+				TestGame.Frames(1);
+			}
+			Assert.True(popup.IsDone);
+			Assert.Equal(1, GameData.Instance.GetUpgradeValue("priest_talked"));
+		}
+
+		[Fact]
+		public void AnEntitysSayShowsASpeechBubbleThatClosesAfterItsDuration()
+		{
+			Game game = Scenes.Boot();
+			Entity goblin = game.Simulation.SpawnEntity(Prefabs.Entity("Goblin", AllianceManager.Team.Team2), Vector3.zero, Quaternion.identity);
+			Say say = new Say().Ref("m_target", "Self").With("m_locID", (LocID)"GOBLIN_TAUNT").With("m_duration", 0.5f).With("m_justify", Say.SayJustify.Left);
+			game.BehaviorTreeRunner.Run(Prefabs.Tree(say), goblin, null);
+			TestGame.Frames(1);
+			Assert.Equal(1, game.PopupManager.PopupCount(goblin, typeof(SpeechPopup)));
+
+			TestGame.Frames(45);
+			Assert.Equal(0, game.PopupManager.PopupCount(goblin, typeof(SpeechPopup)));
+		}
 	}
 
 	/// <summary>
-	/// Entity prefabs made in code: each kept under an inactive holder, as a prefab asset is never
-	/// awake or processed itself.
+	/// Entity prefabs and behaviour tree assets made in code; each prefab is kept under an inactive
+	/// holder, as a prefab asset is never awake or processed itself.
 	/// </summary>
 	internal static class Prefabs
 	{
@@ -82,6 +128,21 @@ namespace Landetor.Tests
 				go.AddComponent(extension);
 			}
 			return entity;
+		}
+
+		/// <summary>
+		/// A tree asset declaring the variables the game's trees declare.
+		/// </summary>
+		public static ExtendedExternalBehaviorTree Tree(Task root)
+		{
+			ExtendedExternalBehaviorTree tree = ScriptableObject.CreateInstance<ExtendedExternalBehaviorTree>();
+			foreach (string name in new[] { "Self", "Owner", "Root", "Target" })
+			{
+				tree.BehaviorSource.SetVariable(name, new SharedEntity());
+			}
+			tree.BehaviorSource.SetVariable("Position", new SharedVector3());
+			tree.BehaviorSource.RootTask = root;
+			return tree;
 		}
 	}
 }

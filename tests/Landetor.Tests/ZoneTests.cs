@@ -144,7 +144,8 @@ namespace Landetor.Tests
 	internal static class Scenes
 	{
 		/// <summary>
-		/// Boots the game; the title zone's room is laid out as a plain room when nothing else lays it out.
+		/// Boots the game and waits for the title zone; its room is laid out as a plain room when
+		/// nothing else lays it out.
 		/// </summary>
 		public static Game Boot()
 		{
