@@ -123,12 +123,7 @@ namespace Landetor.Tests
 
 		static Game Boot()
 		{
-			Game game = TestGame.Boot();
-			// The title zone's load clears the entities, then waits on a room scene these tests do not
-			// lay out; unpause as the end of that load would.
-			TestGame.RunUntil(() => game.Simulation.Zone.Data != null);
-			game.Simulation.Unpause();
-			return game;
+			return Scenes.Boot();
 		}
 
 		static string NewKey()

@@ -376,7 +376,9 @@ namespace Landetor.Tests
 			float start = peon.localPosition.z;
 			TestGame.Frames(600);
 			Assert.InRange(start - peon.localPosition.z, 4.9f, 5.1f);
-			Assert.Equal(new[] { "spawned Debris", "destroyed Debris" }, debrisEvents.GetRange(0, 2));
+			// Debris falls at random intervals, so a second piece may spawn before the first is gone.
+			Assert.Equal("spawned Debris", debrisEvents[0]);
+			Assert.Contains("destroyed Debris", debrisEvents);
 
 			Rewired.Player input = game.Simulation.Players[0].Input;
 			input.SetButton(RewiredConsts.Action.menu_confirm, true);

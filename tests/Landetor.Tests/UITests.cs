@@ -171,19 +171,6 @@ namespace Landetor.Tests
 		public void TheBookOpensOnlyOnceTheTomeIsUnlockedAndShowsTheChosenChapter()
 		{
 			Game game = BootToTitle();
-			// Data the player chapter reads that the project does not ship yet: a first level in
-			// each equipment upgrade list, and the avatar's damage extension.
-			foreach (DataObjectCollection upgrades in new[] { GameData.Instance.WeaponUpgrades, GameData.Instance.TunicUpgrades, GameData.Instance.GloveUpgrades,
-				GameData.Instance.RangeUpgrades, GameData.Instance.BombUpgrades, GameData.Instance.SackUpgrades })
-			{
-				UpgradeData level = ScriptableObject.CreateInstance<UpgradeData>();
-				Startup.Set(level, "m_upgrade", upgrades.name + "_level");
-				upgrades.Add(level);
-			}
-			foreach (string avatarPath in new[] { "Entities/Avatars/Peon", "Entities/Avatars/PeonF" })
-			{
-				Resources.Load<Entity>(avatarPath).gameObject.AddComponent<DamageExt>();
-			}
 			SimulationPlayer player = game.Simulation.GetPlayerByIndex(0);
 			player.SpawnAvatar(Vector3.zero, new SharedEntity());
 			player.EnableInput();
