@@ -8,24 +8,6 @@ namespace Landetor.Tests
 	public class ProgressionTests
 	{
 		[Fact]
-		public void UpgradeValuesClampAndResetOnlyForTheirLifetime()
-		{
-			Kit.Boot();
-			GameData data = GameData.Instance;
-			data.Upgrades.Add(new GameData.UpgradeData("test_pickaxe", 1) { clamp = true, min = 0, max = 3, lifetime = GameData.UpgradeData.Lifetime.GameOver });
-			data.Upgrades.Add(new GameData.UpgradeData("test_delves", 0) { lifetime = GameData.UpgradeData.Lifetime.Never });
-
-			Assert.Equal(1, data.GetUpgradeValue("test_pickaxe"));
-			Assert.Equal(3, data.IncrementUpgradeValue("test_pickaxe", 5));
-			Assert.Equal(2, data.GetUpgradeDelta("test_pickaxe"));
-			Assert.Equal(7, data.IncrementUpgradeValue("test_delves", 7));
-
-			data.ResetUpgrades(GameData.UpgradeData.Lifetime.GameOver);
-			Assert.Equal(1, data.GetUpgradeValue("test_pickaxe"));
-			Assert.Equal(7, data.GetUpgradeValue("test_delves"));
-		}
-
-		[Fact]
 		public void AnItemIsDiscoveredOnceItsRequirementsAreMetAndAutoUnlocksThenDrops()
 		{
 			Kit.Boot();

@@ -259,36 +259,6 @@ namespace BehaviorDesigner.Runtime
 			}
 		}
 
-		/// <summary>The first task of type T in this Behavior's copy of the tree.</summary>
-		public T FindTask<T>() where T : Task
-		{
-			Bind();
-			foreach (var task in mTasks)
-			{
-				if (task is T found)
-				{
-					return found;
-				}
-			}
-
-			return null;
-		}
-
-		public List<T> FindTasks<T>() where T : Task
-		{
-			Bind();
-			var found = new List<T>();
-			foreach (var task in mTasks)
-			{
-				if (task is T typed)
-				{
-					found.Add(typed);
-				}
-			}
-
-			return found;
-		}
-
 		internal void Bind()
 		{
 			if (!mBound)

@@ -1,4 +1,4 @@
-// Stand-in for FMODUnity's RuntimeManager: plays no sound; creates event instances that keep their state, hands out the studio system, and lists the one-shots played.
+// Stand-in for FMODUnity's RuntimeManager: plays no sound; creates event instances that keep their state and hands out the studio system.
 using System.Collections.Generic;
 using FMOD.Studio;
 using UnityEngine;
@@ -8,15 +8,9 @@ namespace FMODUnity
 	public class RuntimeManager : MonoBehaviour
 	{
 		private static FMOD.Studio.System.State sSystemState = new FMOD.Studio.System.State();
-		private static readonly List<string> sPlayedOneShots = new List<string>();
 		private static readonly List<EventInstance> sInstances = new List<EventInstance>();
 
 		public static FMOD.Studio.System StudioSystem { get { return new FMOD.Studio.System(sSystemState); } }
-
-		/// <summary>
-		/// The paths of the one-shots played so far, in order (stand-in helper for tests).
-		/// </summary>
-		public static IList<string> PlayedOneShots { get { return sPlayedOneShots.AsReadOnly(); } }
 
 		/// <summary>
 		/// The instances created so far, in order (stand-in helper for tests).
@@ -24,11 +18,10 @@ namespace FMODUnity
 		public static IList<EventInstance> Instances { get { return sInstances.AsReadOnly(); } }
 
 		/// <summary>
-		/// Forgets the one-shots played, the instances created and every bus setting (stand-in helper for tests).
+		/// Forgets the instances created and every bus setting (stand-in helper for tests).
 		/// </summary>
 		public static void ClearState()
 		{
-			sPlayedOneShots.Clear();
 			sInstances.Clear();
 			sSystemState = new FMOD.Studio.System.State();
 		}
@@ -50,12 +43,11 @@ namespace FMODUnity
 		}
 
 		/// <summary>
-		/// Records the path; nothing is heard. Throws EventNotFoundException for an empty path.
+		/// Nothing is heard. Throws EventNotFoundException for an empty path.
 		/// </summary>
 		public static void PlayOneShot(string path, Vector3 position)
 		{
 			CheckPath(path);
-			sPlayedOneShots.Add(path);
 		}
 
 		private static void CheckPath(string path)

@@ -1,0 +1,136 @@
+using System.Collections.Generic;
+using System.IO;
+using Landetor.Example;
+using Rewired;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Landetor.Tests
+{
+	public class TitleTests
+	{
+		const int kMarkerCount = 3;
+
+		/// <summary>
+		/// The title room as its scene holds it: the title encounter with its popups, the peon line's
+		/// markers, day and night scenery and the starting zone; the lobby as a plain room.
+		/// </summary>
+		static void LayOutRooms()
+		{
+			Scenes.Room("TitleRoom", (root, plain) =>
+			{
+				Entity peon = Prefabs.Entity("TitlePeon", AllianceManager.Team.Team1, typeof(MoverExt));
+				Startup.Set(peon, "m_data", Resources.Load<PlayerCharacterData>("Data/EntityData/Peon"));
+				Startup.Add<PeonPaletteSource>(peon.gameObject, "Sprite");
+				// Kept under the room, as only the scene's room root outlives the scene.
+				peon.transform.parent.SetParent(root.transform, false);
+				EncounterGroup group = root.GetComponentInChildren<EncounterGroup>();
+				TitleEncounter title = Startup.Add<TitleEncounter>(group.gameObject, "Title");
+				Startup.Set(title, "m_guid", "title-encounter");
+				Startup.Set(title, "m_stage", "");
+				Startup.Set(title, "m_autoSpawn", (Encounter.AutoSpawnType)0);
+				Startup.Set(title, "m_enemies", new List<Entity>());
+				Startup.Set(title, "m_prohibitedEnemies", new List<Entity>());
+				Startup.Set(title, "m_titlePopupPrefab", Resources.Load<Popup>("UI/Popups/Title/TitlePopup"));
+				Startup.Set(title, "m_playPopupPrefab", Resources.Load<Popup>("UI/Popups/Play/PlayPopup"));
+				Startup.Set(title, "m_playPopupDelay", 0.5f);
+				Startup.Set(title, "m_titlePeon", peon);
+				List<Transform> markers = new List<Transform>();
+				for (int i = 0; i < kMarkerCount; i++)
+				{
+					markers.Add(Startup.Add<Transform>(root, "Marker " + i));
+					markers[i].localPosition = new Vector3(-2f * i, 0f, 0f);
+				}
+				Startup.Set(title, "m_markers", markers);
+				Startup.Set(title, "m_mineMarker", Startup.Add<Transform>(root, "Mine"));
+				Startup.Set(title, "m_spawnMarker", Startup.Add<Transform>(root, "Spawn"));
+				Startup.Set(title, "m_zoomMarker", Startup.Add<Transform>(root, "Zoom"));
+				foreach (string scenery in new[] { "m_daytime", "m_nighttime" })
+				{
+					GameObject go = Startup.Add<Transform>(root, scenery).gameObject;
+					go.SetActive(false);
+					Startup.Set(title, scenery, go);
+				}
+				Startup.Set(title, "m_startingZone", Resources.Load<ZoneData>("Data/ZoneData/Lobby"));
+				Startup.Set(title, "m_playAudio", "event:/Music/Lobby");
+				group.Encounters.Clear();
+				group.Encounters.Add(new EncounterData { weight = 1, encounter = title });
+			});
+			Scenes.Room("LobbyRoom");
+		}
+
+		static void Press(int action)
+		{
+			Player player = ReInput.players.GetPlayer(0);
+			player.SetButton(action, true);
+			TestGame.Frames(1);
+			player.SetButton(action, false);
+			TestGame.Frames(1);
+		}
+
+		/// <summary>
+		/// Waits for the title popup and confirms its Play button.
+		/// </summary>
+		static void PressPlay()
+		{
+			TestGame.RunUntil(() => Object.FindObjectOfType<TitlePopup>() != null, 120);
+			TitlePopup popup = Object.FindObjectOfType<TitlePopup>();
+			EventSystem.current.SetSelectedGameObject(popup.transform.Find("Buttons/Play").gameObject);
+			Press(RewiredConsts.Action.menu_confirm);
+		}
+
+		static void RunUntilZone(Game game, ZoneData zone)
+		{
+			TestGame.RunUntil(() => game.Simulation.Zone.Data == zone && game.Simulation.Zone.CurrentRoom != null && !game.Simulation.IsPaused, 600);
+		}
+
+		[Fact]
+		public void PlayWithNoSaveStartsAStoryRunFromTheHeadOfThePeonLine()
+		{
+			LayOutRooms();
+			Game game = Scenes.Boot();
+			Assert.IsType<TitleEncounter>(game.Simulation.Zone.CurrentRoom.Encounter);
+			Assert.Equal(Game.GameState.None, game.State);
+			int peons = GameData.Instance.GetUpgradeValue(Upgrade.peon_count);
+			int plays = GameData.Instance.GetUpgradeValue(Upgrade.play_count);
+
+			PressPlay();
+			Assert.Null(Object.FindObjectOfType<PlayPopup>());
+			RunUntilZone(game, game.StartingZone);
+
+			Assert.Equal(Game.GameMode.Story, game.Mode);
+			Assert.Same(GameData.Instance.GetSaveData(0), GameData.Instance.ActiveSaveData);
+			Assert.Equal("pc-peon", GameData.Instance.PeonID);
+			Assert.Equal(plays + 1, GameData.Instance.GetUpgradeValue(Upgrade.play_count));
+			Assert.Equal(peons - kMarkerCount + 1, GameData.Instance.GetUpgradeValue(Upgrade.peon_count));
+		}
+
+		[Fact]
+		public void PlayWithASaveOpensTheSlotsAndTheChosenSlotContinuesItsAutoSave()
+		{
+			string data = TestGame.NewDataPath();
+			Directory.CreateDirectory(Path.Combine(data, "Saves"));
+			File.WriteAllText(Path.Combine(data, "Saves", "Save1.json"),
+				"{ \"peonName\": \"Ada\", \"peonID\": \"pc-peon\", \"autoSaveData\": { \"seed\": 4242, \"zone\": \"zone-credits\", \"timer\": 30 } }");
+			LayOutRooms();
+			Scenes.Room("CreditsRoom");
+			Game game = TestGame.Boot(data);
+			RunUntilZone(game, game.TitleZone);
+
+			PressPlay();
+			PlayPopup play = Object.FindObjectOfType<PlayPopup>();
+			Assert.NotNull(play);
+			SaveSlotListItem slot = System.Array.Find(play.GetComponentsInChildren<SaveSlotListItem>(), s => s.SlotIndex == 1);
+			Assert.True(slot.SaveData.IsValid);
+			EventSystem.current.SetSelectedGameObject(slot.gameObject);
+			Press(RewiredConsts.Action.menu_confirm);
+
+			ZoneData credits = GameData.Instance.GetZoneData("zone-credits");
+			RunUntilZone(game, credits);
+			Assert.Same(GameData.Instance.GetSaveData(1), GameData.Instance.ActiveSaveData);
+			Assert.Equal(4242, game.Simulation.MasterSeed);
+			Assert.NotNull(game.Simulation.GetPlayerByIndex(0).Avatar);
+		}
+	}
+}
