@@ -376,8 +376,9 @@ namespace Landetor.Tests
 			float start = peon.localPosition.z;
 			TestGame.Frames(600);
 			Assert.InRange(start - peon.localPosition.z, 4.9f, 5.1f);
-			// Debris falls at random intervals, so a second piece may spawn before the first is gone.
-			Assert.Equal("spawned Debris", debrisEvents[0]);
+			// Debris falls at random intervals, from the room's activation on, so the first piece may
+			// already be falling when the events are watched.
+			Assert.Contains("spawned Debris", debrisEvents);
 			Assert.Contains("destroyed Debris", debrisEvents);
 
 			Rewired.Player input = game.Simulation.Players[0].Input;
