@@ -16,18 +16,6 @@ namespace UnityEngine
 		public static bool queriesHitTriggers { get; set; } = true;
 		public static bool autoSimulation { get; set; } = true;
 
-		/// <summary>
-		/// Moves every awake, non-kinematic Rigidbody in loaded scenes by its velocity over step
-		/// seconds (gravity, drag and constraints applied). Nothing collides.
-		/// </summary>
-		public static void Simulate(float step)
-		{
-			foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>())
-			{
-				if (body != null) body.Step(step);
-			}
-		}
-
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
 		{
 			return false;

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Rigidbody and Rigidbody2D: velocity, forces and settings kept as Unity applies them; plain physics, so nothing collides and bodies move only in Physics.Simulate.
+// Stand-in for UnityEngine's Rigidbody and Rigidbody2D: velocity, forces and settings kept as Unity applies them; plain physics: nothing simulates, so bodies neither move nor collide.
 namespace UnityEngine
 {
 	public class Rigidbody : Component
@@ -112,27 +112,6 @@ namespace UnityEngine
 
 		public void WakeUp() { mSleeping = false; }
 		public bool IsSleeping() { return mSleeping; }
-
-		/// <summary>One step of motion without collisions: gravity, drag, constraints, then the move.</summary>
-		internal void Step(float dt)
-		{
-			if (m_IsKinematic || mSleeping) return;
-			if (m_UseGravity) mVelocity += Physics.gravity * dt;
-			if (m_Drag > 0f) mVelocity *= Mathf.Clamp01(1f - m_Drag * dt);
-			if ((m_Constraints & RigidbodyConstraints.FreezePositionX) != 0) mVelocity.x = 0f;
-			if ((m_Constraints & RigidbodyConstraints.FreezePositionY) != 0) mVelocity.y = 0f;
-			if ((m_Constraints & RigidbodyConstraints.FreezePositionZ) != 0) mVelocity.z = 0f;
-			transform.position += mVelocity * dt;
-			if (m_AngularDrag > 0f) mAngularVelocity *= Mathf.Clamp01(1f - m_AngularDrag * dt);
-			Vector3 w = mAngularVelocity;
-			if ((m_Constraints & RigidbodyConstraints.FreezeRotationX) != 0) w.x = 0f;
-			if ((m_Constraints & RigidbodyConstraints.FreezeRotationY) != 0) w.y = 0f;
-			if ((m_Constraints & RigidbodyConstraints.FreezeRotationZ) != 0) w.z = 0f;
-			if (w.sqrMagnitude > 0f)
-			{
-				transform.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w) * transform.rotation;
-			}
-		}
 	}
 
 	public class Rigidbody2D : Component
