@@ -91,31 +91,10 @@ namespace DG.Tweening
 			return s;
 		}
 
-		public static Sequence Join(this Sequence s, Tween t)
-		{
-			if (s != null && s.active && !s.startupDone)
-				s.JoinTween(t);
-			return s;
-		}
-
 		public static Sequence Insert(this Sequence s, float atPosition, Tween t)
 		{
 			if (s != null && s.active && !s.startupDone)
 				s.InsertTween(atPosition, t);
-			return s;
-		}
-
-		public static Sequence AppendInterval(this Sequence s, float interval)
-		{
-			if (s != null && s.active && !s.startupDone)
-				s.AppendIntervalTime(interval);
-			return s;
-		}
-
-		public static Sequence AppendCallback(this Sequence s, TweenCallback callback)
-		{
-			if (s != null && s.active && !s.startupDone && callback != null)
-				s.InsertCallbackAt(s.duration, callback);
 			return s;
 		}
 

@@ -67,10 +67,6 @@ namespace Rewired
 			}
 		}
 
-		public IEnumerable<ActionElementMap> AllMaps { get { return mElementMaps.ToArray(); } }
-		public IEnumerable<ActionElementMap> ButtonMaps { get { return mElementMaps.FindAll(m => m.elementType == ControllerElementType.Button); } }
-		public IEnumerable<ActionElementMap> AxisMaps { get { return mElementMaps.FindAll(m => m.elementType == ControllerElementType.Axis); } }
-
 		public IEnumerable<ActionElementMap> ElementMapsWithAction(int actionId)
 		{
 			return GetElementMapsWithAction(actionId);

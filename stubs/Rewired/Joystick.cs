@@ -50,14 +50,6 @@ namespace Rewired
 			mRightMotor = Clamp01(rightMotorLevel);
 		}
 
-		/// <summary>
-		/// The level last set for motor 0 (left) or 1 (right).
-		/// </summary>
-		public float GetVibration(int motorIndex)
-		{
-			return motorIndex == 0 ? mLeftMotor : motorIndex == 1 ? mRightMotor : 0f;
-		}
-
 		internal override ControllerElementType? GetElementType(int elementIdentifierId)
 		{
 			if (elementIdentifierId < 0 || elementIdentifierId >= mAxisNames.Length + mButtonNames.Length)

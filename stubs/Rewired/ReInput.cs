@@ -24,8 +24,6 @@ namespace Rewired
 			Reset();
 		}
 
-		public static bool isReady { get { return true; } }
-
 		public static PlayerHelper players { get; private set; }
 		public static ControllerHelper controllers { get; private set; }
 		public static MappingHelper mapping { get; private set; }
@@ -84,8 +82,6 @@ namespace Rewired
 			/// </summary>
 			public IList<Player> AllPlayers { get { return mAllPlayers.AsReadOnly(); } }
 
-			public int playerCount { get { return mPlayers.Count; } }
-
 			/// <summary>
 			/// The player with this id (kSystemPlayerId for the system player), or null.
 			/// </summary>
@@ -97,11 +93,6 @@ namespace Rewired
 			public Player GetPlayer(string playerName)
 			{
 				return mAllPlayers.Find(p => p.name == playerName);
-			}
-
-			public Player GetSystemPlayer()
-			{
-				return SystemPlayer;
 			}
 
 			/// <summary>
@@ -279,8 +270,6 @@ namespace Rewired
 			/// In the order they were added.
 			/// </summary>
 			public IList<InputAction> Actions { get { return mActions.AsReadOnly(); } }
-
-			public IList<InputCategory> ActionCategories { get { return mCategories.AsReadOnly(); } }
 
 			public InputAction GetAction(int actionId)
 			{

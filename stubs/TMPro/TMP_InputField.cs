@@ -83,11 +83,6 @@ namespace TMPro
 			set { m_OnSubmit = value; }
 		}
 
-		public void SetTextWithoutNotify(string input)
-		{
-			SetText(input, false);
-		}
-
 		private void SetText(string value, bool sendCallback)
 		{
 			if (value == null)

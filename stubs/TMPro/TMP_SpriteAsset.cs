@@ -9,7 +9,6 @@ namespace TMPro
 	public class TMP_Sprite
 	{
 		public string name;
-		public int unicode;
 		public Sprite sprite;
 	}
 

@@ -61,10 +61,5 @@ namespace FMOD.Studio
 			return RESULT.OK;
 		}
 
-		public RESULT getMute(out bool mute)
-		{
-			mute = mState != null && mState.mute;
-			return mState != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-		}
 	}
 }

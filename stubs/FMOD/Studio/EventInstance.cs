@@ -140,25 +140,6 @@ namespace FMOD.Studio
 		}
 
 		/// <summary>
-		/// A parameter never set reads 0.
-		/// </summary>
-		public RESULT getParameterValue(string name, out float value, out float finalvalue)
-		{
-			value = finalvalue = 0f;
-			if (!isValid())
-			{
-				return RESULT.ERR_INVALID_HANDLE;
-			}
-			if (string.IsNullOrEmpty(name))
-			{
-				return RESULT.ERR_INVALID_PARAM;
-			}
-			mState.parameters.TryGetValue(name, out value);
-			finalvalue = value;
-			return RESULT.OK;
-		}
-
-		/// <summary>
 		/// The event path the instance was created from (stand-in helper for tests).
 		/// </summary>
 		public string path { get { return mState != null ? mState.path : null; } }

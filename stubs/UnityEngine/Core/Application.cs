@@ -27,8 +27,6 @@ namespace UnityEngine
 
 		public static bool isPlaying { get { return true; } }
 
-		public static bool isEditor { get { return false; } }
-
 		public static string version { get { return "1.0"; } }
 
 		/// <summary>Host.DataPath, created on first use.</summary>

@@ -14,7 +14,6 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return false; } }
 
 		static string Text(object message) { return message != null ? message.ToString() : "Null"; }
 

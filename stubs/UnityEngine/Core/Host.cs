@@ -57,12 +57,6 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Sends OnApplicationFocus(focused) to every running behaviour.</summary>
-		public static void SetFocus(bool focused)
-		{
-			Engine.SendFocus(focused);
-		}
-
 		/// <summary>Makes name loadable by SceneManager: build lays out the scene's objects when it loads.</summary>
 		public static void RegisterScene(string name, Action<Scene> build)
 		{

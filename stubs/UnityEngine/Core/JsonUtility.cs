@@ -49,14 +49,6 @@ namespace UnityEngine
 			return Read(json, SerializedFields.CreateInstance(type), type);
 		}
 
-		public static void FromJsonOverwrite(string json, object objectToOverwrite)
-		{
-			if (objectToOverwrite == null)
-				throw new ArgumentNullException(nameof(objectToOverwrite));
-			if (!string.IsNullOrWhiteSpace(json))
-				Read(json, objectToOverwrite, objectToOverwrite.GetType());
-		}
-
 		static object Read(string json, object target, Type type)
 		{
 			JsonDocument document;

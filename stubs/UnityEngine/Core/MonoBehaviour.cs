@@ -44,9 +44,5 @@ namespace UnityEngine
 			CoroutineRunner.StopAll(this);
 		}
 
-		public static void print(object message)
-		{
-			Debug.Log(message);
-		}
 	}
 }

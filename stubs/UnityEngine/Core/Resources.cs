@@ -40,12 +40,6 @@ namespace UnityEngine
 			return result;
 		}
 
-		/// <summary>Drops the cached asset; the next Load reads it anew.</summary>
-		public static void UnloadAsset(Object assetToUnload)
-		{
-			AssetStore.Forget(assetToUnload);
-		}
-
 		/// <summary>Nothing is held that is not in use; returns an operation that is already done.</summary>
 		public static AsyncOperation UnloadUnusedAssets()
 		{

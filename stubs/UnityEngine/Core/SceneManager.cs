@@ -28,8 +28,6 @@ namespace UnityEngine.SceneManagement
 
 		public bool isLoaded { get { var data = Data; return data != null && data.isLoaded; } }
 
-		public int rootCount { get { var data = Data; return data != null ? data.roots.Count : 0; } }
-
 		public bool IsValid() { return Data != null; }
 
 		public GameObject[] GetRootGameObjects()
@@ -57,20 +55,6 @@ namespace UnityEngine.SceneManagement
 
 	public static class SceneManager
 	{
-		public static int sceneCount { get { return Engine.LoadedScenes.Count; } }
-
-		public static Scene GetSceneAt(int index) { return new Scene(Engine.LoadedScenes[index].handle); }
-
-		public static Scene GetActiveScene() { return new Scene(Engine.ActiveScene.handle); }
-
-		public static bool SetActiveScene(Scene scene)
-		{
-			var data = scene.Data;
-			if (data == null || !data.isLoaded || data == Engine.PersistentScene)
-				return false;
-			Engine.ActiveScene = data;
-			return true;
-		}
 
 		/// <summary>The first loaded (or loading) scene of that name; an invalid Scene when there is none.</summary>
 		public static Scene GetSceneByName(string name)

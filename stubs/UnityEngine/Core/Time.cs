@@ -40,8 +40,6 @@ namespace UnityEngine
 		/// <summary>Seconds since start, unaffected by timeScale (advanced by the frames the host runs).</summary>
 		public static float realtimeSinceStartup { get { return sUnscaledTime; } }
 
-		public static float fixedTime { get { return sFixedTime; } }
-
 		public static float fixedDeltaTime
 		{
 			get { return sFixedDeltaTime; }
@@ -62,6 +60,5 @@ namespace UnityEngine
 
 		public static int frameCount { get { return sFrameCount; } }
 
-		public static float timeSinceLevelLoad { get { return sTime - sLevelLoadTime; } }
 	}
 }

@@ -102,8 +102,6 @@ namespace UnityEngine
 
 		public Matrix4x4 localToWorldMatrix { get { return LocalToWorld(); } }
 
-		public Matrix4x4 worldToLocalMatrix { get { return LocalToWorld().inverse; } }
-
 		Matrix4x4 LocalToWorld()
 		{
 			var local = Matrix4x4.TRS(LocalPos, mLocalRotation, mLocalScale);
@@ -133,11 +131,6 @@ namespace UnityEngine
 		public Vector3 TransformDirection(Vector3 direction)
 		{
 			return rotation * direction;
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
 		}
 
 		public Vector3 TransformVector(Vector3 vector)
@@ -288,12 +281,6 @@ namespace UnityEngine
 			return false;
 		}
 
-		public void DetachChildren()
-		{
-			foreach (var child in mChildren.ToArray())
-				child.SetParent(null, true);
-		}
-
 		List<GameObject> SiblingRoots { get { return mGameObject.mScene != null ? mGameObject.mScene.roots : null; } }
 
 		public int GetSiblingIndex()
@@ -319,8 +306,6 @@ namespace UnityEngine
 				index = 0;
 			list.Insert(index > list.Count ? list.Count : index, item);
 		}
-
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 

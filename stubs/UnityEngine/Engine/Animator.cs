@@ -47,23 +47,12 @@ namespace UnityEngine
 		internal bool mLoop;
 		internal int mTagHash;
 
-		public int fullPathHash { get { return mFullPathHash; } }
-		public int shortNameHash { get { return mShortNameHash; } }
 		public int nameHash { get { return mFullPathHash; } }
 		public float normalizedTime { get { return mNormalizedTime; } }
 		public float length { get { return mLength; } }
 		public float speed { get { return mSpeed; } }
-		public float speedMultiplier { get { return 1f; } }
 		public bool loop { get { return mLoop; } }
-		public int tagHash { get { return mTagHash; } }
 
-		public bool IsName(string name)
-		{
-			int hash = Animator.StringToHash(name);
-			return hash == mFullPathHash || hash == mShortNameHash;
-		}
-
-		public bool IsTag(string tag) { return Animator.StringToHash(tag) == mTagHash; }
 	}
 
 	/// <summary>Scripts on animator states; the Animator calls them as it enters, stays in and leaves states.</summary>
@@ -72,8 +61,6 @@ namespace UnityEngine
 		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 		public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 		public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-		public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-		public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 	}
 
 	/// <summary>
@@ -125,12 +112,6 @@ namespace UnityEngine
 		}
 
 		public float speed { get { return m_Speed; } set { m_Speed = value; } }
-		public AnimatorUpdateMode updateMode { get { return m_UpdateMode; } set { m_UpdateMode = value; } }
-		public bool keepAnimatorControllerStateOnDisable { get { return m_KeepAnimatorControllerStateOnDisable; } set { m_KeepAnimatorControllerStateOnDisable = value; } }
-		public bool applyRootMotion { get { return m_ApplyRootMotion; } set { m_ApplyRootMotion = value; } }
-		public bool isInitialized { get { return mInitialized; } }
-		public bool hasBoundPlayables { get { return m_Controller != null; } }
-		public int layerCount { get { return 1; } }
 
 		/// <summary>The controller's parameters, then any parameter set that the controller does not declare.</summary>
 		public AnimatorControllerParameter[] parameters
@@ -153,8 +134,6 @@ namespace UnityEngine
 				return list.ToArray();
 			}
 		}
-
-		public int parameterCount { get { return parameters.Length; } }
 
 		void EnsureInitialized()
 		{
@@ -212,8 +191,6 @@ namespace UnityEngine
 		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
 		public void ResetTrigger(int id) { mTriggers.Remove(id); }
 
-		public bool IsParameterControlledByCurve(string name) { return false; }
-
 		/// <summary>Parameters back to their defaults, triggers cleared, the controller's default state entered.</summary>
 		public void Rebind()
 		{
@@ -259,23 +236,6 @@ namespace UnityEngine
 			ChangeState(state);
 			if (!float.IsNegativeInfinity(normalizedTime) && normalizedTime > 0f) mStateTime = normalizedTime * state.Length;
 		}
-
-		public void CrossFade(string stateName, float normalizedTransitionDuration) { Play(stateName); }
-		public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration) { Play(stateName); }
-
-		public bool HasState(int layerIndex, int stateID)
-		{
-			return m_Controller != null && m_Controller.FindState(stateID) != null;
-		}
-
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-		{
-			EnsureInitialized();
-			return Info(mState, mStateTime);
-		}
-
-		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
-		public bool IsInTransition(int layerIndex) { return false; }
 
 		public T GetBehaviour<T>() where T : StateMachineBehaviour
 		{
@@ -498,8 +458,6 @@ namespace UnityEngine
 		public List<AnimatorControllerParameter> Parameters { get { return m_Parameters; } }
 		public List<State> States { get { return m_States; } }
 		public List<Transition> AnyStateTransitions { get { return m_AnyStateTransitions; } }
-		/// <summary>The state entered on Rebind; empty means the first state.</summary>
-		public string DefaultStateName { get { return m_DefaultState; } set { m_DefaultState = value; } }
 
 		internal State DefaultState
 		{

@@ -70,13 +70,8 @@ namespace UnityEngine
 			}
 		}
 
-		public static int allCamerasCount { get { return allCameras.Length; } }
-
 		public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
 		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-		public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
-		public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
-		public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
 		public CameraClearFlags clearFlags { get { return m_ClearFlags; } set { m_ClearFlags = value; } }
 		public Color backgroundColor { get { return m_BackGroundColor; } set { m_BackGroundColor = value; } }
 		public int cullingMask { get { return m_CullingMask; } set { m_CullingMask = value; } }
@@ -117,8 +112,6 @@ namespace UnityEngine
 
 		public int pixelWidth { get { return (int)pixelRect.width; } }
 		public int pixelHeight { get { return (int)pixelRect.height; } }
-		public int scaledPixelWidth { get { return pixelWidth; } }
-		public int scaledPixelHeight { get { return pixelHeight; } }
 
 		/// <summary>Width over height: the pixel rectangle's, unless set.</summary>
 		public float aspect
@@ -135,8 +128,6 @@ namespace UnityEngine
 				mAspectSet = true;
 			}
 		}
-
-		public void ResetAspect() { mAspectSet = false; }
 
 		/// <summary>World to camera space; camera space looks down -z.</summary>
 		public Matrix4x4 worldToCameraMatrix
@@ -206,8 +197,6 @@ namespace UnityEngine
 
 		/// <summary>Pixels from the bottom left of the target; z is the distance in front of the camera.</summary>
 		public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
-
-		public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
 
 		public Ray ViewportPointToRay(Vector3 position)
 		{

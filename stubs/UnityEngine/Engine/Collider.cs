@@ -9,7 +9,6 @@ namespace UnityEngine
 
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
-		public float contactOffset { get { return m_ContactOffset; } set { m_ContactOffset = value; } }
 
 		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 
@@ -18,8 +17,6 @@ namespace UnityEngine
 
 		/// <summary>The point of the shape nearest to position; a point inside gives itself.</summary>
 		public virtual Vector3 ClosestPoint(Vector3 position) { return bounds.ClosestPoint(position); }
-
-		public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
 
 		/// <summary>Plain physics: a ray hits no collider.</summary>
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
@@ -163,7 +160,6 @@ namespace UnityEngine
 		[SerializeField] private bool m_Convex;
 
 		public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
-		public bool convex { get { return m_Convex; } set { m_Convex = value; } }
 
 		public override Bounds bounds
 		{

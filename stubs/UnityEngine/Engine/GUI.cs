@@ -34,7 +34,6 @@ namespace UnityEngine
 
 		public EventType type { get; set; } = EventType.Repaint;
 		public Vector2 mousePosition { get; set; }
-		public KeyCode keyCode { get; set; }
 		public int button { get; set; }
 		public char character { get; set; }
 

@@ -36,21 +36,7 @@ namespace UnityEngine
 			return m_Positions[index];
 		}
 
-		public void SetPositions(Vector3[] positions)
-		{
-			if (positions == null) return;
-			for (int i = 0; i < positions.Length && i < m_Positions.Length; i++) m_Positions[i] = positions[i];
-		}
-
-		public int GetPositions(Vector3[] positions)
-		{
-			int n = System.Math.Min(positions.Length, m_Positions.Length);
-			System.Array.Copy(m_Positions, positions, n);
-			return n;
-		}
-
 		public AnimationCurve widthCurve { get { return m_WidthCurve; } set { m_WidthCurve = value ?? AnimationCurve.Constant(0f, 1f, 1f); } }
-		public float widthMultiplier { get { return m_WidthMultiplier; } set { m_WidthMultiplier = value; } }
 
 		/// <summary>Sets the width curve to a line from startWidth to the current end width.</summary>
 		public float startWidth
@@ -66,8 +52,6 @@ namespace UnityEngine
 		}
 
 		static float NonZero(float f) { return f == 0f ? 1f : f; }
-
-		public Gradient colorGradient { get { return m_ColorGradient; } set { m_ColorGradient = value ?? new Gradient(); } }
 
 		public Color startColor
 		{
@@ -88,7 +72,6 @@ namespace UnityEngine
 			m_ColorGradient = g;
 		}
 
-		public bool useWorldSpace { get { return m_UseWorldSpace; } set { m_UseWorldSpace = value; } }
 		public bool loop { get { return m_Loop; } set { m_Loop = value; } }
 	}
 
@@ -102,8 +85,6 @@ namespace UnityEngine
 
 		/// <summary>Kept; a trail draws nothing here, so nothing waits for it to fade.</summary>
 		public bool autodestruct { get { return m_Autodestruct; } set { m_Autodestruct = value; } }
-
-		public bool emitting { get { return m_Emitting; } set { m_Emitting = value; } }
 
 		public void Clear() { }
 	}

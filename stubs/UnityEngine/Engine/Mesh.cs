@@ -38,8 +38,6 @@ namespace UnityEngine
 			m_Bounds = source.m_Bounds;
 		}
 
-		public int vertexCount { get { return m_Vertices.Length; } }
-
 		public Vector3[] vertices
 		{
 			get { return (Vector3[])m_Vertices.Clone(); }
@@ -113,13 +111,9 @@ namespace UnityEngine
 		}
 
 		public void SetVertices(List<Vector3> inVertices) { vertices = inVertices == null ? null : inVertices.ToArray(); }
-		public void SetNormals(List<Vector3> inNormals) { normals = inNormals == null ? null : inNormals.ToArray(); }
-		public void SetUVs(int channel, List<Vector2> uvs) { if (channel == 0) uv = uvs == null ? null : uvs.ToArray(); }
-		public void SetColors(List<Color> inColors) { colors = inColors == null ? null : inColors.ToArray(); }
 
 		public void SetTriangles(int[] triangles, int submesh) { SetIndices(triangles, MeshTopology.Triangles, submesh); }
 		public void SetTriangles(List<int> triangles, int submesh) { SetIndices(triangles == null ? null : triangles.ToArray(), MeshTopology.Triangles, submesh); }
-		public int[] GetTriangles(int submesh) { return m_SubMeshes[submesh].topology == MeshTopology.Triangles ? (int[])m_SubMeshes[submesh].indices.Clone() : new int[0]; }
 
 		public void SetIndices(int[] indices, MeshTopology topology, int submesh)
 		{
@@ -137,9 +131,6 @@ namespace UnityEngine
 			m_SubMeshes[submesh].indices = copy;
 			m_SubMeshes[submesh].topology = topology;
 		}
-
-		public int[] GetIndices(int submesh) { return (int[])m_SubMeshes[submesh].indices.Clone(); }
-		public MeshTopology GetTopology(int submesh) { return m_SubMeshes[submesh].topology; }
 
 		public void RecalculateBounds()
 		{
@@ -180,8 +171,5 @@ namespace UnityEngine
 			m_Normals = sums;
 		}
 
-		public void RecalculateTangents() { }
-		public void MarkDynamic() { }
-		public void UploadMeshData(bool markNoLongerReadable) { }
 	}
 }

@@ -64,8 +64,6 @@ namespace UnityEngine
 		public SubEmittersModule subEmitters { get { return new SubEmittersModule(this); } }
 
 		public bool isPlaying { get { Advance(); return mPlaying; } }
-		public bool isEmitting { get { Advance(); return mPlaying && (m_Looping || Now - mPlayStart < m_Duration); } }
-		public bool isStopped { get { Advance(); return !mPlaying && mParticles.Count == 0; } }
 		public bool isPaused { get { return false; } }
 		public int particleCount { get { Advance(); return mParticles.Count; } }
 
@@ -293,11 +291,6 @@ namespace UnityEngine
 			public float startLifetime { get { return mStartLifetime; } set { mStartLifetime = value; mStartLifetimeSet = true; } }
 			public Color32 startColor { get { return mStartColor; } set { mStartColor = value; mStartColorSet = true; } }
 
-			public void ResetPosition() { mPositionSet = false; }
-			public void ResetVelocity() { mVelocitySet = false; }
-			public void ResetStartSize() { mStartSizeSet = false; }
-			public void ResetStartLifetime() { mStartLifetimeSet = false; }
-			public void ResetStartColor() { mStartColorSet = false; }
 		}
 
 		/// <summary>A view onto the system's main settings; writes go straight to the system.</summary>
@@ -311,13 +304,8 @@ namespace UnityEngine
 			public bool loop { get { return mSystem.m_Looping; } set { mSystem.m_Looping = value; } }
 			public bool playOnAwake { get { return mSystem.m_PlayOnAwake; } set { mSystem.m_PlayOnAwake = value; } }
 			public int maxParticles { get { return mSystem.m_MaxParticles; } set { mSystem.m_MaxParticles = Math.Max(0, value); } }
-			public float simulationSpeed { get { return mSystem.m_SimulationSpeed; } set { mSystem.m_SimulationSpeed = value; } }
-			public ParticleSystemSimulationSpace simulationSpace { get { return mSystem.m_SimulationSpace; } set { mSystem.m_SimulationSpace = value; } }
 
 			public MinMaxCurve startLifetime { get { return mSystem.m_StartLifetime; } set { mSystem.m_StartLifetime = value; } }
-			public float startLifetimeMultiplier { get { return mSystem.m_StartLifetime.Multiplier; } set { mSystem.m_StartLifetime.Multiplier = value; } }
-			public MinMaxCurve startSpeed { get { return mSystem.m_StartSpeed; } set { mSystem.m_StartSpeed = value; } }
-			public float startSpeedMultiplier { get { return mSystem.m_StartSpeed.Multiplier; } set { mSystem.m_StartSpeed.Multiplier = value; } }
 			public MinMaxCurve startSize { get { return mSystem.m_StartSize; } set { mSystem.m_StartSize = value; } }
 			public float startSizeMultiplier { get { return mSystem.m_StartSize.Multiplier; } set { mSystem.m_StartSize.Multiplier = value; } }
 			public MinMaxGradient startColor { get { return mSystem.m_StartColor; } set { mSystem.m_StartColor = value; } }
@@ -330,8 +318,6 @@ namespace UnityEngine
 
 			internal SubEmittersModule(ParticleSystem system) { mSystem = system; }
 
-			public int subEmittersCount { get { return mSystem.m_SubEmitters.Count; } }
-
 			public ParticleSystem GetSubEmitterSystem(int index)
 			{
 				if (index < 0 || index >= mSystem.m_SubEmitters.Count)
@@ -342,7 +328,6 @@ namespace UnityEngine
 				return mSystem.m_SubEmitters[index];
 			}
 
-			public void AddSubEmitter(ParticleSystem subEmitter) { mSystem.m_SubEmitters.Add(subEmitter); }
 		}
 
 		/// <summary>A value that is a constant, a curve, or random between two of either.</summary>
@@ -388,12 +373,7 @@ namespace UnityEngine
 
 			public ParticleSystemCurveMode mode { get { return m_Mode; } set { m_Mode = value; } }
 			public float constant { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
-			public float constantMin { get { return m_ConstantMin; } set { m_ConstantMin = value; } }
-			public float constantMax { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
-			public float curveMultiplier { get { return m_CurveMultiplier; } set { m_CurveMultiplier = value; } }
 			public AnimationCurve curve { get { return m_CurveMax; } set { m_CurveMax = value; } }
-			public AnimationCurve curveMin { get { return m_CurveMin; } set { m_CurveMin = value; } }
-			public AnimationCurve curveMax { get { return m_CurveMax; } set { m_CurveMax = value; } }
 
 			/// <summary>What the module's "...Multiplier" reads and writes: the constant, the larger constant, or the curve scale.</summary>
 			internal float Multiplier
@@ -486,11 +466,7 @@ namespace UnityEngine
 
 			public ParticleSystemGradientMode mode { get { return m_Mode; } set { m_Mode = value; } }
 			public Color color { get { return m_ColorMax; } set { m_ColorMax = value; } }
-			public Color colorMin { get { return m_ColorMin; } set { m_ColorMin = value; } }
-			public Color colorMax { get { return m_ColorMax; } set { m_ColorMax = value; } }
 			public Gradient gradient { get { return m_GradientMax; } set { m_GradientMax = value; } }
-			public Gradient gradientMin { get { return m_GradientMin; } set { m_GradientMin = value; } }
-			public Gradient gradientMax { get { return m_GradientMax; } set { m_GradientMax = value; } }
 
 			public Color Evaluate(float time) { return Evaluate(time, 1f); }
 

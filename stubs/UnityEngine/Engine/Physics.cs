@@ -13,8 +13,6 @@ namespace UnityEngine
 		static readonly bool[,] sIgnoredLayers = new bool[32, 32];
 
 		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-		public static bool queriesHitTriggers { get; set; } = true;
-		public static bool autoSimulation { get; set; } = true;
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
 		{
@@ -35,11 +33,6 @@ namespace UnityEngine
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
 		{
 			hitInfo = new RaycastHit();
-			return false;
-		}
-
-		public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-		{
 			return false;
 		}
 
@@ -90,16 +83,6 @@ namespace UnityEngine
 			return 0;
 		}
 
-		public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-		{
-			return new Collider[0];
-		}
-
-		public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-		{
-			return false;
-		}
-
 		static long PairKey(Collider a, Collider b)
 		{
 			long x = a.GetInstanceID(), y = b.GetInstanceID();
@@ -127,18 +110,6 @@ namespace UnityEngine
 			return sIgnoredPairs.Contains(PairKey(collider1, collider2));
 		}
 
-		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-		{
-			if (layer1 < 0 || layer1 >= 32 || layer2 < 0 || layer2 >= 32) return;
-			sIgnoredLayers[layer1, layer2] = ignore;
-			sIgnoredLayers[layer2, layer1] = ignore;
-		}
-
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-		{
-			if (layer1 < 0 || layer1 >= 32 || layer2 < 0 || layer2 >= 32) return false;
-			return sIgnoredLayers[layer1, layer2];
-		}
 	}
 
 	/// <summary>What a physics query reports about a hit.</summary>
@@ -200,8 +171,6 @@ namespace UnityEngine
 
 		public Collider collider { get { return mCollider; } }
 		public ContactPoint[] contacts { get { return mContacts; } }
-		public int contactCount { get { return mContacts.Length; } }
-		public ContactPoint GetContact(int index) { return mContacts[index]; }
 		public Vector3 relativeVelocity { get { return mRelativeVelocity; } }
 		public Rigidbody rigidbody { get { return mCollider != null ? mCollider.attachedRigidbody : null; } }
 		public Transform transform { get { return mCollider != null ? mCollider.transform : null; } }

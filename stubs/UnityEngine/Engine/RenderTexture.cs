@@ -32,16 +32,11 @@ namespace UnityEngine
 		public RenderTextureFormat format { get { return m_Format; } set { m_Format = value; } }
 		public bool sRGB { get { return m_ReadWrite == RenderTextureReadWrite.sRGB; } }
 		public bool autoGenerateMips { get { return m_AutoGenerateMips; } set { m_AutoGenerateMips = value; } }
-		public bool useMipMap { get { return m_UseMipMap; } set { m_UseMipMap = value; } }
-		public int antiAliasing { get { return m_AntiAliasing; } set { m_AntiAliasing = value; } }
 
 		public bool Create() { mCreated = true; return true; }
 		public void Release() { mCreated = false; }
-		public bool IsCreated() { return mCreated; }
-		public void DiscardContents() { }
 
 		public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return new RenderTexture(width, height, depthBuffer); }
 		public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
-		public static void ReleaseTemporary(RenderTexture temp) { if (temp != null) temp.Release(); }
 	}
 }

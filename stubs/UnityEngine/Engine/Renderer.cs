@@ -15,9 +15,6 @@ namespace UnityEngine
 			set { m_Enabled = value; }
 		}
 
-		/// <summary>Nothing is drawn, so no renderer is ever seen by a camera.</summary>
-		public bool isVisible { get { return false; } }
-
 		/// <summary>The world box of what would be drawn: a point at the object's position here.</summary>
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 

@@ -35,12 +35,10 @@ namespace UnityEngine
 		public RigidbodyInterpolation interpolation { get { return m_Interpolate; } set { m_Interpolate = value; } }
 		public CollisionDetectionMode collisionDetectionMode { get { return m_CollisionDetection; } set { m_CollisionDetection = value; } }
 		public RigidbodyConstraints constraints { get { return m_Constraints; } set { m_Constraints = value; } }
-		public bool detectCollisions { get; set; } = true;
 
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
-		public void MovePosition(Vector3 position) { transform.position = position; mSleeping = false; }
 		public void MoveRotation(Quaternion rot) { transform.rotation = rot; mSleeping = false; }
 
 		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
@@ -124,7 +122,6 @@ namespace UnityEngine
 
 		public Vector2 velocity { get { return mVelocity; } set { mVelocity = value; mSleeping = false; } }
 		public float mass { get { return m_Mass; } set { m_Mass = Mathf.Max(1e-7f, value); } }
-		public float gravityScale { get { return m_GravityScale; } set { m_GravityScale = value; } }
 		public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; } }
 		public Vector2 position { get { return transform.position; } set { transform.position = new Vector3(value.x, value.y, transform.position.z); } }
 		/// <summary>Degrees about z.</summary>

@@ -39,15 +39,11 @@ namespace UnityEngine
 		/// <summary>The window's height in pixels; the example or a test may set it.</summary>
 		public static int height { get { return sHeight; } set { sHeight = value; } }
 
-		public static float dpi { get { return 96f; } }
-
 		public static bool fullScreen
 		{
 			get { return sMode != FullScreenMode.Windowed; }
 			set { sMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; }
 		}
-
-		public static FullScreenMode fullScreenMode { get { return sMode; } set { sMode = value; } }
 
 		/// <summary>The display's modes, smallest first, each at 60 Hz.</summary>
 		public static Resolution[] resolutions

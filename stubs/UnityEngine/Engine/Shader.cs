@@ -60,8 +60,6 @@ namespace UnityEngine
 		/// <summary>The render queue this shader would draw in (geometry).</summary>
 		public int renderQueue { get { return 2000; } }
 
-		public bool isSupported { get { return true; } }
-
 		public static void SetGlobalFloat(int nameID, float value) { sGlobalFloats[nameID] = value; }
 		public static void SetGlobalFloat(string name, float value) { SetGlobalFloat(PropertyToID(name), value); }
 		public static float GetGlobalFloat(int nameID) { float v; return sGlobalFloats.TryGetValue(nameID, out v) ? v : 0f; }

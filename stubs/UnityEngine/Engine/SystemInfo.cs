@@ -9,17 +9,10 @@ namespace UnityEngine
 	{
 		public static string operatingSystem { get { return RuntimeInformation.OSDescription + " " + RuntimeInformation.OSArchitecture; } }
 		public static string deviceName { get { return Environment.MachineName; } }
-		public static string deviceUniqueIdentifier { get { return "n/a"; } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
-		public static string processorType { get { return RuntimeInformation.ProcessArchitecture.ToString(); } }
-		public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
 
 		// No graphics device runs: the values Unity reports when started without graphics.
 		public static GraphicsDeviceType graphicsDeviceType { get { return GraphicsDeviceType.Null; } }
-		public static string graphicsDeviceName { get { return "Null Device"; } }
-		public static string graphicsDeviceVendor { get { return "Unity Technologies"; } }
 		public static string graphicsDeviceVersion { get { return "NULL 1.0 [1.0]"; } }
-		public static int graphicsMemorySize { get { return 0; } }
 		public static int graphicsShaderLevel { get { return 0; } }
 		public static bool supportsComputeShaders { get { return false; } }
 	}

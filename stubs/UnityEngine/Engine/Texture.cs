@@ -25,6 +25,5 @@ namespace UnityEngine
 		public TextureWrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
 		public int anisoLevel { get { return m_AnisoLevel; } set { m_AnisoLevel = value; } }
 
-		public Vector2 texelSize { get { return new Vector2(m_Width > 0 ? 1f / m_Width : 0f, m_Height > 0 ? 1f / m_Height : 0f); } }
 	}
 }

@@ -105,8 +105,6 @@ namespace UnityEngine
 		}
 
 		public TextureFormat format { get { return m_Format; } }
-		public int mipmapCount { get { return m_MipChain ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(width, height)), 2)) : 1; } }
-		public bool isReadable { get { return true; } }
 
 		static bool HasAlpha(TextureFormat format)
 		{
@@ -191,17 +189,6 @@ namespace UnityEngine
 			return Pixels[Wrap(y, height) * width + Wrap(x, width)];
 		}
 
-		public Color GetPixelBilinear(float u, float v)
-		{
-			if (width == 0 || height == 0) return Color.clear;
-			float fx = u * width - 0.5f, fy = v * height - 0.5f;
-			int x0 = (int)Math.Floor(fx), y0 = (int)Math.Floor(fy);
-			float tx = fx - x0, ty = fy - y0;
-			Color a = Color.LerpUnclamped(GetPixel(x0, y0), GetPixel(x0 + 1, y0), tx);
-			Color b = Color.LerpUnclamped(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), tx);
-			return Color.LerpUnclamped(a, b, ty);
-		}
-
 		public void SetPixel(int x, int y, Color color)
 		{
 			if (x < 0 || y < 0 || x >= width || y >= height) return;
@@ -253,13 +240,6 @@ namespace UnityEngine
 					Pixels[(y + row) * width + x + col] = Store(colors[row * blockWidth + col]);
 				}
 			}
-		}
-
-		public Color32[] GetPixels32()
-		{
-			Color32[] result = new Color32[Pixels.Length];
-			for (int i = 0; i < result.Length; i++) result[i] = Pixels[i];
-			return result;
 		}
 
 		public void SetPixels32(Color32[] colors)

@@ -59,9 +59,6 @@ namespace UnityEngine
 
 		public Keyframe this[int index] { get { return m_Curve[index]; } }
 
-		public WrapMode preWrapMode { get { return m_PreInfinity; } set { m_PreInfinity = value; } }
-		public WrapMode postWrapMode { get { return m_PostInfinity; } set { m_PostInfinity = value; } }
-
 		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
 
 		public int AddKey(Keyframe key)
@@ -74,22 +71,6 @@ namespace UnityEngine
 			list.Add(key);
 			keys = list.ToArray();
 			return Array.FindIndex(m_Curve, k => k.time == key.time);
-		}
-
-		public int MoveKey(int index, Keyframe key)
-		{
-			List<Keyframe> list = new List<Keyframe>(m_Curve);
-			list.RemoveAt(index);
-			list.Add(key);
-			keys = list.ToArray();
-			return Array.FindIndex(m_Curve, k => k.time == key.time);
-		}
-
-		public void RemoveKey(int index)
-		{
-			List<Keyframe> list = new List<Keyframe>(m_Curve);
-			list.RemoveAt(index);
-			m_Curve = list.ToArray();
 		}
 
 		/// <summary>The curve's value at time; before the first and after the last key it follows the wrap modes.</summary>
@@ -145,10 +126,5 @@ namespace UnityEngine
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
 		}
 
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-		}
 	}
 }

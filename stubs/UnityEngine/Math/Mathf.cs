@@ -27,7 +27,6 @@ namespace UnityEngine
 		public static float Log(float f, float p) { return (float)Math.Log(f, p); }
 		public static float Log(float f) { return (float)Math.Log(f); }
 		public static float Log10(float f) { return (float)Math.Log10(f); }
-		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static float Floor(float f) { return (float)Math.Floor(f); }
 		/// <summary>Rounds half to even, as Unity does.</summary>
 		public static float Round(float f) { return (float)Math.Round(f); }
@@ -90,12 +89,6 @@ namespace UnityEngine
 
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 		public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
-		public static float LerpAngle(float a, float b, float t)
-		{
-			float delta = Repeat(b - a, 360f);
-			if (delta > 180f) delta -= 360f;
-			return a + delta * Clamp01(t);
-		}
 		public static float InverseLerp(float a, float b, float value)
 		{
 			if (a != b) return Clamp01((value - a) / (b - a));
@@ -105,19 +98,6 @@ namespace UnityEngine
 		{
 			if (Abs(target - current) <= maxDelta) return target;
 			return current + Sign(target - current) * maxDelta;
-		}
-		public static float MoveTowardsAngle(float current, float target, float maxDelta)
-		{
-			float deltaAngle = DeltaAngle(current, target);
-			if (-maxDelta < deltaAngle && deltaAngle < maxDelta) return target;
-			target = current + deltaAngle;
-			return MoveTowards(current, target, maxDelta);
-		}
-		public static float SmoothStep(float from, float to, float t)
-		{
-			t = Clamp01(t);
-			t = -2f * t * t * t + 3f * t * t;
-			return to * t + from * (1f - t);
 		}
 		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
 		{
@@ -171,35 +151,12 @@ namespace UnityEngine
 			return delta;
 		}
 
-		public static bool IsPowerOfTwo(int value) { return value > 0 && (value & (value - 1)) == 0; }
 		public static int NextPowerOfTwo(int value)
 		{
 			if (value <= 0) return 0;
 			value--;
 			value |= value >> 1; value |= value >> 2; value |= value >> 4; value |= value >> 8; value |= value >> 16;
 			return value + 1;
-		}
-		public static int ClosestPowerOfTwo(int value)
-		{
-			if (value <= 0) return 0;
-			int next = NextPowerOfTwo(value);
-			int prev = next >> 1;
-			return (value - prev) < (next - value) ? prev : next;
-		}
-
-		/// <summary>Smooth 2D gradient noise in [0, 1], the same for the same inputs.</summary>
-		public static float PerlinNoise(float x, float y)
-		{
-			int xi = FloorToInt(x), yi = FloorToInt(y);
-			float xf = x - xi, yf = y - yi;
-			float u = Fade(xf), v = Fade(yf);
-			float n00 = Grad(Hash(xi, yi), xf, yf);
-			float n10 = Grad(Hash(xi + 1, yi), xf - 1f, yf);
-			float n01 = Grad(Hash(xi, yi + 1), xf, yf - 1f);
-			float n11 = Grad(Hash(xi + 1, yi + 1), xf - 1f, yf - 1f);
-			float nx0 = LerpUnclamped(n00, n10, u);
-			float nx1 = LerpUnclamped(n01, n11, u);
-			return Clamp01(LerpUnclamped(nx0, nx1, v) * 0.5f + 0.5f);
 		}
 
 		static float Fade(float t) { return t * t * t * (t * (t * 6f - 15f) + 10f); }

@@ -96,8 +96,6 @@ namespace UnityEngine
 			return new Vector2(factor * inNormal.x + inDirection.x, factor * inNormal.y + inDirection.y);
 		}
 
-		public static Vector2 Perpendicular(Vector2 inDirection) { return new Vector2(-inDirection.y, inDirection.x); }
-
 		public static float Angle(Vector2 from, Vector2 to)
 		{
 			float denominator = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);

@@ -53,13 +53,6 @@ namespace UnityEngine.AI
 		public Vector3[] corners { get { return (Vector3[])mCorners.Clone(); } }
 		public NavMeshPathStatus status { get { return mStatus; } }
 
-		public int GetCornersNonAlloc(Vector3[] results)
-		{
-			int n = System.Math.Min(results.Length, mCorners.Length);
-			System.Array.Copy(mCorners, results, n);
-			return n;
-		}
-
 		public void ClearCorners()
 		{
 			mCorners = new Vector3[0];
@@ -87,11 +80,6 @@ namespace UnityEngine.AI
 
 		// Unity's built-in areas, then one area per agent type named like it.
 		static readonly string[] sAreaNames = { "Walkable", "Not Walkable", "Jump", "GroundSmall", "GroundLarge", "Air", "GroundHuge" };
-
-		public static float avoidancePredictionTime { get; set; } = 2f;
-		public static int pathfindingIterationsPerFrame { get; set; } = 100;
-
-		public static int GetSettingsCount() { return sAgentIds.Length; }
 
 		public static NavMeshBuildSettings GetSettingsByIndex(int index)
 		{
@@ -131,8 +119,6 @@ namespace UnityEngine.AI
 			return -1;
 		}
 
-		public static float GetAreaCost(int areaIndex) { return 1f; }
-
 		public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
 		{
 			hit = Miss(sourcePosition);
@@ -154,12 +140,6 @@ namespace UnityEngine.AI
 		public static bool Raycast(Vector3 sourcePosition, Vector3 targetPosition, out NavMeshHit hit, NavMeshQueryFilter filter)
 		{
 			hit = Miss(targetPosition);
-			return false;
-		}
-
-		public static bool FindClosestEdge(Vector3 sourcePosition, out NavMeshHit hit, int areaMask)
-		{
-			hit = Miss(sourcePosition);
 			return false;
 		}
 

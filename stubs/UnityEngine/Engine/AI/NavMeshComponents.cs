@@ -15,7 +15,6 @@ namespace UnityEngine.AI
 		public NavMeshData() { name = ""; }
 		public NavMeshData(int agentTypeID) : this() { }
 
-		public Bounds sourceBounds { get { return new Bounds(); } }
 		public Vector3 position { get; set; }
 		public Quaternion rotation { get; set; } = Quaternion.identity;
 	}
@@ -49,8 +48,6 @@ namespace UnityEngine.AI
 		}
 
 		public bool carving { get { return m_Carve; } set { m_Carve = value; } }
-		public bool carveOnlyStationary { get { return m_CarveOnlyStationary; } set { m_CarveOnlyStationary = value; } }
-		public float carvingMoveThreshold { get { return m_MoveThreshold; } set { m_MoveThreshold = value; } }
 		public float carvingTimeToStationary { get { return m_TimeToStationary; } set { m_TimeToStationary = value; } }
 		public Vector3 velocity { get; set; }
 	}
@@ -78,16 +75,10 @@ namespace UnityEngine.AI
 		static readonly List<NavMeshSurface> sActiveSurfaces = new List<NavMeshSurface>();
 
 		public int agentTypeID { get { return m_AgentTypeID; } set { m_AgentTypeID = value; } }
-		public CollectObjects collectObjects { get { return m_CollectObjects; } set { m_CollectObjects = value; } }
 		public Vector3 size { get { return m_Size; } set { m_Size = value; } }
 		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
 		public LayerMask layerMask { get { return m_LayerMask; } set { m_LayerMask = value; } }
-		public int defaultArea { get { return m_DefaultArea; } set { m_DefaultArea = value; } }
-		public bool ignoreNavMeshAgent { get { return m_IgnoreNavMeshAgent; } set { m_IgnoreNavMeshAgent = value; } }
-		public bool ignoreNavMeshObstacle { get { return m_IgnoreNavMeshObstacle; } set { m_IgnoreNavMeshObstacle = value; } }
 		public NavMeshData navMeshData { get { return m_NavMeshData; } set { m_NavMeshData = value; } }
-
-		public static List<NavMeshSurface> activeSurfaces { get { return sActiveSurfaces; } }
 
 		void OnEnable()
 		{
@@ -120,9 +111,6 @@ namespace UnityEngine.AI
 			return AsyncOperationDone();
 		}
 
-		public void AddData() { }
-		public void RemoveData() { }
-
 		static AsyncOperation AsyncOperationDone()
 		{
 			AsyncOperation operation = new AsyncOperation();
@@ -145,11 +133,5 @@ namespace UnityEngine.AI
 		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
 		public int area { get { return m_Area; } set { m_Area = value; } }
 
-		public bool AffectsAgentType(int agentTypeID)
-		{
-			if (AffectedAgents.Count == 0) return false;
-			if (AffectedAgents[0] == -1) return true;
-			return AffectedAgents.IndexOf(agentTypeID) != -1;
-		}
 	}
 }

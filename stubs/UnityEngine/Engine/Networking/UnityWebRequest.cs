@@ -160,9 +160,6 @@ namespace UnityEngine.Networking
 			return new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandler(Encoding.UTF8.GetBytes(postData ?? "")));
 		}
 
-		public void SetRequestHeader(string name, string value) { mRequestHeaders[name] = value; }
-		public string GetRequestHeader(string name) { string v; return mRequestHeaders.TryGetValue(name, out v) ? v : null; }
-
 		/// <summary>Sends nothing: no host is reached, so the request has failed by the time this returns.</summary>
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
@@ -199,14 +196,7 @@ namespace UnityEngine.Networking
 			}
 		}
 
-		public long responseCode { get { return 0; } }
-		public float downloadProgress { get { return isDone ? 1f : 0f; } }
-		public float uploadProgress { get { return isDone ? 1f : 0f; } }
-		public ulong downloadedBytes { get { return 0; } }
-		public ulong uploadedBytes { get { return 0; } }
-
 		public string GetResponseHeader(string name) { return null; }
-		public Dictionary<string, string> GetResponseHeaders() { return null; }
 
 		public void Dispose()
 		{

@@ -16,7 +16,6 @@ namespace UnityEngine.Video
 
 		public string url { get { return m_Url; } set { m_Url = value; mPrepared = false; } }
 		public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
-		public bool isLooping { get { return m_Looping; } set { m_Looping = value; } }
 		public bool isPrepared { get { return mPrepared; } }
 
 		/// <summary>Nothing ever plays: the video is over as soon as it starts.</summary>

@@ -104,9 +104,5 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Layout and geometry are not rebuilt by the stand-in, so there is nothing to flush.</summary>
-		public static void ForceUpdateCanvases()
-		{
-		}
 	}
 }

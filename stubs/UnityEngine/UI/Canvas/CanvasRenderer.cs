@@ -28,26 +28,6 @@ namespace UnityEngine
 			mColor = color;
 		}
 
-		public float GetAlpha()
-		{
-			return mColor.a;
-		}
-
-		public void SetAlpha(float alpha)
-		{
-			mColor.a = alpha;
-		}
-
-		public Material GetMaterial()
-		{
-			return mMaterial;
-		}
-
-		public void SetMaterial(Material material, int index)
-		{
-			mMaterial = material;
-		}
-
 		/// <summary>Drops the geometry; there is none to drop.</summary>
 		public void Clear()
 		{

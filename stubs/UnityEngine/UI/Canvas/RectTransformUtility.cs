@@ -39,12 +39,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
-		{
-			Vector2 localPoint;
-			return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out localPoint) && rect.rect.Contains(localPoint);
-		}
-
 		private static Ray ScreenPointToRay(RectTransform rect, Camera cam, Vector2 screenPoint)
 		{
 			if (cam != null)

@@ -60,12 +60,7 @@ namespace UnityEngine.EventSystems
 			hovered = new List<GameObject>();
 		}
 
-		public GameObject pointerEnter { get; set; }
 		public GameObject pointerPress { get; set; }
-		public GameObject rawPointerPress { get; set; }
-		public GameObject pointerDrag { get; set; }
-		public RaycastResult pointerCurrentRaycast { get; set; }
-		public RaycastResult pointerPressRaycast { get; set; }
 		public List<GameObject> hovered;
 		public bool eligibleForClick { get; set; }
 		public int pointerId { get; set; }

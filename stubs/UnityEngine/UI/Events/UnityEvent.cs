@@ -127,11 +127,6 @@ namespace UnityEngine.Events
 			return mListeners == null || mListeners.Count == 0 ? Array.Empty<Delegate>() : mListeners.ToArray();
 		}
 
-		public void RemoveAllListeners()
-		{
-			if (mListeners != null)
-				mListeners.Clear();
-		}
 	}
 
 	[Serializable]

@@ -15,8 +15,6 @@ namespace UnityEngine.UI
 		[SerializeField] protected FitMode m_HorizontalFit = FitMode.Unconstrained;
 		[SerializeField] protected FitMode m_VerticalFit = FitMode.Unconstrained;
 
-		public FitMode horizontalFit { get { return m_HorizontalFit; } set { m_HorizontalFit = value; } }
-		public FitMode verticalFit { get { return m_VerticalFit; } set { m_VerticalFit = value; } }
 	}
 
 	public class AspectRatioFitter : UIBehaviour
@@ -33,7 +31,5 @@ namespace UnityEngine.UI
 		[SerializeField] private AspectMode m_AspectMode = AspectMode.None;
 		[SerializeField] private float m_AspectRatio = 1f;
 
-		public AspectMode aspectMode { get { return m_AspectMode; } set { m_AspectMode = value; } }
-		public float aspectRatio { get { return m_AspectRatio; } set { m_AspectRatio = value; } }
 	}
 }

@@ -31,8 +31,6 @@ namespace UnityEngine.UI
 		[SerializeField] protected Constraint m_Constraint = Constraint.Flexible;
 		[SerializeField] protected int m_ConstraintCount = 2;
 
-		public Corner startCorner { get { return m_StartCorner; } set { m_StartCorner = value; } }
-		public Axis startAxis { get { return m_StartAxis; } set { m_StartAxis = value; } }
 		public Vector2 cellSize { get { return m_CellSize; } set { m_CellSize = value; } }
 		public Vector2 spacing { get { return m_Spacing; } set { m_Spacing = value; } }
 		public Constraint constraint { get { return m_Constraint; } set { m_Constraint = value; } }

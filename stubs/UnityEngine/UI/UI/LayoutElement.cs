@@ -13,12 +13,7 @@ namespace UnityEngine.UI
 		[SerializeField] private float m_FlexibleWidth = -1f;
 		[SerializeField] private float m_FlexibleHeight = -1f;
 
-		public virtual bool ignoreLayout { get { return m_IgnoreLayout; } set { m_IgnoreLayout = value; } }
-		public virtual float minWidth { get { return m_MinWidth; } set { m_MinWidth = value; } }
-		public virtual float minHeight { get { return m_MinHeight; } set { m_MinHeight = value; } }
 		public virtual float preferredWidth { get { return m_PreferredWidth; } set { m_PreferredWidth = value; } }
 		public virtual float preferredHeight { get { return m_PreferredHeight; } set { m_PreferredHeight = value; } }
-		public virtual float flexibleWidth { get { return m_FlexibleWidth; } set { m_FlexibleWidth = value; } }
-		public virtual float flexibleHeight { get { return m_FlexibleHeight; } set { m_FlexibleHeight = value; } }
 	}
 }

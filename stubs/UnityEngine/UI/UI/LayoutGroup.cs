@@ -22,10 +22,6 @@ namespace UnityEngine.UI
 		[SerializeField] protected bool m_ChildControlHeight = true;
 
 		public float spacing { get { return m_Spacing; } set { m_Spacing = value; } }
-		public bool childForceExpandWidth { get { return m_ChildForceExpandWidth; } set { m_ChildForceExpandWidth = value; } }
-		public bool childForceExpandHeight { get { return m_ChildForceExpandHeight; } set { m_ChildForceExpandHeight = value; } }
-		public bool childControlWidth { get { return m_ChildControlWidth; } set { m_ChildControlWidth = value; } }
-		public bool childControlHeight { get { return m_ChildControlHeight; } set { m_ChildControlHeight = value; } }
 	}
 
 	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup

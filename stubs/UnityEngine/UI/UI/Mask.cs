@@ -19,10 +19,6 @@ namespace UnityEngine.UI
 			get { return GetComponent<Graphic>(); }
 		}
 
-		public virtual bool MaskEnabled()
-		{
-			return IsActive() && graphic != null;
-		}
 	}
 
 	[DisallowMultipleComponent]

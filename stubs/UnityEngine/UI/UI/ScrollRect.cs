@@ -42,14 +42,8 @@ namespace UnityEngine.UI
 		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
 		public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
 		public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
-		public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
-		public float elasticity { get { return m_Elasticity; } set { m_Elasticity = value; } }
 		public bool inertia { get { return m_Inertia; } set { m_Inertia = value; } }
-		public float decelerationRate { get { return m_DecelerationRate; } set { m_DecelerationRate = value; } }
-		public float scrollSensitivity { get { return m_ScrollSensitivity; } set { m_ScrollSensitivity = value; } }
 		public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
-		public Scrollbar horizontalScrollbar { get { return m_HorizontalScrollbar; } set { m_HorizontalScrollbar = value; } }
-		public Scrollbar verticalScrollbar { get { return m_VerticalScrollbar; } set { m_VerticalScrollbar = value; } }
 		public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
 
 		public ScrollRectEvent onValueChanged
@@ -84,11 +78,6 @@ namespace UnityEngine.UI
 		{
 			get { return GetNormalizedPosition(1); }
 			set { SetNormalizedPosition(value, 1); }
-		}
-
-		public virtual void StopMovement()
-		{
-			m_Velocity = Vector2.zero;
 		}
 
 		private float GetNormalizedPosition(int axis)

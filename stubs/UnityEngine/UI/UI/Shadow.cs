@@ -18,9 +18,6 @@ namespace UnityEngine.UI
 		[SerializeField] private Vector2 m_EffectDistance = new Vector2(1f, -1f);
 		[SerializeField] private bool m_UseGraphicAlpha = true;
 
-		public Color effectColor { get { return m_EffectColor; } set { m_EffectColor = value; } }
-		public Vector2 effectDistance { get { return m_EffectDistance; } set { m_EffectDistance = value; } }
-		public bool useGraphicAlpha { get { return m_UseGraphicAlpha; } set { m_UseGraphicAlpha = value; } }
 	}
 
 	public class Outline : Shadow
