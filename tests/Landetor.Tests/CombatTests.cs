@@ -101,7 +101,7 @@ namespace Landetor.Tests
 			game.Simulation.SpawnAvatars();
 			Entity avatar = game.Simulation.GetPlayerByIndex(0).Avatar;
 			List<SimulationEvent.EventType> events = Scenes.Record(game, SimulationEvent.EventType.GameOver);
-			game.BehaviorTreeRunner.Run(Prefabs.Tree(new WaitForDiesEvent { new GameOver() }.Ref("m_target", "Self").Ref("m_positionOutput", "Position")), avatar, null);
+			game.BehaviorTreeRunner.Run(Resources.Load<ExtendedExternalBehaviorTree>("Behaviors/Avatar/AvatarDeath"), avatar, null);
 			Assert.Equal(Game.GameState.Playing, game.State);
 
 			HealthExt health = avatar.GetExtension<HealthExt>();

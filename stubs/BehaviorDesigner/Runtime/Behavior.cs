@@ -6,8 +6,8 @@ using UnityEngine;
 namespace BehaviorDesigner.Runtime
 {
 	/// <summary>
-	/// The tree description: its name, its root task and the variables it declares. Only the name
-	/// is serialized; the tasks and variables are set in code (there are no tree assets).
+	/// The tree description: its name, its root task and the variables it declares. They are set in
+	/// code or read from a tree asset, where each task and variable names its class with "$type".
 	/// </summary>
 	/// <example>
 	/// Build a tree on an ExternalBehaviorTree and give it to any number of Behaviors; each one runs
@@ -36,8 +36,10 @@ namespace BehaviorDesigner.Runtime
 	/// one instance in the copy). A task field left null becomes a placeholder with IsNone = true.
 	/// A tree can also be put on a Behavior itself with GetBehaviorSource().RootTask, but only an
 	/// ExternalBehavior reference survives Instantiate, so prefabs should use one. In a JSON asset
-	/// the serialized parts are "mBehaviorSource": { "behaviorName": "..." } on the tree asset and
-	/// startWhenEnabled, pauseWhenDisabled, restartWhenComplete, resetValuesOnRestart,
+	/// the tree asset holds "mBehaviorSource": { "behaviorName": "...", "variables": [{ "$type":
+	/// "SharedEntity", "name": "Self", "isShared": true }], "rootTask": { "$type": "Sequence",
+	/// "children": [...], "m_target": { "$type": "SharedEntity", "name": "Self", "isShared": true } } },
+	/// and the Behavior component startWhenEnabled, pauseWhenDisabled, restartWhenComplete, resetValuesOnRestart,
 	/// externalBehavior ("@path") on the Behavior component.
 	/// </example>
 	[System.Serializable]
@@ -45,8 +47,8 @@ namespace BehaviorDesigner.Runtime
 	{
 		public string behaviorName = "Behavior";
 
-		[System.NonSerialized] Task mRootTask;
-		[System.NonSerialized] List<SharedVariable> mVariables;
+		[SerializeReference] Task mRootTask;
+		[SerializeReference] List<SharedVariable> mVariables;
 
 		public BehaviorSource()
 		{

@@ -1,6 +1,7 @@
 // Stand-in for Behavior Designer's parent tasks (ParentTask, Composite, Decorator, Sequence, Selector, BehaviorReference).
 using System.Collections;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace BehaviorDesigner.Runtime.Tasks
 {
@@ -16,7 +17,7 @@ namespace BehaviorDesigner.Runtime.Tasks
 	/// </summary>
 	public abstract class ParentTask : Task, IEnumerable<Task>
 	{
-		public List<Task> children = new List<Task>();
+		[SerializeReference] public List<Task> children = new List<Task>();
 
 		// Run state kept by BehaviorManager.
 		internal int mActiveChild = -1;

@@ -1,10 +1,16 @@
-// Stand-in for UnityEngine's script attributes: SerializeField is read by the serializer, RequireComponent and DisallowMultipleComponent by AddComponent; the rest only mark fields for an inspector.
+// Stand-in for UnityEngine's script attributes: SerializeField and SerializeReference are read by the serializer, RequireComponent and DisallowMultipleComponent by AddComponent; the rest only mark fields for an inspector.
 using System;
 
 namespace UnityEngine
 {
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class SerializeField : Attribute
+	{
+	}
+
+	/// <summary>The field holds a reference to plain data of any subclass: in JSON the value names its class with "$type".</summary>
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class SerializeReference : Attribute
 	{
 	}
 

@@ -158,6 +158,14 @@ namespace UnityEngine
 			}
 			if (kind == JsonValueKind.Null)
 				return type.IsValueType ? existing ?? Activator.CreateInstance(type) : null;
+			if (kind == JsonValueKind.Object && json.TryGetProperty("$type", out var named) && named.ValueKind == JsonValueKind.String)
+			{
+				// A [SerializeReference] value: the class it names, read with no depth limit of its own.
+				var actual = AssetStore.ResolveType(named.GetString());
+				if (actual == null || !type.IsAssignableFrom(actual) || actual.IsAbstract)
+					throw new InvalidCastException("\"" + named.GetString() + "\" is no " + type.Name);
+				return ReadInto(SerializedFields.CreateInstance(actual), actual, json, context, 0);
+			}
 			if (depth > SerializedFields.kMaxDepth)
 				return existing;
 			var target = existing ?? SerializedFields.CreateInstance(type);

@@ -75,6 +75,8 @@ namespace UnityEngine
 				return false;
 			if (field.IsInitOnly)
 				return false;
+			if (field.IsDefined(typeof(SerializeReference), true))
+				return !field.FieldType.IsValueType && !typeof(Object).IsAssignableFrom(field.FieldType);
 			if (!field.IsPublic && !field.IsDefined(typeof(SerializeField), true))
 				return false;
 			return IsSerializableType(field.FieldType);
