@@ -185,6 +185,9 @@ public class AudioManager : MonoBehaviour
         public void Initialize()
         {
             mEvent = FMODUnity.RuntimeManager.CreateInstance(eventName);
+            #if !UNITY_WEBGL
+            mEvent.setCallback(Game.Instance.AudioManager.Callback, EVENT_CALLBACK_TYPE.TIMELINE_MARKER);
+            #endif
 
             mEvent.start();
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using FMOD.Studio;
 using FMODUnity;
+using Landetor.Example;
 using UnityEngine;
 using Xunit;
 
@@ -70,6 +71,23 @@ namespace Landetor.Tests
 			RuntimeManager.StudioSystem.getBus("bus:/", out Bus master);
 			master.getVolume(out float volume, out float finalVolume);
 			Assert.Equal(0f, finalVolume);
+		}
+
+		[Fact]
+		public void AMarkerOnThePlayingMusicReachesAnEntityListeningForMarkers()
+		{
+			RuntimeManager.ClearState();
+			Game game = Scenes.Boot();
+			Entity prefab = Prefabs.Entity("Drummer", AllianceManager.Team.Team2, typeof(AudioExt));
+			Startup.Set(prefab.GetComponent<AudioExt>(), "m_markerListener", true);
+			Entity drummer = game.Simulation.SpawnEntity(prefab, Vector3.zero, Quaternion.identity);
+			List<string> markers = new List<string>();
+			drummer.RegisterEvent(EntityEvent.EventType.AudioMarker, (target, entityEvent) => markers.Add(((EntityEvent.AudioMarker)entityEvent).Name));
+			game.AudioManager.PlayMusic("event:/Music/Lobby");
+			TestGame.Frames(70);
+
+			Assert.Equal(FMOD.RESULT.OK, Instance("event:/Music/Lobby").fireTimelineMarker("beat"));
+			Assert.Equal(new[] { "beat" }, markers);
 		}
 
 		static EventInstance Instance(string path)

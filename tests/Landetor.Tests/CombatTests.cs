@@ -3,6 +3,7 @@ using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
 using Landetor.Example;
 using UnityEngine;
+using UnityEngine.Rendering;
 using Xunit;
 using DamageType = Landetor.HealthExt.DamageType;
 using Result = Landetor.HealthExt.ChangeHPResult;
@@ -41,6 +42,26 @@ namespace Landetor.Tests
 			Assert.Equal(new[] { EntityEvent.EventType.Shield, EntityEvent.EventType.TakesDamage, EntityEvent.EventType.TakesDamage, EntityEvent.EventType.Dies, EntityEvent.EventType.Despawns }, golemEvents);
 			Assert.Equal(new[] { EntityEvent.EventType.DealsDamage, EntityEvent.EventType.DealsDamage, EntityEvent.EventType.Kills }, heroEvents);
 			Assert.Equal(new[] { SimulationEvent.EventType.EntityDies, SimulationEvent.EventType.EntityDestroyed }, events);
+		}
+
+		[Fact]
+		public void ASpriteDrawsWithTheMaterialPassesOfItsVisualAndItsDeathEmitsTheNamedEffect()
+		{
+			Game game = Scenes.Boot();
+			Entity prefab = Target(1, typeof(DeathExt), typeof(VisualExt));
+			Startup.Set(prefab.GetComponent<DeathExt>(), "m_deaths", new List<DeathExt.DeathData> { new DeathExt.DeathData { type = DeathExt.DeathType.Emit, emit = "Death" } });
+			UnityEngine.Rendering.SortingGroup visual = Startup.Add<UnityEngine.Rendering.SortingGroup>(prefab.gameObject, "Visual");
+			Startup.Add<SpriteMaterialContainer>(visual.gameObject, "Sprite");
+			Startup.Set(prefab.GetComponent<VisualExt>(), "m_visual", visual);
+			Entity golem = Spawn(game, prefab);
+			TestGame.Frames(1);
+			Material[] passes = golem.GetComponentInChildren<SpriteRenderer>().sharedMaterials;
+			Assert.Equal(new[] { Shader.Find("Sprites/Default"), Shader.Find("Sprites/Reflection") }, System.Array.ConvertAll(passes, pass => pass.shader));
+
+			golem.GetExtension<HealthExt>().ChangeHP(null, null, DamageType.Direct, true, -1, out int result);
+			TestGame.Frames(2);
+			Assert.True(golem.IsShutdown);
+			Assert.Equal(1, game.FxManager.transform.Find("Death").GetComponent<ParticleSystem>().particleCount);
 		}
 
 		[Fact]
@@ -101,7 +122,7 @@ namespace Landetor.Tests
 			game.Simulation.SpawnAvatars();
 			Entity avatar = game.Simulation.GetPlayerByIndex(0).Avatar;
 			List<SimulationEvent.EventType> events = Scenes.Record(game, SimulationEvent.EventType.GameOver);
-			game.BehaviorTreeRunner.Run(Resources.Load<ExtendedExternalBehaviorTree>("Behaviors/Avatar/AvatarDeath"), avatar, null);
+			TestGame.Frames(1);
 			Assert.Equal(Game.GameState.Playing, game.State);
 
 			HealthExt health = avatar.GetExtension<HealthExt>();
@@ -184,6 +205,69 @@ namespace Landetor.Tests
 			Assert.Equal("end", custom[2]);
 			Assert.False(boss.transform.Find("SW").gameObject.activeSelf);
 			Assert.True(boss.transform.Find("SW/Head").GetComponent<Entity>().IsShutdown);
+		}
+
+		[Fact]
+		public void AHitShowsItsDamageNumberAndAPuntedDeathBlastsTheEntityOffAndDestroysIt()
+		{
+			Game game = Scenes.Boot();
+			Entity prefab = Target(10, typeof(DeathExt), typeof(VisualExt));
+			Startup.Set(prefab.GetComponent<DeathExt>(), "m_deaths", new List<DeathExt.DeathData> { new DeathExt.DeathData { type = DeathExt.DeathType.Punt } });
+			SortingGroup visual = Startup.Add<SortingGroup>(prefab.gameObject, "Visual");
+			Startup.Add<SpriteRenderer>(visual.gameObject, "Sprite");
+			Startup.Set(prefab.GetComponent<VisualExt>(), "m_visual", visual);
+			Entity golem = Spawn(game, prefab);
+			game.BehaviorTreeRunner.Run(Prefabs.Tree(new DamageTarget().Ref("m_source", "Self").Ref("m_target", "Self")
+				.With("m_data.category", DamageExt.DamageCategory.Custom).With("m_data.customAmount", 3).With("m_data.customType", DamageType.Physical)
+				.With("m_canCrit", false).With("m_result", Result.Success).With("m_critResult", false)), golem, null);
+			TestGame.Frames(1);
+			Assert.Equal("-3", Object.FindObjectOfType<DamagePopup>().GetComponentInChildren<LocalizedText>().Text);
+
+			Entity spawned = null;
+			game.Simulation.RegisterEvent(SimulationEvent.EventType.EntitySpawned, e => spawned = ((SimulationEvent.EntitySpawned)e).Target);
+			golem.GetExtension<HealthExt>().ChangeHP(null, null, DamageType.Direct, true, -10, out int result);
+			TestGame.Frames(2);
+			Assert.True(golem.IsShutdown);
+			Assert.Equal("entity-effect-blast-off", spawned.Guid);
+		}
+
+		[Fact]
+		public void AFireHazardLaidOutInTheRoomHurtsAnEntityStandingOnIt()
+		{
+			Game game = Scenes.Boot();
+			Scenes.Room("EmberRoom", build: root =>
+			{
+				// A 3x3 patch of fire at the room's centre, filled from its own cells, whose tree
+				// damages whatever triggers it.
+				GridData fire = ScriptableObject.CreateInstance<GridData>();
+				Startup.Set(fire, "m_type64", 2L);
+				GridData empty = Resources.Load<GridData>("Data/GridData/Empty");
+				HazardExt hazard = Startup.Add<HazardExt>(root, "Fire");
+				GridElemental grid = hazard.GetComponent<GridElemental>();
+				Startup.Set(grid, "m_source", new Grid.GridMap { size = new Vector2Int(3, 3), map = new[] { fire, fire, fire, fire, fire, fire, fire, fire, fire } });
+				Startup.Set(grid, "m_forbid", empty);
+				Startup.Set(grid, "m_forbid2", empty);
+				Startup.Set(grid, "m_meshFilter", hazard.gameObject.AddComponent<MeshFilter>());
+				Startup.Set(hazard, "m_type", HazardExt.HazardType.Fire);
+				Startup.Set(hazard, "m_grid", grid);
+				Startup.Set(hazard, "m_fillData", fire);
+				Startup.Set(hazard, "m_autoFill", true);
+				hazard.gameObject.AddComponent<BehaviorExt>().Behaviors.Add(Prefabs.Tree(new WaitForTriggersEvent
+				{
+					new DamageTarget().Ref("m_source", "Self").Ref("m_target", "Target").With("m_addVariance", false)
+						.With("m_data.category", DamageExt.DamageCategory.Custom).With("m_data.customAmount", 3).With("m_data.customType", DamageType.Fire)
+				}.Ref("m_target", "Self").Ref("m_sourceOutput", "Target").Ref("m_positionOutput", "Position")));
+				// Held inactive in its scene, as the RoomManager holds the template, so the hazard's
+				// grid runs no Update before Room.Setup initializes it.
+				root.SetActive(false);
+			});
+			Zone zone = Scenes.Load(game, Scenes.Zone("Embers", ZoneData.ZoneLayoutType.Fixed, new[] { "EmberRoom" }));
+			Assert.Single(zone.CurrentRoom.Hazards);
+			Entity prefab = Target(10, typeof(HazardAgentExt));
+			HealthExt health = Spawn(game, prefab).GetExtension<HealthExt>();
+
+			TestGame.RunUntil(() => health.CurrentHP < 10, 10);
+			Assert.Equal(7, health.CurrentHP);
 		}
 
 		/// <summary>

@@ -94,6 +94,43 @@ namespace Landetor.Tests
 		}
 
 		[Fact]
+		public void ANoteStyleTalkShowsTheNoteAndATalkQuestionAnsweredYesGoesOn()
+		{
+			Game game = Scenes.Boot();
+			game.Simulation.SpawnAvatars();
+			Entity prefab = Prefabs.Entity("Priest", AllianceManager.Team.Team3);
+			Startup.Set(prefab, "m_data", ScriptableObject.CreateInstance<EntityData>());
+			Entity priest = game.Simulation.SpawnEntity(prefab, new Vector3(3, 0, 0), Quaternion.identity);
+			LocID question = "PRIEST_ASK";
+			question.Text = "Pray with me?[?]";
+			game.BehaviorTreeRunner.Run(Prefabs.Tree(new Sequence
+			{
+				new Talk().Ref("m_avatar", "Target").Ref("m_target", "Self").With("m_locID", (LocID)"PRIEST_NOTE").With("m_style", Talk.TalkStyle.Note),
+				new Talk().Ref("m_avatar", "Target").Ref("m_target", "Self").With("m_locID", question),
+				new IncrementUpgrade().With("m_upgrade", "priest_answered").With("m_amount", 1),
+			}), priest, game.Simulation.GetPlayerByIndex(0).Avatar);
+			TestGame.Frames(1);
+			Assert.NotNull(game.PopupManager.GetComponentInChildren<NotePopup>());
+
+			Rewired.Player input = game.Simulation.Players[0].Input;
+			void Confirm()
+			{
+				input.SetButton(RewiredConsts.Action.menu_confirm, true);
+				TestGame.Frames(1);
+				input.SetButton(RewiredConsts.Action.menu_confirm, false);
+				TestGame.Frames(1);
+			}
+			Confirm();
+			Confirm();
+			TestGame.RunUntil(() => game.PopupManager.GetComponentInChildren<TalkPopup>() != null, 10);
+			TestGame.Frames(1);
+			Assert.True(game.PopupManager.GetComponentInChildren<TalkPopup>().IsWaitingForAnswer);
+			Confirm();
+			TestGame.Frames(1);
+			Assert.Equal(1, GameData.Instance.GetUpgradeValue("priest_answered"));
+		}
+
+		[Fact]
 		public void AnEntitysSayShowsASpeechBubbleThatClosesAfterItsDuration()
 		{
 			Game game = Scenes.Boot();

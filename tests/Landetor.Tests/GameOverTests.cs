@@ -19,7 +19,7 @@ namespace Landetor.Tests
 		}
 
 		[Fact]
-		public void ALossShowsTheStatsAndItsConfirmRestartsInTheStartingZone()
+		public void ALossDropsTheRelicsShowsTheStatsAndItsConfirmRestartsInTheStartingZone()
 		{
 			Game game = Scenes.Boot();
 			GameData.Instance.Load(0);
@@ -28,6 +28,13 @@ namespace Landetor.Tests
 			TestGame.Frames(1);
 			game.State = Game.GameState.Playing;
 			Scenes.Room("LobbyRoom");
+			// The avatar holds an unlocked relic, which the loss drops beside it.
+			ItemData relic = Resources.Load<ItemData>("Data/Items/Relics/PilfersGift");
+			GameData.Instance.Unlock(relic);
+			Entity avatar = game.Simulation.GetPlayerByIndex(0).Avatar;
+			game.BehaviorTreeRunner.Run(relic.PickedUpBehavior, avatar, avatar);
+			Entity dropped = null;
+			game.Simulation.RegisterEvent(SimulationEvent.EventType.EntitySpawned, e => dropped = ((SimulationEvent.EntitySpawned)e).Target);
 
 			game.GameOver(false);
 			Assert.True(game.Simulation.IsPaused);
@@ -35,6 +42,8 @@ namespace Landetor.Tests
 			Assert.True(game.Simulation.CameraController.CameraGrayscale.enabled);
 			StatsPopup stats = null;
 			TestGame.RunUntil(() => (stats = Object.FindObjectOfType<StatsPopup>()) != null, 120);
+			Assert.Equal("entity-dropped-relic", dropped.Guid);
+			Assert.Same(relic, dropped.GetExtension<ItemExt>().Data);
 			GameObject content = stats.transform.Find("Scroll/Content").gameObject;
 			Assert.False(content.activeSelf);
 

@@ -81,5 +81,17 @@ namespace Landetor.Tests
 			Assert.True(game.InputSystem.RemoveContext(player.ID, modal));
 			Assert.Same(bottom, game.InputSystem.GetActiveContext(player.ID));
 		}
+
+		[Fact]
+		public void APadConnectedWhileOptionsIsOpenGetsATabNamedByTheControllerData()
+		{
+			Game game = TestGame.Boot();
+			OptionsPopup options = (OptionsPopup)game.PopupManager.CreatePopup(Resources.Load<OptionsPopup>("UI/Popups/Options/OptionsPopup"), null, Entity.kNone, Vector3.zero);
+			Transform tabs = options.InputRemapper.transform.Find("Controllers");
+
+			ReInput.controllers.AddJoystick("Pad", new Guid("5e4a7c1d-2b3f-4d6e-9a8b-0c1d2e3f4a5b"));
+			TestGame.Frames(1);
+			Assert.Equal("Gamepad", tabs.GetChild(tabs.childCount - 1).GetComponentInChildren<LocalizedText>().Text);
+		}
 	}
 }

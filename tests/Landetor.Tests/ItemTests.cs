@@ -88,48 +88,37 @@ namespace Landetor.Tests
 		}
 
 		[Fact]
-		public void ABlessingAndACurseFromTheirLootTablesBecomeStatusEffectsOnTheAvatar()
+		public void BlessAndCurseDrawFromTheShippedTablesAndTheirEffectsTakeHoldOnTheAvatar()
 		{
 			Game game = Kit.Boot();
 			Entity avatar = Kit.SpawnAvatar(GameData.Instance.GoldResource, 0);
 			HealthExt health = avatar.GetExtension<HealthExt>();
-			ItemData blessing = Kit.Item("blessing-test", ItemData.ItemHint.Blessing);
-			ItemData curse = Kit.Item("curse-test", ItemData.ItemHint.Curse | ItemData.ItemHint.Minor);
-			foreach (ItemData data in new[] { blessing, curse })
-			{
-				Entity effect = Kit.StatusEffect(data);
-				Startup.Set(data, "m_pickedUpBehavior", Kit.Tree(data.name, new AddStatusEffect()
-					.Ref("m_target", "Target").With("m_statusEffect", effect).Ref("m_source", "Self").With("m_data.level", 1)));
-			}
-			GameData.Instance.GetLootTable(ItemData.ItemHint.Blessing).Add(blessing);
-			GameData.Instance.LootTables.Add(Kit.LootTable("Curses", ItemData.ItemHint.Minor, (curse, 1)));
+			ItemData frailty = Resources.Load<ItemData>("Data/Items/Curses/Frailty");
+			ItemData weakness = Resources.Load<ItemData>("Data/Items/Curses/Weakness");
 
 			var shrine = Kit.Tree("Shrine", new Sequence
 			{
 				new Bless().Ref("m_target", "Target").Ref("m_source", "Target"),
 				new Curse().Ref("m_target", "Target").Ref("m_source", "Target").With("m_type", HealthExt.CurseType.Minor),
+				new Curse().Ref("m_target", "Target").Ref("m_source", "Target").With("m_type", HealthExt.CurseType.Major),
 			});
 			Assert.Equal(TaskStatus.Success, game.BehaviorTreeRunner.Run(shrine, null, avatar));
 
 			Assert.Equal(1, health.BlessingCount);
-			Assert.Equal(1, health.CurseCount);
-			Assert.True(avatar.HasItem(blessing) && avatar.HasItem(curse));
-			Assert.True(GameData.Instance.IsDiscovered(blessing) && GameData.Instance.IsDiscovered(curse));
-			Assert.Equal(1, curse.DropCount);
+			Assert.Equal(2, health.CurseCount);
+			Assert.True(avatar.HasItem(frailty) && avatar.HasItem(weakness));
+			Assert.True(GameData.Instance.IsDiscovered(frailty));
+			Assert.Equal(1, weakness.DropCount);
+			Assert.Equal(1.5f, health.DamageAmp);
 		}
 
 		[Fact]
-		public void PrayingOffersBlessingsFromTheBlessingTableAndTheChosenOneIsPaidForAndGranted()
+		public void ThePrayerRingOffersTheShippedBlessingsBesidePenanceAndPenanceLiftsACurse()
 		{
 			Game game = Kit.Boot();
-			ResourceData gold = GameData.Instance.GoldResource;
-			ItemData blessing = Kit.Item("strength-test", ItemData.ItemHint.Blessing, Kit.Cost(gold, 5, CostExt.CostType.Alternate));
-			Startup.Set(blessing, "m_pickedUpBehavior", Kit.Tree("Strength", new AddStatusEffect().Ref("m_target", "Target")
-				.With("m_statusEffect", Kit.StatusEffect(blessing)).Ref("m_source", "Self").With("m_data.level", 1)));
-			Resources.Load<LootTableData>("Data/LootTableData/Blessing").Add(blessing);
-			game.Simulation.SpawnAvatars();
-			Entity avatar = game.Simulation.GetPlayerByIndex(0).Avatar;
-			avatar.GetExtension<InventoryExt>().ChangeResource(gold, 20);
+			Entity avatar = Kit.SpawnAvatar(GameData.Instance.GoldResource, 0);
+			HealthExt health = avatar.GetExtension<HealthExt>();
+			Assert.True(health.AddRandomCurse(HealthExt.CurseType.Minor, avatar));
 			Entity shrine = Kit.Spawn(Kit.Entity(Kit.Prefab("Shrine"), "shrine-test"));
 
 			var prayer = Kit.Tree("Prayer", new Sequence
@@ -141,13 +130,21 @@ namespace Landetor.Tests
 			game.BehaviorTreeRunner.Run(prayer, shrine, avatar);
 			PrayPopup popup = Object.FindObjectOfType<PrayPopup>();
 			TestGame.RunUntil(() => popup.Ready, 60);
-			popup.SpinCCW();
+			var offered = new List<string>();
+			foreach (AltarListItem item in popup.GetComponentsInChildren<AltarListItem>())
+			{
+				offered.Add(item.Blessing.name);
+			}
+			offered.Sort();
+			Assert.Equal(new[] { "Haste", "Penance", "Vitality" }, offered);
 			popup.Pray();
 			TestGame.Frames(2);
 
-			Assert.Same(blessing, popup.Blessing);
-			Assert.Equal(15, avatar.GetExtension<InventoryExt>().GetResource(gold));
-			Assert.Equal(1, avatar.GetExtension<HealthExt>().BlessingCount);
+			Assert.Equal("Penance", popup.Blessing.name);
+			Assert.Equal(0, health.CurseCount);
+			Assert.Equal(1f, health.DamageAmp);
+			Assert.Contains(game.Simulation.Items, item => item.GetExtension<ItemExt>().Data.name == "Frailty");
+			Assert.Equal(1, GameData.Instance.GetUpgradeValue(Upgrade.penance_count));
 		}
 
 		[Fact]
@@ -174,6 +171,64 @@ namespace Landetor.Tests
 			Assert.False(crown.CanDrop(out ItemData.DropResult result));
 			Assert.Equal(ItemData.DropResult.LimitReached, result);
 			Assert.True(ring.CanDrop(out result));
+		}
+
+		[Fact]
+		public void AnAltarChoiceOpensItsPopupOnTheAvatarsRelicsAndItsTargetChoosesTheRelicShown()
+		{
+			Game game = Kit.Boot();
+			ItemData idol = Kit.Item("idol-test", ItemData.ItemHint.Relic);
+			Entity avatar = Kit.SpawnAvatar(GameData.Instance.GoldResource, 0);
+			avatar.GetExtension<HealthExt>().AddStatusEffect(Kit.StatusEffect(idol).GetComponent<StatusEffectExt>(), new StatusEffectExt.StatusEffectData(), avatar);
+			var choice = Kit.Tree("Altar", new ChooseItem().Ref("m_avatar", "Target").With("m_forAltar", true).With("m_costModifierKey", "").Ref("m_itemOputput", "Chosen"));
+			choice.BehaviorSource.SetVariable("Chosen", new SharedDataObject());
+			game.BehaviorTreeRunner.Run(choice, avatar, avatar);
+
+			ChooseItemPopup popup = Object.FindObjectOfType<ChooseItemPopup>();
+			TestGame.RunUntil(() => popup.Ready, 60);
+			popup.transform.Find("Target").GetComponent<UIButton>().DoClick();
+			Assert.Same(idol, popup.Item);
+			Assert.Equal(Popup.ConfirmHint, popup.Hint);
+		}
+
+		[Fact]
+		public void APickedUpRelicBecomesAStatusEffectThatRaisesTheGoldItsHolderKeeps()
+		{
+			Kit.Boot();
+			Entity avatar = Kit.SpawnAvatar(GameData.Instance.GoldResource, 0);
+			ItemData gift = Resources.Load<ItemData>("Data/Items/Relics/PilfersGift");
+			Entity relic = ItemExt.ScatterItem(GameData.Instance.GetItemTemplate(gift), gift, Vector3.zero);
+
+			Assert.True(relic.GetExtension<ItemExt>().Pickup(avatar, false, InventoryExt.slot_relic));
+			TestGame.Frames(2);
+
+			Assert.True(avatar.HasItem(gift));
+			Assert.Equal(1, avatar.GetItemCount(ItemData.ItemHint.Relic));
+			Assert.Equal(25, avatar.GetExtension<InventoryExt>().GoldKeepPercent);
+			Assert.False(relic.IsValid);
+		}
+
+		[Fact]
+		public void APickedUpPotionGoesIntoTheBeltAndDrinkingItHealsAndUsesItUp()
+		{
+			Kit.Boot();
+			Entity avatar = Kit.SpawnAvatar(GameData.Instance.GoldResource, 0);
+			InventoryExt inventory = avatar.GetExtension<InventoryExt>();
+			HealthExt health = avatar.GetExtension<HealthExt>();
+			ItemData potion = Resources.Load<ItemData>("Data/Items/Potions/HealthPotion");
+			inventory.AddPotionSlot();
+			Entity item = ItemExt.ScatterItem(GameData.Instance.GetItemTemplate(potion), potion, Vector3.zero);
+			Assert.True(item.GetExtension<ItemExt>().Pickup(avatar, false, InventoryExt.slot_potion));
+			TestGame.Frames(2);
+			Assert.Same(potion, inventory.ActivePotion.Entity.Data);
+
+			health.ChangeHP(null, null, HealthExt.DamageType.Direct, true, -3, out int hurt);
+			int before = health.CurrentHP;
+			Assert.True(inventory.ActivePotion.Entity.GetExtension<CasterExt>().UseAbility("drink", ActivationStage.Stage1, TargetData.kEmptyTarget));
+			TestGame.Frames(2);
+
+			Assert.Equal(before + 2, health.CurrentHP);
+			Assert.Equal(0, inventory.PotionCount);
 		}
 	}
 
@@ -205,11 +260,14 @@ namespace Landetor.Tests
 		}
 
 		/// <summary>
-		/// Spawns the avatar and lets its trees start, so they hear what happens next.
+		/// Spawns the game's avatar with the given gold and lets its trees start, so they hear what
+		/// happens next.
 		/// </summary>
 		public static Entity SpawnAvatar(ResourceData gold, int goldAmount)
 		{
-			Entity avatar = Spawn(Avatar(gold, goldAmount));
+			Game.Instance.Simulation.SpawnAvatars();
+			Entity avatar = Game.Instance.Simulation.GetPlayerByIndex(0).Avatar;
+			avatar.GetExtension<InventoryExt>().SetResource(gold, goldAmount);
 			TestGame.Frames(1);
 			return avatar;
 		}
@@ -308,40 +366,6 @@ namespace Landetor.Tests
 			Startup.Set(health, "m_armor", new List<HealthExt.Armor>());
 			Startup.Set(health, "m_maxHP", maxHP);
 			return health;
-		}
-
-		/// <summary>
-		/// The avatar: inventory with gold, health, pets, and the tree that runs what it picks up.
-		/// </summary>
-		public static Entity Avatar(ResourceData gold, int goldAmount)
-		{
-			GameObject go = Prefab("Avatar");
-			var data = Data<EntityData>("avatar-test");
-			Entity entity = Entity(go, "avatar-test", data);
-			entity.SortingType = Landetor.Entity.SortType.Avatar;
-			Inventory(go, new ResourceManager.Resource(gold, goldAmount));
-			go.AddComponent<Animator>();
-			Health(go, 6);
-			go.AddComponent<PetOwnerExt>();
-
-			var pickups = ScriptableObject.CreateInstance<ExtendedExternalBehaviorTree>();
-			pickups.BehaviorSource.behaviorName = "Pickups";
-			foreach (string variable in new[] { "Self", "Owner", "Root", "Link", "Item" })
-			{
-				pickups.BehaviorSource.SetVariable(variable, new SharedEntity());
-			}
-			pickups.BehaviorSource.SetVariable("Data", new SharedDataObject());
-			pickups.BehaviorSource.RootTask = new WaitForPicksUpEvent
-			{
-				new Sequence
-				{
-					new RunItemPickup().Ref("m_data", "Data").Ref("m_self", "Item").Ref("m_target", "Self"),
-					new DestroyTarget().Ref("m_target", "Item"),
-				}
-			}.Ref("m_target", "Self").Ref("m_pickeeOutput", "Item").Ref("m_dataOutput", "Data");
-			BehaviorExt behavior = go.AddComponent<BehaviorExt>();
-			behavior.Behaviors.Add(pickups);
-			return entity;
 		}
 
 		/// <summary>

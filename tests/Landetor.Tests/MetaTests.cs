@@ -45,6 +45,23 @@ namespace Landetor.Tests
 			public bool SetValue(string key, float value) { Values[key] = (int)value; return true; }
 		}
 
+		/// <summary>
+		/// Keeps the presence lines and the primary image it is given, as a chat client would show them.
+		/// </summary>
+		class KeptPresence : IChatHandler
+		{
+			public string State;
+			public string Secondary;
+			public string Image;
+			public void Process() { }
+			public void Shutdown() { }
+			public void ClearPresence() { }
+			public void SetPresenceStatePrimary(string state) { State = state; }
+			public void SetPresenceStateSecondary(string state) { Secondary = state; }
+			public void SetPresenceImagePrimary(string imageTag, string tooltip) { Image = imageTag; }
+			public void SetPresenceImageSecondary(string imageTag, string tooltip) { }
+		}
+
 		class Log : IDisposable
 		{
 			public List<string> Lines = new List<string>();
@@ -139,6 +156,28 @@ namespace Landetor.Tests
 		}
 
 		[Fact]
+		public void DyingWithTheShippedElixirInTheBeltEarnsTheElixirAchievement()
+		{
+			Game game = Kit.Boot();
+			KeptAchievements achievements = new KeptAchievements();
+			Replace<NullAchievementHandler>(game.AchievementManager, achievements);
+			Entity avatar = Kit.SpawnAvatar(GameData.Instance.GoldResource, 0);
+			avatar.GetExtension<InventoryExt>().AddPotionSlot();
+			ItemData elixir = Resources.Load<ItemData>("Data/Items/Potions/Elixir");
+			Entity item = ItemExt.ScatterItem(GameData.Instance.GetItemTemplate(elixir), elixir, Vector3.zero);
+			Assert.True(item.GetExtension<ItemExt>().Pickup(avatar, false, InventoryExt.slot_potion));
+			TestGame.Frames(2);
+			Assert.DoesNotContain("ach_elixir", achievements.Completed);
+
+			HealthExt health = avatar.GetExtension<HealthExt>();
+			health.ChangeHP(null, null, HealthExt.DamageType.Direct, true, -health.MaxHP, out int result);
+			TestGame.Frames(2);
+
+			Assert.Equal(Game.GameState.GameOver, game.State);
+			Assert.Contains("ach_elixir", achievements.Completed);
+		}
+
+		[Fact]
 		public void StatsManagerCountsHostileKillsOnly()
 		{
 			Game game = BootIntoSlot();
@@ -199,6 +238,43 @@ namespace Landetor.Tests
 		}
 
 		[Fact]
+		public void TheLobbyIsNamedOnTheMiniMapAndInThePresenceAndADeathGetsAFlavorLine()
+		{
+			Game game = Scenes.Boot();
+			GameData.Instance.Load(0);
+			KeptPresence presence = new KeptPresence();
+			Replace<DiscordChatHandler>(game.ChatManager, presence);
+			Scenes.Room("LobbyRoom");
+			Scenes.Load(game, Resources.Load<ZoneData>("Data/ZoneData/Lobby"));
+			Assert.Equal("In the lobby", presence.State);
+			Assert.Equal("lobby", presence.Image);
+			Assert.Equal("Lobby 1", game.Hud.MiniMap.transform.Find("ZoneNameText").GetComponent<LocalizedText>().Text);
+
+			game.Simulation.SpawnAvatars();
+			HealthExt health = game.Simulation.GetPlayerByIndex(0).Avatar.GetExtension<HealthExt>();
+			health.ChangeHP(null, null, HealthExt.DamageType.Direct, true, -health.MaxHP, out int result);
+			game.State = Game.GameState.Playing;
+			game.GameOver(false);
+			StatsPopup stats = null;
+			TestGame.RunUntil(() => (stats = UnityEngine.Object.FindObjectOfType<StatsPopup>()) != null, 120);
+			Assert.Contains(stats.transform.Find("DeathSummary").GetComponent<LocalizedText>().Text, new[] { "The mine claims another peon.", "The gold stays buried." });
+		}
+
+		[Fact]
+		public void AGameOverShowsItsLineAndTheGoldCollectedInThePresence()
+		{
+			Game game = BootIntoSlot();
+			KeptPresence presence = new KeptPresence();
+			Replace<DiscordChatHandler>(game.ChatManager, presence);
+			GameData.Instance.SetUpgradeValue(Upgrade.gold_retained, 12);
+
+			game.Simulation.FireEvent(new SimulationEvent.GameOver(false));
+			Assert.Equal("Game Over", presence.State);
+			Assert.Equal("game_over", presence.Image);
+			Assert.Equal("12 gold collected", presence.Secondary);
+		}
+
+		[Fact]
 		public void ABugReportGathersTheSaveAndLogsFailsToSendAndStillClosesAsSubmitted()
 		{
 			string data = TestGame.NewDataPath();
@@ -243,22 +319,10 @@ namespace Landetor.Tests
 			Game game = BootIntoSlot(data);
 			GameData.Instance.ActiveSaveData.Save();
 
-			GameObject go = new GameObject("CrashReporter");
-			go.SetActive(false);
-			CrashReporter reporter = go.AddComponent<CrashReporter>();
-			GameObject content = new GameObject("Content");
-			content.transform.SetParent(go.transform, false);
-			TMP_InputField email = Startup.Add<TMP_InputField>(content, "Email");
-			BugSplatApiClient client = go.AddComponent<BugSplatApiClient>();
-			Startup.Set(reporter, "m_content", content);
-			Startup.Set(reporter, "m_sendMessage", new GameObject("SendMessage"));
-			Startup.Set(reporter, "m_crashReporter", go.AddComponent<Reporter>());
-			Startup.Set(reporter, "m_crashAudio", "event:/UI/Crash");
-			Startup.Set(reporter, "m_emailText", email);
-			Startup.Set(reporter, "m_descriptionText", Startup.Add<TMP_InputField>(content, "Description"));
-			Startup.Set(reporter, "m_screenshotImage", Startup.Add<RawImage>(content, "Screenshot"));
-			Startup.Set(reporter, "m_stat", Resources.Load<StatData>("Data/StatData/stat_crashes"));
-			go.SetActive(true);
+			CrashReporter reporter = UnityEngine.Object.FindObjectOfType<CrashReporter>();
+			GameObject content = reporter.transform.Find("Content").gameObject;
+			TMP_InputField email = content.transform.Find("Email").GetComponent<TMP_InputField>();
+			BugSplatApiClient client = reporter.GetComponent<BugSplatApiClient>();
 			Assert.False(content.activeSelf);
 
 			game.StartCoroutine(Crash());

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using Landetor.Example;
 using UnityEngine;
 using Xunit;
@@ -79,6 +80,43 @@ namespace Landetor.Tests
 			familiar.GetExtension<InventoryExt>().ChangeResource(xp, 40);
 			Assert.True(pet.IsMaxLevel);
 			Assert.Same(familiar, avatar.GetExtension<PetOwnerExt>().GetPet(bat));
+		}
+
+		[Fact]
+		public void TheSavedFamiliarIsRespawnedWithItsXPWhenARunContinues()
+		{
+			string data = TestGame.NewDataPath();
+			Directory.CreateDirectory(Path.Combine(data, "Saves"));
+			File.WriteAllText(Path.Combine(data, "Saves", "Save0.json"), "{ \"peonID\": \"pc-peon\", \"familiar\": \"4f2ebf67c2ab4103bba07ae33f8fce10\", "
+				+ "\"autoSaveData\": { \"seed\": 77, \"zone\": \"zone-lobby\", \"timer\": 12, \"hp\": 6, \"familiarXP\": [{ \"id\": \"4f2ebf67c2ab4103bba07ae33f8fce10\", \"xp\": 15 }] } }");
+			Scenes.Room("TitleRoom");
+			Game game = TestGame.Boot(data);
+			TestGame.RunUntil(() => game.Simulation.Zone.CurrentRoom != null && !game.Simulation.IsPaused);
+			Assert.True(GameData.Instance.Load(0));
+
+			game.Simulation.SpawnAvatars();
+			Entity familiar = game.Simulation.GetPlayerByIndex(0).Avatar.GetExtension<PetOwnerExt>().GetPet(PetOwnerExt.PetSlotType.Primary);
+			Assert.Same(Resources.Load<FamiliarData>("Data/Items/Familiars/Canary"), familiar.Data);
+			Assert.Equal(2, familiar.GetExtension<PetExt>().CurrentLevel);
+		}
+
+		[Fact]
+		public void TheRemainingBlueprintsRequirementCountsTheShippedBlueprintUntilItsPickupDiscoversTheRelic()
+		{
+			Kit.Boot();
+			var oneLeft = new List<Requirement> { new Requirement { type = Requirement.RequirementType.RemainingBlueprints, comparison = "==", value = 1 } };
+			ItemData masamune = Resources.Load<ItemData>("Data/Items/Relics/Masamune");
+			Assert.True(Requirement.CheckAll(oneLeft));
+
+			Entity avatar = Kit.SpawnAvatar(GameData.Instance.GoldResource, 0);
+			Entity blueprint = Kit.Spawn(GameData.Instance.BlueprintTemplate);
+			Assert.Same(masamune, blueprint.GetExtension<ItemExt>().Data);
+			Assert.True(blueprint.GetExtension<ItemExt>().Pickup(avatar, false, null));
+			TestGame.Frames(2);
+
+			Assert.False(Requirement.CheckAll(oneLeft));
+			Assert.Equal(0, GameData.Instance.GetRemainingBlueprintCount());
+			Assert.True(masamune.IsUnlocked);
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System.IO;
+using Landetor.Example;
 using UnityEngine;
 using Xunit;
 
@@ -89,6 +90,25 @@ namespace Landetor.Tests
 		}
 
 		[Fact]
+		public void ASaveMadeInTheLobbyContinuesWithItsGold()
+		{
+			string data = TestGame.NewDataPath();
+			Directory.CreateDirectory(Path.Combine(data, "Saves"));
+			File.WriteAllText(Path.Combine(data, "Saves", "Save0.json"),
+				"{ \"peonID\": \"pc-peon\", \"autoSaveData\": { \"seed\": 77, \"zone\": \"zone-lobby\", \"timer\": 12, \"hp\": 6, \"gold\": 55 } }");
+			Scenes.Room("TitleRoom");
+			Scenes.Room("LobbyRoom");
+			Game game = TestGame.Boot(data);
+			TestGame.RunUntil(() => game.Simulation.Zone.CurrentRoom != null && !game.Simulation.IsPaused);
+			Assert.True(GameData.Instance.Load(0));
+
+			Scenes.Load(game, game.StartingZone);
+			game.Simulation.SpawnAvatars();
+			InventoryExt inventory = game.Simulation.GetPlayerByIndex(0).Avatar.GetExtension<InventoryExt>();
+			Assert.Equal(55, inventory.GetResource(GameData.Instance.GoldResource));
+		}
+
+		[Fact]
 		public void AnAutoSaveIsKeptPerModeAndGameOverClearsThatModesOne()
 		{
 			Game game = Scenes.Boot();
@@ -99,8 +119,10 @@ namespace Landetor.Tests
 			TestGame.Frames(1);
 			InventoryExt inventory = game.Simulation.GetPlayerByIndex(0).Avatar.GetExtension<InventoryExt>();
 			inventory.SetResource(gameData.GoldResource, 42);
-			Scenes.Room("LobbyRoom");
-			Scenes.Load(game, game.StartingZone);
+			Scenes.Room("MineRoom");
+			ZoneData mine = Scenes.Zone("Mine", ZoneData.ZoneLayoutType.Fixed, new[] { "MineRoom" });
+			Startup.Set(mine, "m_loadBehavior", ZoneData.LoadBehaviorType.AutoSave);
+			Scenes.Load(game, mine);
 			Assert.Contains(Object.FindObjectsOfType<Popup>(), popup => popup.name.StartsWith("AutoSavePopup"));
 			game.Simulation.MasterSeed = 1234;
 			gameData.AutoSave(game.Simulation, Game.GameMode.Rogue);

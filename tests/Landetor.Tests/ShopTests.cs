@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 using Xunit;
 
 namespace Landetor.Tests
@@ -53,6 +54,24 @@ namespace Landetor.Tests
 			Assert.Equal(10, game.ResourceManager.GetModifiedCost(ref data, 10, ResourceManager.kEmpty));
 			game.ResourceManager.AddGlobalCostModifier(Kit.CostModifier("shop", gold, "=", 0));
 			Assert.True(cost.IsFree);
+		}
+
+		[Fact]
+		public void APricedItemShowsItsPriceTagWithoutAnError()
+		{
+			Kit.Boot();
+			List<string> errors = new List<string>();
+			Application.LogCallback onLog = (condition, stackTrace, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(condition); };
+			Application.logMessageReceived += onLog;
+			Entity template = Kit.ItemTemplate(Kit.Item("tagged-test", ItemData.ItemHint.Relic, Kit.Cost(GameData.Instance.GoldResource, 10)), CostExt.CostType.Purchase);
+			template.GetComponent<CostExt>().DecoratorBehavior = CostExt.DecoratorBehaviorType.Show;
+			Entity item = Kit.Spawn(template);
+			TestGame.Frames(90);
+			Application.logMessageReceived -= onLog;
+
+			Assert.Equal(1, Game.Instance.PopupManager.PopupCount(item, typeof(PricePopup)));
+			Assert.Contains("10", Game.Instance.PopupManager.GetComponentInChildren<PricePopup>().transform.Find("Cost").GetComponent<LocalizedText>().Text);
+			Assert.Empty(errors);
 		}
 	}
 }

@@ -107,6 +107,21 @@ namespace Landetor.Tests
 		}
 
 		[Fact]
+		public void TheCreditsButtonLoadsTheCreditsZone()
+		{
+			LayOutRooms();
+			Scenes.Room("CreditsRoom");
+			Game game = Scenes.Boot();
+			TestGame.RunUntil(() => Object.FindObjectOfType<TitlePopup>() != null, 120);
+			TitlePopup popup = Object.FindObjectOfType<TitlePopup>();
+			EventSystem.current.SetSelectedGameObject(popup.transform.Find("Buttons/Credits").gameObject);
+			Press(RewiredConsts.Action.menu_confirm);
+
+			RunUntilZone(game, GameData.Instance.GetZoneData("zone-credits"));
+			Assert.Equal("CreditsRoom", game.Simulation.Zone.CurrentRoom.name);
+		}
+
+		[Fact]
 		public void PlayWithASaveOpensTheSlotsAndTheChosenSlotContinuesItsAutoSave()
 		{
 			string data = TestGame.NewDataPath();
@@ -123,6 +138,7 @@ namespace Landetor.Tests
 			Assert.NotNull(play);
 			SaveSlotListItem slot = System.Array.Find(play.GetComponentsInChildren<SaveSlotListItem>(), s => s.SlotIndex == 1);
 			Assert.True(slot.SaveData.IsValid);
+			Assert.Equal("Credits", slot.transform.Find("Container/Content/Zone").GetComponent<LocalizedText>().Text);
 			EventSystem.current.SetSelectedGameObject(slot.gameObject);
 			Press(RewiredConsts.Action.menu_confirm);
 

@@ -128,6 +128,32 @@ namespace Landetor.Tests
 		}
 
 		[Fact]
+		public void ABindingSlotClickedOnTheOptionsScreenStartsARebindAndDefaultsPutsTheKeyBack()
+		{
+			Game game = BootToTitle();
+			OptionsPopup options = (OptionsPopup)game.PopupManager.CreatePopup(Resources.Load<Popup>("UI/Popups/Options/OptionsPopup"), null, Entity.kNone, Vector3.zero);
+			options.transform.Find("Tabs/Input").GetComponent<UIButton>().DoClick();
+			TestGame.Frames(1);
+
+			InputButton jump = Jump(options);
+			jump.GetComponent<EventTrigger>().OnPointerClick(new PointerEventData(EventSystem.current) { pointerPress = jump.gameObject });
+			Assert.NotNull(Object.FindObjectOfType<InputPopup>());
+			ReInput.controllers.Keyboard.SetButtonValue((int)KeyCode.K, true);
+			TestGame.Frames(2);
+			ReInput.controllers.Keyboard.SetButtonValue((int)KeyCode.K, false);
+			Assert.Equal("K", Jump(options).ActionElementMap.elementIdentifierName);
+
+			options.transform.Find("Pages/Input/Remapper/Defaults").GetComponent<UIButton>().DoClick();
+			TestGame.Frames(1);
+			Assert.Equal("Space", Jump(options).ActionElementMap.elementIdentifierName);
+		}
+
+		static InputButton Jump(OptionsPopup options)
+		{
+			return System.Array.Find(options.InputRemapper.GetComponentsInChildren<InputActionItem>(), item => item.Action.id == RewiredConsts.Action.jump).Buttons[0];
+		}
+
+		[Fact]
 		public void AKickerShowsItsTextAndClosesByItself()
 		{
 			Game game = BootToTitle();
@@ -168,6 +194,29 @@ namespace Landetor.Tests
 		}
 
 		[Fact]
+		public void TheBossBarFadesInAndTheFamiliarPanelShowsItsTooltipOnHover()
+		{
+			Game game = BootToTitle();
+			Entity boss = game.Simulation.SpawnEntity(Prefabs.Entity("Boss", AllianceManager.Team.Team2, typeof(HealthExt)), Vector3.zero, Quaternion.identity);
+			HPBar bar = game.Hud.ResourcePanel.BossHPBar;
+			game.BehaviorTreeRunner.Run(Prefabs.Tree(new ShowBossHP().With("m_target", boss).With("m_timed", false)), null, null);
+			Assert.True(bar.gameObject.activeSelf);
+			Assert.Equal(1f, bar.GetComponent<CanvasGroup>().alpha);
+
+			// The avatar brings the chosen familiar, which the familiar panel shows.
+			GameData.Instance.Load(0);
+			GameData.Instance.SetFamiliar(Resources.Load<FamiliarData>("Data/Items/Familiars/Canary"));
+			game.Hud.ResourcePanel.gameObject.SetActive(true);
+			game.Simulation.SpawnAvatars();
+			UITooltipable familiar = game.Hud.GetComponentInChildren<FamiliarPanel>().GetComponent<UITooltipable>();
+			familiar.OnPointerEnter(new PointerEventData(EventSystem.current));
+			Assert.NotNull(Object.FindObjectOfType<FamiliarTooltip>());
+			familiar.OnPointerExit(new PointerEventData(EventSystem.current));
+			TestGame.Frames(1);
+			Assert.Null(Object.FindObjectOfType<FamiliarTooltip>());
+		}
+
+		[Fact]
 		public void TheBookOpensOnlyOnceTheTomeIsUnlockedAndShowsTheChosenChapter()
 		{
 			Game game = BootToTitle();
@@ -184,11 +233,15 @@ namespace Landetor.Tests
 			BookPopup book = Object.FindObjectOfType<BookPopup>();
 			Assert.NotNull(book);
 			Assert.True(game.Simulation.IsPaused);
+			Assert.Equal(1f, book.transform.Find("Chapters/Player").GetComponent<CanvasGroup>().alpha);
 			Assert.Equal(GameData.Instance.PeonName, book.transform.Find("Chapters/Player/Name").GetComponent<LocalizedText>().Text);
 
 			book.transform.Find("Tabs/Bestiary").GetComponent<UIButton>().DoClick();
 			Assert.Equal(1f, book.transform.Find("Chapters/Bestiary").GetComponent<CanvasGroup>().alpha);
 			Assert.Equal(0f, book.transform.Find("Chapters/Player").GetComponent<CanvasGroup>().alpha);
+			EntityListItem[] enemies = book.transform.Find("Chapters/Bestiary/Scroll/Viewport/Content").GetComponentsInChildren<EntityListItem>();
+			Assert.Equal(new[] { "Goblin", "Bat" }, System.Array.ConvertAll(enemies, item => item.Data.name));
+			Assert.Equal("1", book.transform.Find("Chapters/Bestiary/Info/Number").GetComponent<LocalizedText>().Text);
 
 			Press(RewiredConsts.Action.system_select);
 			TestGame.RunUntil(() => Object.FindObjectOfType<BookPopup>() == null, 60);

@@ -108,7 +108,7 @@ namespace Landetor.Tests
 		}
 
 		[Fact]
-		public void TheCameraFollowsTheAvatarAcrossAWideRoomUpToItsEdge()
+		public void TheCameraFollowsTheAvatarAcrossAWideRoomUpToItsEdgeAndAShakeSurvivesTheFollow()
 		{
 			Game game = Scenes.Boot();
 			Scenes.Room("WideHall", build: root => Startup.Set(root.GetComponent<Room>(), "m_size", new Vector2(48, 18)));
@@ -123,6 +123,56 @@ namespace Landetor.Tests
 			avatar.transform.position = new Vector3(-20, 0, 2);
 			TestGame.Frames(1);
 			Assert.Equal(new Vector3(-8, 0, 0), camera.position);
+
+			// A shake moves the main camera under the rig, which keeps following.
+			game.Simulation.CameraController.Shake(1f, 0.5f);
+			TestGame.Frames(2);
+			Assert.Equal(new Vector3(-8, 0, 0), camera.position);
+			Assert.NotEqual(Vector3.zero, Camera.main.transform.localPosition);
+		}
+
+		[Fact]
+		public void ADoorMoveWithTheAvatarFinishesInTheNextRoom()
+		{
+			Game game = Scenes.Boot();
+			Scenes.Room("DoorHall");
+			Scenes.Room("DoorSide", new Vector2Int(1, 0));
+			Zone zone = Scenes.Load(game, Scenes.Zone("Doors", ZoneData.ZoneLayoutType.Fixed, new[] { "DoorHall", "DoorSide" }));
+			game.Simulation.SpawnAvatars();
+			TestGame.Frames(1);
+
+			zone.Move(Direction.East, Zone.RoomMoveType.Pan);
+			TestGame.RunUntil(() => !zone.MovingRooms, 120);
+			Assert.Same(zone.Rooms[1], zone.CurrentRoom);
+			Assert.False(game.Simulation.IsPaused);
+		}
+
+		[Fact]
+		public void AnEncounterSpawnsTheShippedEnemiesWhoCloseTheDoorsUntilTheyDie()
+		{
+			Game game = Scenes.Boot();
+			List<Entity> enemies = new List<Entity> { Resources.Load<Entity>("Entities/Dynamic/Enemies/Goblin"), Resources.Load<Entity>("Entities/Dynamic/Enemies/Bat") };
+			Scenes.Room("FoeHall", (root, encounter) => Startup.Set(encounter, "m_enemies", enemies));
+			Scenes.Room("FoeSide", new Vector2Int(1, 0));
+			List<SimulationEvent.EventType> events = Scenes.Record(game, SimulationEvent.EventType.DoorClosing, SimulationEvent.EventType.DoorOpening, SimulationEvent.EventType.EncounterEnd);
+			game.State = Game.GameState.Playing;
+			ZoneData data = Scenes.Zone("Foes", ZoneData.ZoneLayoutType.Fixed, new[] { "FoeHall", "FoeSide" }, (roomName, i) => Startup.Set(roomName, "m_difficulty", Room.DifficultyType.Hard));
+			Startup.Set(data, "m_enemyTypeCountWeights", new List<int> { 0, 0, 1 });
+			Zone zone = Scenes.Load(game, data);
+			TestGame.Frames(1);
+
+			List<Entity> foes = game.Simulation.Team2.ToList();
+			Assert.Equal(new[] { "Bat", "Goblin" }, foes.Select(foe => foe.Data.name).OrderBy(name => name));
+			Assert.Equal(Room.DoorStateType.Closed, zone.CurrentRoom.DoorState);
+			foreach (Entity foe in foes)
+			{
+				HealthExt health = foe.GetExtension<HealthExt>();
+				health.ChangeHP(null, null, HealthExt.DamageType.Direct, true, -health.MaxHP, out int result);
+			}
+			TestGame.RunUntil(() => events.Count == 3, 10);
+			Assert.Empty(game.Simulation.Team2);
+			Assert.Equal(Room.DoorStateType.Open, zone.CurrentRoom.DoorState);
+			Assert.Equal(new[] { SimulationEvent.EventType.DoorClosing, SimulationEvent.EventType.EncounterEnd, SimulationEvent.EventType.DoorOpening }, events);
 		}
 
 		static Vector2Int Step(Vector2Int position, Direction direction)

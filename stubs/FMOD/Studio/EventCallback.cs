@@ -1,4 +1,4 @@
-// Stand-in for FMOD.Studio's EVENT_CALLBACK delegate and TIMELINE_MARKER_PROPERTIES; the stand-in plays no timeline, so no callback is ever made.
+// Stand-in for FMOD.Studio's EVENT_CALLBACK delegate and TIMELINE_MARKER_PROPERTIES; the stand-in plays no timeline, so a callback is made only for a marker its caller fires (EventInstance.fireTimelineMarker).
 using System;
 using System.Runtime.InteropServices;
 

@@ -1,5 +1,7 @@
-// Stand-in for FMOD.Studio's EventInstance handle: plays no sound, but keeps what it is told (playing or stopped, paused, volume, parameters) and answers with it.
+// Stand-in for FMOD.Studio's EventInstance handle: plays no sound, but keeps what it is told (playing or stopped, paused, volume, parameters, callback) and answers with it; the timeline markers its caller fires go to the callback.
+using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 
 namespace FMOD.Studio
 {
@@ -16,6 +18,8 @@ namespace FMOD.Studio
 			public float volume = 1f;
 			public bool released;
 			public readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
+			public EVENT_CALLBACK callback;
+			public EVENT_CALLBACK_TYPE callbackMask;
 		}
 
 		private readonly State mState;
@@ -137,6 +141,51 @@ namespace FMOD.Studio
 			}
 			mState.parameters[name] = value;
 			return RESULT.OK;
+		}
+
+		/// <summary>
+		/// The callback is called for the types in the mask; a null callback removes it.
+		/// </summary>
+		public RESULT setCallback(EVENT_CALLBACK callback, EVENT_CALLBACK_TYPE callbackmask)
+		{
+			if (!isValid())
+			{
+				return RESULT.ERR_INVALID_HANDLE;
+			}
+			mState.callback = callback;
+			mState.callbackMask = callbackmask;
+			return RESULT.OK;
+		}
+
+		/// <summary>
+		/// The timeline reaches the named marker, as the audio engine would play it: the callback
+		/// set for TIMELINE_MARKER gets the marker's properties (at position 0) and its result is
+		/// returned. Nothing is called while the instance is stopped or paused (stand-in helper for
+		/// tests).
+		/// </summary>
+		public RESULT fireTimelineMarker(string name)
+		{
+			if (!isValid())
+			{
+				return RESULT.ERR_INVALID_HANDLE;
+			}
+			if (mState.callback == null || (mState.callbackMask & EVENT_CALLBACK_TYPE.TIMELINE_MARKER) == 0 || mState.playbackState != PLAYBACK_STATE.PLAYING || mState.paused)
+			{
+				return RESULT.OK;
+			}
+
+			IntPtr namePtr = Marshal.StringToCoTaskMemUTF8(name);
+			IntPtr parameters = Marshal.AllocHGlobal(Marshal.SizeOf<TIMELINE_MARKER_PROPERTIES>());
+			try
+			{
+				Marshal.StructureToPtr(new TIMELINE_MARKER_PROPERTIES { name = new StringWrapper(namePtr) }, parameters, false);
+				return mState.callback(EVENT_CALLBACK_TYPE.TIMELINE_MARKER, IntPtr.Zero, parameters);
+			}
+			finally
+			{
+				Marshal.FreeHGlobal(parameters);
+				Marshal.FreeCoTaskMem(namePtr);
+			}
 		}
 
 		/// <summary>

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Application: paths under Host.DataPath, version, Quit (ends the host's frame loop), logMessageReceived (every Debug.Log*); OpenURL opens nothing.
+// Stand-in for UnityEngine.Application: paths under Host.DataPath, version, Quit (ends the host's frame loop), logMessageReceived (every Debug.Log*; an exception in a callback is logged to the console and goes no further); OpenURL opens nothing.
+using System;
 using System.IO;
 
 namespace UnityEngine
@@ -20,9 +21,20 @@ namespace UnityEngine
 		/// <summary>Every Debug.Log* message, as it is logged.</summary>
 		public static event LogCallback logMessageReceived;
 
+		/// <summary>
+		/// An exception thrown by a callback is written to the console, as Debug.LogException
+		/// writes it, and goes no further.
+		/// </summary>
 		internal static void SendLog(string condition, string stackTrace, LogType type)
 		{
-			logMessageReceived?.Invoke(condition, stackTrace, type);
+			try
+			{
+				logMessageReceived?.Invoke(condition, stackTrace, type);
+			}
+			catch (Exception e)
+			{
+				Console.Error.WriteLine("Exception: " + e);
+			}
 		}
 
 		public static bool isPlaying { get { return true; } }

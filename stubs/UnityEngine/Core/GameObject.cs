@@ -217,6 +217,10 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>
+		/// This object is always searched; a child (with everything under it) only when it is
+		/// active itself or includeInactive is set.
+		/// </summary>
 		public T GetComponentInChildren<T>(bool includeInactive = false)
 		{
 			return FindInChildren<T>(this, includeInactive);
@@ -224,8 +228,6 @@ namespace UnityEngine
 
 		static T FindInChildren<T>(GameObject go, bool includeInactive)
 		{
-			if (!includeInactive && !go.activeInHierarchy)
-				return default;
 			foreach (var component in go.mComponents)
 			{
 				if (component is T found)
@@ -233,6 +235,8 @@ namespace UnityEngine
 			}
 			foreach (var child in go.mTransform.mChildren)
 			{
+				if (!includeInactive && !child.mGameObject.mActiveSelf)
+					continue;
 				var found = FindInChildren<T>(child.mGameObject, includeInactive);
 				if (found != null)
 					return found;
@@ -240,6 +244,10 @@ namespace UnityEngine
 			return default;
 		}
 
+		/// <summary>
+		/// This object is always searched; a child (with everything under it) only when it is
+		/// active itself or includeInactive is set.
+		/// </summary>
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
 			var results = new List<T>();
@@ -260,15 +268,16 @@ namespace UnityEngine
 
 		static void CollectInChildren<T>(GameObject go, bool includeInactive, List<T> results)
 		{
-			if (!includeInactive && !go.activeInHierarchy)
-				return;
 			foreach (var component in go.mComponents)
 			{
 				if (component is T found)
 					results.Add(found);
 			}
 			foreach (var child in go.mTransform.mChildren)
-				CollectInChildren(child.mGameObject, includeInactive, results);
+			{
+				if (includeInactive || child.mGameObject.mActiveSelf)
+					CollectInChildren(child.mGameObject, includeInactive, results);
+			}
 		}
 
 		public T GetComponentInParent<T>(bool includeInactive = false)

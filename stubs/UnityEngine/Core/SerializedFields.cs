@@ -79,6 +79,9 @@ namespace UnityEngine
 				return !field.FieldType.IsValueType && !typeof(Object).IsAssignableFrom(field.FieldType);
 			if (!field.IsPublic && !field.IsDefined(typeof(SerializeField), true))
 				return false;
+			// A task's field of the abstract SharedVariable holds the class its value names with "$type", as Behavior Designer's own serializer keeps it.
+			if (field.FieldType == typeof(BehaviorDesigner.Runtime.SharedVariable))
+				return true;
 			return IsSerializableType(field.FieldType);
 		}
 
