@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using Landetor.Example;
@@ -8,9 +9,17 @@ using Xunit;
 
 namespace Landetor.Tests
 {
-	public class TitleTests
+	public class TitleTests : IDisposable
 	{
 		const int kMarkerCount = 3;
+
+		/// <summary>
+		/// The scenes outlive a test: the next test's title room is a plain one again.
+		/// </summary>
+		public void Dispose()
+		{
+			Scenes.Room("TitleRoom");
+		}
 
 		/// <summary>
 		/// The title room as its scene holds it: the title encounter with its popups, the peon line's
