@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using Landetor.Example;
@@ -9,7 +8,7 @@ using Xunit;
 
 namespace Landetor.Tests
 {
-	public class TitleTests : IDisposable
+	public class TitleTests : System.IDisposable
 	{
 		const int kMarkerCount = 3;
 
