@@ -257,9 +257,6 @@ namespace Landetor.Tests
 					new DamageTarget().Ref("m_source", "Self").Ref("m_target", "Target").With("m_addVariance", false)
 						.With("m_data.category", DamageExt.DamageCategory.Custom).With("m_data.customAmount", 3).With("m_data.customType", DamageType.Fire)
 				}.Ref("m_target", "Self").Ref("m_sourceOutput", "Target").Ref("m_positionOutput", "Position")));
-				// Held inactive in its scene, as the RoomManager holds the template, so the hazard's
-				// grid runs no Update before Room.Setup initializes it.
-				root.SetActive(false);
 			});
 			Zone zone = Scenes.Load(game, Scenes.Zone("Embers", ZoneData.ZoneLayoutType.Fixed, new[] { "EmberRoom" }));
 			Assert.Single(zone.CurrentRoom.Hazards);

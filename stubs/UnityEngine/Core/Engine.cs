@@ -479,7 +479,6 @@ namespace UnityEngine
 			Time.sDeltaTime = deltaTime * Time.sTimeScale;
 			Time.sTime += Time.sDeltaTime;
 
-			ProcessSceneOps();
 			RunStarts();
 			while (Time.sFixedTime + Time.sFixedDeltaTime <= Time.sTime + 1e-5f)
 			{
@@ -497,6 +496,9 @@ namespace UnityEngine
 			}
 			RunStarts();
 			RunMessage(m => m.Update);
+			// A scene load is done before the coroutines that wait for it go on, so they see its
+			// objects awake but before their first Start or Update.
+			ProcessSceneOps();
 			CoroutineRunner.Step();
 			RunMessage(m => m.LateUpdate);
 			CoroutineRunner.StepEndOfFrame();
