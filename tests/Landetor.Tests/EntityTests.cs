@@ -80,14 +80,10 @@ namespace Landetor.Tests
 			TalkPopup popup = game.PopupManager.GetComponentInChildren<TalkPopup>();
 			Assert.NotNull(popup);
 
-			Rewired.Player input = game.Simulation.Players[0].Input;
 			for (int i = 0; i < 2; i++)
 			{
 				Assert.Equal(0, GameData.Instance.GetUpgradeValue("priest_talked"));
-				input.SetButton(RewiredConsts.Action.menu_confirm, true);
-				TestGame.Frames(1);
-				input.SetButton(RewiredConsts.Action.menu_confirm, false);
-				TestGame.Frames(1);
+				TestGame.Press(RewiredConsts.Action.menu_confirm);
 			}
 			Assert.True(popup.IsDone);
 			Assert.Equal(1, GameData.Instance.GetUpgradeValue("priest_talked"));
@@ -112,20 +108,12 @@ namespace Landetor.Tests
 			TestGame.Frames(1);
 			Assert.NotNull(game.PopupManager.GetComponentInChildren<NotePopup>());
 
-			Rewired.Player input = game.Simulation.Players[0].Input;
-			void Confirm()
-			{
-				input.SetButton(RewiredConsts.Action.menu_confirm, true);
-				TestGame.Frames(1);
-				input.SetButton(RewiredConsts.Action.menu_confirm, false);
-				TestGame.Frames(1);
-			}
-			Confirm();
-			Confirm();
+			TestGame.Press(RewiredConsts.Action.menu_confirm);
+			TestGame.Press(RewiredConsts.Action.menu_confirm);
 			TestGame.RunUntil(() => game.PopupManager.GetComponentInChildren<TalkPopup>() != null, 10);
 			TestGame.Frames(1);
 			Assert.True(game.PopupManager.GetComponentInChildren<TalkPopup>().IsWaitingForAnswer);
-			Confirm();
+			TestGame.Press(RewiredConsts.Action.menu_confirm);
 			TestGame.Frames(1);
 			Assert.Equal(1, GameData.Instance.GetUpgradeValue("priest_answered"));
 		}

@@ -1,6 +1,5 @@
 using System.Linq;
 using Landetor.Example;
-using Rewired;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -9,15 +8,6 @@ namespace Landetor.Tests
 {
 	public class GameOverTests
 	{
-		static void Press(int action)
-		{
-			Player player = ReInput.players.GetPlayer(0);
-			player.SetButton(action, true);
-			TestGame.Frames(1);
-			player.SetButton(action, false);
-			TestGame.Frames(1);
-		}
-
 		[Fact]
 		public void ALossDropsTheRelicsShowsTheStatsAndItsConfirmRestartsInTheStartingZone()
 		{
@@ -48,9 +38,9 @@ namespace Landetor.Tests
 			Assert.False(content.activeSelf);
 
 			// The first confirm reveals the run's lists, the second confirms.
-			Press(RewiredConsts.Action.menu_confirm);
+			TestGame.Press(RewiredConsts.Action.menu_confirm);
 			Assert.True(content.activeSelf);
-			Press(RewiredConsts.Action.menu_confirm);
+			TestGame.Press(RewiredConsts.Action.menu_confirm);
 			Assert.Equal(Popup.ConfirmHint, stats.Hint);
 
 			TestGame.RunUntil(() => game.Simulation.Zone.Data == game.StartingZone && game.Simulation.Zone.CurrentRoom != null && !game.Simulation.IsPaused, 600);

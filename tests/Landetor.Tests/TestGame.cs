@@ -50,6 +50,18 @@ namespace Landetor.Tests
 			}
 		}
 
+		/// <summary>
+		/// A press and a release of a Rewired action on player 0, a frame each, as the input contexts read it.
+		/// </summary>
+		public static void Press(int action)
+		{
+			Rewired.Player player = Rewired.ReInput.players.GetPlayer(0);
+			player.SetButton(action, true);
+			Frames(1);
+			player.SetButton(action, false);
+			Frames(1);
+		}
+
 		public static void Quit()
 		{
 			Application.Quit();

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using Landetor.Example;
-using Rewired;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -68,15 +67,6 @@ namespace Landetor.Tests
 			Scenes.Room("LobbyRoom");
 		}
 
-		static void Press(int action)
-		{
-			Player player = ReInput.players.GetPlayer(0);
-			player.SetButton(action, true);
-			TestGame.Frames(1);
-			player.SetButton(action, false);
-			TestGame.Frames(1);
-		}
-
 		/// <summary>
 		/// Waits for the title popup and confirms its Play button.
 		/// </summary>
@@ -85,7 +75,7 @@ namespace Landetor.Tests
 			TestGame.RunUntil(() => Object.FindObjectOfType<TitlePopup>() != null, 120);
 			TitlePopup popup = Object.FindObjectOfType<TitlePopup>();
 			EventSystem.current.SetSelectedGameObject(popup.transform.Find("Buttons/Play").gameObject);
-			Press(RewiredConsts.Action.menu_confirm);
+			TestGame.Press(RewiredConsts.Action.menu_confirm);
 		}
 
 		static void RunUntilZone(Game game, ZoneData zone)
@@ -123,7 +113,7 @@ namespace Landetor.Tests
 			TestGame.RunUntil(() => Object.FindObjectOfType<TitlePopup>() != null, 120);
 			TitlePopup popup = Object.FindObjectOfType<TitlePopup>();
 			EventSystem.current.SetSelectedGameObject(popup.transform.Find("Buttons/Credits").gameObject);
-			Press(RewiredConsts.Action.menu_confirm);
+			TestGame.Press(RewiredConsts.Action.menu_confirm);
 
 			RunUntilZone(game, GameData.Instance.GetZoneData("zone-credits"));
 			Assert.Equal("CreditsRoom", game.Simulation.Zone.CurrentRoom.name);
@@ -148,7 +138,7 @@ namespace Landetor.Tests
 			Assert.True(slot.SaveData.IsValid);
 			Assert.Equal("Credits", slot.transform.Find("Container/Content/Zone").GetComponent<LocalizedText>().Text);
 			EventSystem.current.SetSelectedGameObject(slot.gameObject);
-			Press(RewiredConsts.Action.menu_confirm);
+			TestGame.Press(RewiredConsts.Action.menu_confirm);
 
 			ZoneData credits = GameData.Instance.GetZoneData("zone-credits");
 			RunUntilZone(game, credits);

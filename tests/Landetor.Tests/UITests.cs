@@ -25,18 +25,6 @@ namespace Landetor.Tests
 			return game;
 		}
 
-		/// <summary>
-		/// A press and a release of a Rewired action on player 0, a frame each, as the input contexts read it.
-		/// </summary>
-		static void Press(int action)
-		{
-			Player player = ReInput.players.GetPlayer(0);
-			player.SetButton(action, true);
-			TestGame.Frames(1);
-			player.SetButton(action, false);
-			TestGame.Frames(1);
-		}
-
 		static void Select(Component popup, string path)
 		{
 			EventSystem.current.SetSelectedGameObject(popup.transform.Find(path).gameObject);
@@ -55,19 +43,19 @@ namespace Landetor.Tests
 			game.Simulation.RegisterEvent(SimulationEvent.EventType.GameOver, e => gameOver = true);
 
 			Assert.False(game.Simulation.IsPaused);
-			Press(RewiredConsts.Action.system_start);
+			TestGame.Press(RewiredConsts.Action.system_start);
 			PausePopup pause = Object.FindObjectOfType<PausePopup>();
 			Assert.NotNull(pause);
 			Assert.True(game.Simulation.IsPaused);
 
 			Select(pause, "Buttons/GiveUp");
-			Press(RewiredConsts.Action.menu_confirm);
+			TestGame.Press(RewiredConsts.Action.menu_confirm);
 			ConfirmationPopup confirmation = Object.FindObjectOfType<ConfirmationPopup>();
 			Assert.NotNull(confirmation);
 			Assert.Equal(Game.GameState.Playing, game.State);
 
 			Select(confirmation, "Confirm");
-			Press(RewiredConsts.Action.menu_confirm);
+			TestGame.Press(RewiredConsts.Action.menu_confirm);
 
 			Assert.Equal(Game.GameState.GameOver, game.State);
 			Assert.True(gameOver);
@@ -87,17 +75,17 @@ namespace Landetor.Tests
 			Assert.True(slot.SaveData.IsValid);
 
 			EventSystem.current.SetSelectedGameObject(slot.gameObject);
-			Press(RewiredConsts.Action.interact);
+			TestGame.Press(RewiredConsts.Action.interact);
 			Assert.NotNull(Object.FindObjectOfType<ConfirmationPopup>());
-			Press(RewiredConsts.Action.menu_cancel);
+			TestGame.Press(RewiredConsts.Action.menu_cancel);
 			TestGame.RunUntil(() => Object.FindObjectOfType<ConfirmationPopup>() == null, 60);
 			Assert.True(File.Exists(file));
 
 			EventSystem.current.SetSelectedGameObject(slot.gameObject);
-			Press(RewiredConsts.Action.interact);
+			TestGame.Press(RewiredConsts.Action.interact);
 			ConfirmationPopup confirmation = Object.FindObjectOfType<ConfirmationPopup>();
 			Select(confirmation, "Confirm");
-			Press(RewiredConsts.Action.menu_confirm);
+			TestGame.Press(RewiredConsts.Action.menu_confirm);
 			Assert.False(File.Exists(file));
 			Assert.False(GameData.Instance.GetSaveData(1).IsValid);
 		}
@@ -109,7 +97,7 @@ namespace Landetor.Tests
 			Game game = BootToTitle(data);
 			game.Hud.ShowPausePopup(Entity.kNone);
 			Select(Object.FindObjectOfType<PausePopup>(), "Buttons/Options");
-			Press(RewiredConsts.Action.menu_confirm);
+			TestGame.Press(RewiredConsts.Action.menu_confirm);
 			OptionsPopup options = Object.FindObjectOfType<OptionsPopup>();
 
 			options.transform.Find("Tabs/Audio").GetComponent<UIButton>().DoClick();
@@ -224,12 +212,12 @@ namespace Landetor.Tests
 			player.SpawnAvatar(Vector3.zero, new SharedEntity());
 			player.EnableInput();
 
-			Press(RewiredConsts.Action.system_select);
+			TestGame.Press(RewiredConsts.Action.system_select);
 			Assert.Null(Object.FindObjectOfType<BookPopup>());
 
 			GameData.Instance.SetUpgradeValue(Upgrade.tome_unlocked, 1);
 			Assert.False(game.Simulation.IsPaused);
-			Press(RewiredConsts.Action.system_select);
+			TestGame.Press(RewiredConsts.Action.system_select);
 			BookPopup book = Object.FindObjectOfType<BookPopup>();
 			Assert.NotNull(book);
 			Assert.True(game.Simulation.IsPaused);
@@ -243,7 +231,7 @@ namespace Landetor.Tests
 			Assert.Equal(new[] { "Goblin", "Bat" }, System.Array.ConvertAll(enemies, item => item.Data.name));
 			Assert.Equal("1", book.transform.Find("Chapters/Bestiary/Info/Number").GetComponent<LocalizedText>().Text);
 
-			Press(RewiredConsts.Action.system_select);
+			TestGame.Press(RewiredConsts.Action.system_select);
 			TestGame.RunUntil(() => Object.FindObjectOfType<BookPopup>() == null, 60);
 			Assert.False(game.Simulation.IsPaused);
 		}

@@ -126,7 +126,6 @@ namespace UnityEngine.Events
 		{
 			return mListeners == null || mListeners.Count == 0 ? Array.Empty<Delegate>() : mListeners.ToArray();
 		}
-
 	}
 
 	[Serializable]
