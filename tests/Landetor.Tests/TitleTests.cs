@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using BehaviorDesigner.Runtime;
 using Landetor.Example;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -145,6 +146,49 @@ namespace Landetor.Tests
 			Assert.Same(GameData.Instance.GetSaveData(1), GameData.Instance.ActiveSaveData);
 			Assert.Equal(4242, game.Simulation.MasterSeed);
 			Assert.NotNull(game.Simulation.GetPlayerByIndex(0).Avatar);
+		}
+
+		[Fact]
+		public void ARunThatEntersTheFirstMineFloorAutoSavesThereAndItsSlotContinuesThere()
+		{
+			string data = TestGame.NewDataPath();
+			LayOutRooms();
+			foreach (string room in new[] { "MineEntrance", "MineTunnel", "MineShaft" })
+			{
+				Scenes.Room(room);
+			}
+			Game game = TestGame.Boot(data);
+			RunUntilZone(game, game.TitleZone);
+			PressPlay();
+			RunUntilZone(game, game.StartingZone);
+			game.Simulation.SpawnAvatars();
+			Entity avatar = game.Simulation.GetPlayerByIndex(0).Avatar;
+			avatar.GetExtension<InventoryExt>().SetResource(GameData.Instance.GoldResource, 42);
+			HealthExt health = avatar.GetExtension<HealthExt>();
+			health.ChangeHP(null, null, HealthExt.DamageType.Direct, true, -1, out int result);
+			int hp = health.CurrentHP;
+			Assert.True(hp < health.MaxHP);
+
+			// The lobby's NextZone portal leads to the first mine floor, which autosaves on its load.
+			Entity prefab = Prefabs.Entity("Portal", AllianceManager.Team.Team3, typeof(PortalExt));
+			prefab.GetExtension<PortalExt>().Type = PortalExt.PortalType.NextZone;
+			Entity portal = game.Simulation.SpawnEntity(prefab, Vector3.zero, Quaternion.identity);
+			game.BehaviorTreeRunner.Run(Prefabs.Tree(new DoPortal().Ref("m_target", "Self")), portal, avatar);
+			ZoneData mine = GameData.Instance.GetZoneData("zone-mine-1");
+			RunUntilZone(game, mine);
+			Assert.Contains(Object.FindObjectsOfType<Popup>(), popup => popup.name.StartsWith("AutoSavePopup"));
+			Assert.Equal("zone-mine-1", GameData.Instance.ActiveSaveData.AutoSaveData.zone);
+
+			game = TestGame.Boot(data);
+			RunUntilZone(game, game.TitleZone);
+			PressPlay();
+			SaveSlotListItem slot = System.Array.Find(Object.FindObjectOfType<PlayPopup>().GetComponentsInChildren<SaveSlotListItem>(), s => s.SlotIndex == 0);
+			EventSystem.current.SetSelectedGameObject(slot.gameObject);
+			TestGame.Press(RewiredConsts.Action.menu_confirm);
+			RunUntilZone(game, GameData.Instance.GetZoneData("zone-mine-1"));
+			avatar = game.Simulation.GetPlayerByIndex(0).Avatar;
+			Assert.Equal(42, avatar.GetExtension<InventoryExt>().GetResource(GameData.Instance.GoldResource));
+			Assert.Equal(hp, avatar.GetExtension<HealthExt>().CurrentHP);
 		}
 	}
 }

@@ -175,6 +175,26 @@ namespace Landetor.Tests
 			Assert.Equal(new[] { SimulationEvent.EventType.DoorClosing, SimulationEvent.EventType.EncounterEnd, SimulationEvent.EventType.DoorOpening }, events);
 		}
 
+		[Fact]
+		public void AnOtherMineFloorWithNoNextZoneSetPicksTheShippedFloorAfterItInTheSeedsGroup()
+		{
+			Game game = Scenes.Boot();
+			ZoneData first = Resources.Load<ZoneData>("Data/ZoneData/OtherMine/OtherMine1");
+			HashSet<string> picked = new HashSet<string>();
+			for (int seed = 0; seed < 8; seed++)
+			{
+				game.Simulation.MasterSeed = seed;
+				ZoneData next = first.NextZone;
+				Assert.Equal(next.guid, first.NextZone.guid);
+				Assert.Equal(Game.GameMode.Rogue, next.Mode);
+				Assert.Equal(first.ZoneNumber + 1, next.ZoneNumber);
+				Assert.Equal(first.FloorNumber + 1, next.FloorNumber);
+				Assert.NotNull(GameData.Instance.GetZoneData(next.guid));
+				picked.Add(next.guid);
+			}
+			Assert.True(picked.Count > 1);
+		}
+
 		static Vector2Int Step(Vector2Int position, Direction direction)
 		{
 			switch (direction)
