@@ -235,5 +235,60 @@ namespace Landetor.Tests
 			TestGame.RunUntil(() => Object.FindObjectOfType<BookPopup>() == null, 60);
 			Assert.False(game.Simulation.IsPaused);
 		}
+
+		[Fact]
+		public void ZoomMapExpandsAndShrinksTheMinimapWithNoToggleSoundSet()
+		{
+			Game game = BootToTitle();
+			SimulationPlayer player = game.Simulation.GetPlayerByIndex(0);
+			player.SpawnAvatar(Vector3.zero, new SharedEntity());
+			player.EnableInput();
+
+			TestGame.Press(RewiredConsts.Action.zoom_map);
+			Assert.Equal(MiniMap.ModeType.Expanded, game.Hud.MiniMap.Mode);
+			TestGame.Press(RewiredConsts.Action.zoom_map);
+			Assert.Equal(MiniMap.ModeType.Normal, game.Hud.MiniMap.Mode);
+			Assert.False(game == null);
+		}
+
+		[Fact]
+		public void TheChaosWheelPausesWhileItSpinsAndClosesWithAResult()
+		{
+			Game game = BootToTitle();
+			GameData.Instance.Load(0);
+			GameData.Instance.SetFamiliar(Resources.Load<FamiliarData>("Data/Items/Familiars/Canary"));
+			game.Simulation.SpawnAvatars();
+			Entity canary = game.Simulation.GetPlayerByIndex(0).Avatar.GetExtension<PetOwnerExt>().GetPet(PetOwnerExt.PetSlotType.Primary);
+			Popup chaos = game.PopupManager.CreatePopup(Resources.Load<Popup>("UI/Popups/Chaos/ChaosPopup"), canary, Entity.kNone, Vector3.zero);
+			string result = null;
+			chaos.RegisterEvent(UIEvent.EventType.Closed, closed => result = chaos.Hint);
+
+			Assert.True(game.Simulation.IsPaused);
+			TestGame.RunUntil(() => chaos == null, 600);
+			Assert.Contains(result, new[] { "chaos_white", "chaos_green", "chaos_blue", "chaos_red", "chaos_black" });
+			Assert.False(game.Simulation.IsPaused);
+		}
+
+		[Fact]
+		public void InteractAtAPromptPromptsTheInteractable()
+		{
+			Game game = BootToTitle();
+			SimulationPlayer player = game.Simulation.GetPlayerByIndex(0);
+			player.SpawnAvatar(Vector3.zero, new SharedEntity());
+			player.EnableInput();
+			Entity prefab = Prefabs.Entity("Sign", AllianceManager.Team.Team3, typeof(InteractableExt), typeof(BasicPromptContext));
+			Startup.Set(prefab.GetComponent<BasicPromptContext>(), "m_promptPopup", Resources.Load<Popup>("UI/Popups/Prompt/PromptPopup"));
+			LocID text = "PROMPT_TEST";
+			Startup.Set(prefab.GetComponent<BasicPromptContext>(), "m_locID", text);
+			Entity sign = game.Simulation.SpawnEntity(prefab, Vector3.right, Quaternion.identity);
+			bool prompted = false;
+			sign.RegisterEvent(EntityEvent.EventType.Prompted, (target, entityEvent) => prompted = true);
+
+			sign.GetExtension<InteractableExt>().Interact(player.Avatar, InteractableExt.InteractionState.Interact);
+			Prompt prompt = Object.FindObjectOfType<Prompt>();
+			Assert.True(prompt.GetComponentInChildren<LocalizedText>().LocID == text);
+			TestGame.Press(RewiredConsts.Action.interact);
+			Assert.True(prompted);
+		}
 	}
 }

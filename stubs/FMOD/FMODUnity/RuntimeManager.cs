@@ -43,11 +43,14 @@ namespace FMODUnity
 		}
 
 		/// <summary>
-		/// Nothing is heard. Throws EventNotFoundException for an empty path.
+		/// Nothing is heard. An empty path, which names no event, logs a warning and plays nothing.
 		/// </summary>
 		public static void PlayOneShot(string path, Vector3 position)
 		{
-			CheckPath(path);
+			if (string.IsNullOrEmpty(path))
+			{
+				Debug.LogWarning("[FMOD] Event not found: " + path);
+			}
 		}
 
 		private static void CheckPath(string path)
