@@ -267,6 +267,41 @@ namespace Landetor.Tests
 			Assert.Equal(7, health.CurrentHP);
 		}
 
+		[Fact]
+		public void PressingJumpLiftsTheAvatarOffTheGround()
+		{
+			Game game = Scenes.Boot();
+			game.Simulation.SpawnAvatars();
+			SimulationPlayer player = game.Simulation.GetPlayerByIndex(0);
+			player.EnableInput();
+			List<EntityEvent.EventType> jumps = Record(player.Avatar, EntityEvent.EventType.Jumps);
+
+			TestGame.Press(RewiredConsts.Action.jump);
+			ColliderExt collider = player.Avatar.GetExtension<ColliderExt>();
+			Assert.Single(jumps);
+			Assert.False(collider.IsGrounded);
+			Assert.True(collider.Velocity.y > 0f);
+		}
+
+		[Fact]
+		public void PressingBombSpendsABombWhoseBlastHurtsAnEnemyInRange()
+		{
+			Game game = Scenes.Boot();
+			game.Simulation.SpawnAvatars();
+			SimulationPlayer player = game.Simulation.GetPlayerByIndex(0);
+			player.EnableInput();
+			InventoryExt inventory = player.Avatar.GetExtension<InventoryExt>();
+			inventory.ChangeResource(GameData.Instance.BombResource, 1);
+			Entity goblin = game.Simulation.SpawnEntity(Resources.Load<Entity>("Entities/Dynamic/Enemies/Goblin"), player.Avatar.Position + new Vector3(2f, 0f, 0f), Quaternion.identity);
+
+			Assert.Same(Resources.Load<ItemData>("Data/Items/Bomb"), game.Hud.GetComponentInChildren<BombPanel>(true).Data);
+
+			TestGame.Press(RewiredConsts.Action.bomb);
+			Assert.Equal(0, inventory.GetResource(GameData.Instance.BombResource));
+			Assert.True(goblin.Alive);
+			TestGame.RunUntil(() => !goblin.Alive, 120);
+		}
+
 		/// <summary>
 		/// A Team2 prefab with health (max HP as given) and the extensions named.
 		/// </summary>

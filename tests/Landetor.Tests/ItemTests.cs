@@ -116,7 +116,7 @@ namespace Landetor.Tests
 		public void ThePrayerRingOffersTheShippedBlessingsBesidePenanceAndPenanceLiftsACurse()
 		{
 			Game game = Kit.Boot();
-			Entity avatar = Kit.SpawnAvatar(GameData.Instance.GoldResource, 0);
+			Entity avatar = Kit.SpawnAvatar(GameData.Instance.GoldResource, 100);
 			HealthExt health = avatar.GetExtension<HealthExt>();
 			Assert.True(health.AddRandomCurse(HealthExt.CurseType.Minor, avatar));
 			Entity shrine = Kit.Spawn(Kit.Entity(Kit.Prefab("Shrine"), "shrine-test"));
@@ -141,6 +141,7 @@ namespace Landetor.Tests
 			TestGame.Frames(2);
 
 			Assert.Equal("Penance", popup.Blessing.name);
+			Assert.Equal(0, avatar.GetExtension<InventoryExt>().GetResource(GameData.Instance.GoldResource));
 			Assert.Equal(0, health.CurseCount);
 			Assert.Equal(1f, health.DamageAmp);
 			Assert.Contains(game.Simulation.Items, item => item.GetExtension<ItemExt>().Data.name == "Frailty");
@@ -148,36 +149,30 @@ namespace Landetor.Tests
 		}
 
 		[Fact]
-		public void TheAltarRelicAndTheRelicsThatComboIntoItCountAsDroppedWhenTheAvatarSpawns()
+		public void TheAltarRelicAndTheShippedRelicsThatComboIntoItCountAsDroppedWhenTheAvatarSpawns()
 		{
 			Game game = Kit.Boot();
-			ItemData crown = Kit.Item("crown-test", ItemData.ItemHint.Relic);
-			ItemData half = Kit.Item("half-crown-test", ItemData.ItemHint.Relic);
-			ItemData ring = Kit.Item("ring-test", ItemData.ItemHint.Relic);
-			Startup.Set(half, "m_comboPiece", ring);
-			Startup.Set(half, "m_comboResult", crown);
-			foreach (ItemData relic in new[] { crown, half, ring })
-			{
-				Startup.Set(relic, "m_maxDropCount", 1);
-				GameData.Instance.Items.Add(relic);
-				GameData.Instance.RelicCollection.Add(relic);
-			}
-			GameData.Instance.SetAltarItem(crown);
+			GameData.Instance.Load(0);
+			ItemData gift = Resources.Load<ItemData>("Data/Items/Relics/PilfersGift");
+			ItemData masamune = Resources.Load<ItemData>("Data/Items/Relics/Masamune");
+			ItemData blade = Resources.Load<ItemData>("Data/Items/Relics/PilfersBlade");
+			GameData.Instance.SetAltarItem(gift.ComboResult);
 
 			game.Simulation.SpawnAvatars();
 
 			Assert.NotNull(game.Simulation.GetPlayerByIndex(0).Avatar);
-			Assert.Equal(1, half.DropCount);
-			Assert.False(crown.CanDrop(out ItemData.DropResult result));
+			Assert.Equal(1, blade.DropCount);
+			Assert.Equal(1, masamune.DropCount);
+			Assert.False(gift.CanDrop(out ItemData.DropResult result));
 			Assert.Equal(ItemData.DropResult.LimitReached, result);
-			Assert.True(ring.CanDrop(out result));
 		}
 
 		[Fact]
-		public void AnAltarChoiceOpensItsPopupOnTheAvatarsRelicsAndItsTargetChoosesTheRelicShown()
+		public void AnAltarChoiceOpensItsPopupOnTheAvatarsRelicsNamesTheirSlotAndItsTargetChoosesTheRelicShown()
 		{
 			Game game = Kit.Boot();
 			ItemData idol = Kit.Item("idol-test", ItemData.ItemHint.Relic);
+			Startup.Set(idol, "m_slot", InventoryExt.slot_relic);
 			Entity avatar = Kit.SpawnAvatar(GameData.Instance.GoldResource, 0);
 			avatar.GetExtension<HealthExt>().AddStatusEffect(Kit.StatusEffect(idol).GetComponent<StatusEffectExt>(), new StatusEffectExt.StatusEffectData(), avatar);
 			var choice = Kit.Tree("Altar", new ChooseItem().Ref("m_avatar", "Target").With("m_forAltar", true).With("m_costModifierKey", "").Ref("m_itemOputput", "Chosen"));
@@ -186,6 +181,7 @@ namespace Landetor.Tests
 
 			ChooseItemPopup popup = Object.FindObjectOfType<ChooseItemPopup>();
 			TestGame.RunUntil(() => popup.Ready, 60);
+			Assert.Equal("Relic", popup.transform.Find("Content/Slot").GetComponent<LocalizedText>().Text);
 			popup.transform.Find("Target").GetComponent<UIButton>().DoClick();
 			Assert.Same(idol, popup.Item);
 			Assert.Equal(Popup.ConfirmHint, popup.Hint);
@@ -206,6 +202,24 @@ namespace Landetor.Tests
 			Assert.Equal(1, avatar.GetItemCount(ItemData.ItemHint.Relic));
 			Assert.Equal(25, avatar.GetExtension<InventoryExt>().GoldKeepPercent);
 			Assert.False(relic.IsValid);
+		}
+
+		[Fact]
+		public void APickedUpBlueprintIsGoneAndLeavesTheRelicItPlansUnheld()
+		{
+			Kit.Boot();
+			GameData.Instance.Load(0);
+			Entity avatar = Kit.SpawnAvatar(GameData.Instance.GoldResource, 0);
+			Entity blueprint = Kit.Spawn(GameData.Instance.BlueprintTemplate);
+			ItemData planned = blueprint.GetExtension<ItemExt>().Data;
+			TestGame.Frames(1);
+
+			Assert.True(blueprint.GetExtension<ItemExt>().Pickup(avatar, false, null));
+			TestGame.Frames(2);
+
+			Assert.False(avatar.HasItem(planned));
+			Assert.Equal(0, avatar.GetItemCount(ItemData.ItemHint.Relic));
+			Assert.False(blueprint.gameObject.activeInHierarchy);
 		}
 
 		[Fact]
@@ -318,7 +332,7 @@ namespace Landetor.Tests
 			T item = Data<T>(guid);
 			Startup.Set(item, "m_hint", hint);
 			Startup.Set(item, "m_costGroups", new List<ItemData.CostGroup>(costs));
-			Startup.Set(item, "m_tags", new List<Tag>());
+			Startup.Set(item, "m_tags", new List<Tag> { Tag.item });
 			Startup.Set(item, "m_displayName", new LocID());
 			Startup.Set(item, "m_description", new LocID());
 			Startup.Set(item, "m_flavor", new LocID());

@@ -101,6 +101,22 @@ namespace Landetor.Tests
 		}
 
 		[Fact]
+		public void TheEquippedCanaryFollowsItsOwnerWhenTheOwnerWalksAway()
+		{
+			Game game = Scenes.Boot();
+			GameData.Instance.SetFamiliar(Resources.Load<FamiliarData>("Data/Items/Familiars/Canary"));
+			game.Simulation.SpawnAvatars();
+			Entity avatar = game.Simulation.GetPlayerByIndex(0).Avatar;
+			Entity canary = avatar.GetExtension<PetOwnerExt>().GetPet(PetOwnerExt.PetSlotType.Primary);
+			TestGame.Frames(1);
+
+			avatar.transform.position += new Vector3(6f, 0f, 0f);
+			float away = Vector3.Distance(canary.Position, avatar.Position);
+			TestGame.Frames(60);
+			Assert.True(Vector3.Distance(canary.Position, avatar.Position) < away / 2f);
+		}
+
+		[Fact]
 		public void TheRemainingBlueprintsRequirementCountsTheShippedBlueprintUntilItsPickupDiscoversTheRelic()
 		{
 			Kit.Boot();

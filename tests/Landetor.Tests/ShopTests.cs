@@ -30,6 +30,24 @@ namespace Landetor.Tests
 		}
 
 		[Fact]
+		public void AShippedRelicOnAShopShelfChargesItsPurchasePrice()
+		{
+			Kit.Boot();
+			ResourceData gold = GameData.Instance.GoldResource;
+			ItemData gift = Resources.Load<ItemData>("Data/Items/Relics/PilfersGift");
+			int price = gift.GetCosts(CostExt.CostType.Purchase)[0].Amount;
+			Entity avatar = Kit.SpawnAvatar(gold, price + 5);
+			Entity relic = Kit.Spawn(Kit.ItemTemplate(gift, CostExt.CostType.Purchase));
+
+			Assert.False(relic.GetExtension<CostExt>().IsFree);
+			Assert.True(relic.GetExtension<ItemExt>().Pickup(avatar, true, InventoryExt.slot_relic));
+			TestGame.Frames(2);
+
+			Assert.Equal(5, avatar.GetExtension<InventoryExt>().GetResource(gold));
+			Assert.True(avatar.HasItem(gift));
+		}
+
+		[Fact]
 		public void GlobalCostModifiersCutPricesNoLowerThanAFifthAndCreditRefundsTheModifiedPrice()
 		{
 			Game game = Kit.Boot();

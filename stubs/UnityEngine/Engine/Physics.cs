@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Physics: plain physics; queries hit nothing (false, 0, empty) and Simulate moves bodies without collisions.
+// Stand-in for UnityEngine's Physics: plain physics; queries hit nothing (false, 0, empty).
 using System.Collections.Generic;
 
 namespace UnityEngine
