@@ -5,9 +5,9 @@ namespace Landetor
 {
 	/// <summary>
 	/// Interaction prompt shown over an interactable while a PromptContext is active. Its data is
-	/// the text (a LocID) or the interactable entity, whose name it then shows. The prompt's button
-	/// is selected on open, so the context's interact presses reach it; clicking it prompts the
-	/// followed entity's InteractableExt on behalf of the owner.
+	/// the text (a LocID) or the interactable entity, whose name (its item's, for an item) it then
+	/// shows. The prompt's button is selected on open, so the context's interact presses reach it;
+	/// clicking it prompts the followed entity's InteractableExt on behalf of the owner.
 	/// </summary>
 	public class Prompt : Popup
 	{
@@ -29,9 +29,15 @@ namespace Landetor
 				{
 					m_text.LocID = locID;
 				}
-				else if (entity != null && entity.Data != null)
+				else if (entity != null)
 				{
-					m_text.LocID = entity.Data.DisplayName;
+					// An item on the floor is named by its item data, other entities by their own.
+					ItemExt item = entity.GetExtension<ItemExt>();
+					EntityData named = item != null && item.Data != null ? item.Data : entity.Data;
+					if (named != null)
+					{
+						m_text.LocID = named.DisplayName;
+					}
 				}
 			}
 

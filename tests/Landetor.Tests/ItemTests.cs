@@ -188,9 +188,10 @@ namespace Landetor.Tests
 		}
 
 		[Fact]
-		public void APickedUpRelicBecomesAStatusEffectThatRaisesTheGoldItsHolderKeeps()
+		public void APickedUpRelicRaisesTheGoldItsHolderKeepsAndTakingItsComboPieceTurnsBothIntoTheResult()
 		{
 			Kit.Boot();
+			GameData.Instance.Load(0);
 			Entity avatar = Kit.SpawnAvatar(GameData.Instance.GoldResource, 0);
 			ItemData gift = Resources.Load<ItemData>("Data/Items/Relics/PilfersGift");
 			Entity relic = ItemExt.ScatterItem(GameData.Instance.GetItemTemplate(gift), gift, Vector3.zero);
@@ -202,24 +203,80 @@ namespace Landetor.Tests
 			Assert.Equal(1, avatar.GetItemCount(ItemData.ItemHint.Relic));
 			Assert.Equal(25, avatar.GetExtension<InventoryExt>().GoldKeepPercent);
 			Assert.False(relic.IsValid);
+
+			ItemData masamune = Resources.Load<ItemData>("Data/Items/Relics/Masamune");
+			Entity piece = ItemExt.ScatterItem(GameData.Instance.GetItemTemplate(masamune), masamune, Vector3.zero);
+			Assert.True(piece.GetExtension<ItemExt>().Pickup(avatar, false, InventoryExt.slot_relic));
+			TestGame.Frames(2);
+
+			Assert.True(avatar.HasItem(gift.ComboResult));
+			Assert.False(avatar.HasItem(gift));
+			Assert.False(avatar.HasItem(masamune));
+			Assert.Equal(1, avatar.GetItemCount(ItemData.ItemHint.Relic));
+			Assert.NotNull(Object.FindObjectOfType<ItemComboPopup>());
 		}
 
 		[Fact]
-		public void APickedUpBlueprintIsGoneAndLeavesTheRelicItPlansUnheld()
+		public void ARelicThatADropPutsOnTheFloorIsTakenWithTheInteractPressAtItsPrompt()
+		{
+			Kit.Boot();
+			Entity avatar = Kit.SpawnAvatar(GameData.Instance.GoldResource, 0);
+			ItemData gift = Resources.Load<ItemData>("Data/Items/Relics/PilfersGift");
+			Entity relic = Drop(avatar, DropItem.DropItemData.DropType.Item, gift);
+
+			WalkUpTo(avatar, relic);
+			Prompt prompt = Object.FindObjectOfType<Prompt>();
+			Assert.Equal(gift.DisplayName, prompt.GetComponentInChildren<LocalizedText>().LocID);
+			TestGame.Press(RewiredConsts.Action.interact);
+			TestGame.Frames(2);
+
+			Assert.True(avatar.HasItem(gift));
+			Assert.False(relic.gameObject.activeInHierarchy);
+			TestGame.RunUntil(() => prompt == null, 60);
+		}
+
+		[Fact]
+		public void ABlueprintThatADropPutsOnTheFloorIsStudiedDiscoversItsItemIsGoneAndLeavesTheRelicUnheld()
 		{
 			Kit.Boot();
 			GameData.Instance.Load(0);
 			Entity avatar = Kit.SpawnAvatar(GameData.Instance.GoldResource, 0);
-			Entity blueprint = Kit.Spawn(GameData.Instance.BlueprintTemplate);
-			ItemData planned = blueprint.GetExtension<ItemExt>().Data;
+			ItemData planned = GameData.Instance.BlueprintTable.GetItem(item => item.CanDiscover(out ItemData.DiscoverResult _));
+			Entity blueprint = Drop(avatar, DropItem.DropItemData.DropType.Blueprint, planned);
+			Assert.False(planned.IsDiscovered);
+
+			WalkUpTo(avatar, blueprint);
+			TestGame.Press(RewiredConsts.Action.interact);
 			TestGame.Frames(1);
 
-			Assert.True(blueprint.GetExtension<ItemExt>().Pickup(avatar, false, null));
-			TestGame.Frames(2);
-
+			Assert.True(planned.IsDiscovered);
 			Assert.False(avatar.HasItem(planned));
 			Assert.Equal(0, avatar.GetItemCount(ItemData.ItemHint.Relic));
 			Assert.False(blueprint.gameObject.activeInHierarchy);
+		}
+
+		/// <summary>
+		/// Runs a drop of the given data at the avatar, as a death or chest tree does, and gives back
+		/// what it put down once its trees have started.
+		/// </summary>
+		static Entity Drop(Entity at, DropItem.DropItemData.DropType type, ItemData data)
+		{
+			var drop = new DropItem.DropItemData { dropType = type, sourceType = DropItem.DropItemData.DataSourceType.Data, itemData = new SharedDataObject { Value = data } };
+			Game.Instance.BehaviorTreeRunner.Run(Kit.Tree("Drop", new DropItem().Ref("m_target", "Self").With("m_data", drop)), at, null);
+			TestGame.Frames(1);
+			return System.Array.Find(Object.FindObjectsOfType<ItemExt>(), item => item.Data == data && item.Entity != at).Entity;
+		}
+
+		/// <summary>
+		/// The avatar enters the item's trigger: the physics stand-in sends no trigger messages, so
+		/// the one the engine would send is sent here.
+		/// </summary>
+		static void WalkUpTo(Entity avatar, Entity item)
+		{
+			avatar.Player.EnableInput();
+			var listener = item.GetComponent<CollisionListenerSimple>();
+			typeof(CollisionListenerSimple).GetMethod("OnTriggerEnter", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(listener, new object[] { avatar.GetComponent<Collider>() });
+			TestGame.Frames(1);
 		}
 
 		[Fact]
