@@ -217,16 +217,20 @@ namespace Landetor.Tests
 		}
 
 		[Fact]
-		public void ARelicThatADropPutsOnTheFloorIsTakenWithTheInteractPressAtItsPrompt()
+		public void ARelicThatADropPutsOnTheFloorPromptsWhileTheAvatarStandsAtItAndIsTakenWithTheInteractPress()
 		{
 			Kit.Boot();
 			Entity avatar = Kit.SpawnAvatar(GameData.Instance.GoldResource, 0);
 			ItemData gift = Resources.Load<ItemData>("Data/Items/Relics/PilfersGift");
 			Entity relic = Drop(avatar, DropItem.DropItemData.DropType.Item, gift);
 
-			WalkUpTo(avatar, relic);
+			Walk(avatar, relic, "OnTriggerEnter");
 			Prompt prompt = Object.FindObjectOfType<Prompt>();
 			Assert.Equal(gift.DisplayName, prompt.GetComponentInChildren<LocalizedText>().LocID);
+			Walk(avatar, relic, "OnTriggerExit");
+			TestGame.RunUntil(() => prompt == null, 60);
+			Walk(avatar, relic, "OnTriggerEnter");
+			prompt = Object.FindObjectOfType<Prompt>();
 			TestGame.Press(RewiredConsts.Action.interact);
 			TestGame.Frames(2);
 
@@ -245,7 +249,7 @@ namespace Landetor.Tests
 			Entity blueprint = Drop(avatar, DropItem.DropItemData.DropType.Blueprint, planned);
 			Assert.False(planned.IsDiscovered);
 
-			WalkUpTo(avatar, blueprint);
+			Walk(avatar, blueprint, "OnTriggerEnter");
 			TestGame.Press(RewiredConsts.Action.interact);
 			TestGame.Frames(1);
 
@@ -268,14 +272,14 @@ namespace Landetor.Tests
 		}
 
 		/// <summary>
-		/// The avatar enters the item's trigger: the physics stand-in sends no trigger messages, so
-		/// the one the engine would send is sent here.
+		/// The avatar enters or leaves the item's trigger: the physics stand-in sends no trigger
+		/// messages, so the one the engine would send is sent here.
 		/// </summary>
-		static void WalkUpTo(Entity avatar, Entity item)
+		static void Walk(Entity avatar, Entity item, string message)
 		{
 			avatar.Player.EnableInput();
 			var listener = item.GetComponent<CollisionListenerSimple>();
-			typeof(CollisionListenerSimple).GetMethod("OnTriggerEnter", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(listener, new object[] { avatar.GetComponent<Collider>() });
+			typeof(CollisionListenerSimple).GetMethod(message, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(listener, new object[] { avatar.GetComponent<Collider>() });
 			TestGame.Frames(1);
 		}
 
