@@ -50,7 +50,7 @@ namespace Landetor.Tests
 			Game game = Scenes.Boot();
 			Entity prefab = Target(1, typeof(DeathExt), typeof(VisualExt));
 			Startup.Set(prefab.GetComponent<DeathExt>(), "m_deaths", new List<DeathExt.DeathData> { new DeathExt.DeathData { type = DeathExt.DeathType.Emit, emit = "Death" } });
-			UnityEngine.Rendering.SortingGroup visual = Startup.Add<UnityEngine.Rendering.SortingGroup>(prefab.gameObject, "Visual");
+			SortingGroup visual = Startup.Add<SortingGroup>(prefab.gameObject, "Visual");
 			Startup.Add<SpriteMaterialContainer>(visual.gameObject, "Sprite");
 			Startup.Set(prefab.GetComponent<VisualExt>(), "m_visual", visual);
 			Entity golem = Spawn(game, prefab);

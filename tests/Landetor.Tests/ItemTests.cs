@@ -268,7 +268,7 @@ namespace Landetor.Tests
 			var drop = new DropItem.DropItemData { dropType = type, sourceType = DropItem.DropItemData.DataSourceType.Data, itemData = new SharedDataObject { Value = data } };
 			Game.Instance.BehaviorTreeRunner.Run(Kit.Tree("Drop", new DropItem().Ref("m_target", "Self").With("m_data", drop)), at, null);
 			TestGame.Frames(1);
-			return System.Array.Find(Object.FindObjectsOfType<ItemExt>(), item => item.Data == data && item.Entity != at).Entity;
+			return System.Array.Find(Object.FindObjectsOfType<ItemExt>(), item => item.Data == data).Entity;
 		}
 
 		/// <summary>

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using Landetor.Example;
 using UnityEngine;
 using Xunit;
@@ -85,9 +84,7 @@ namespace Landetor.Tests
 		[Fact]
 		public void TheSavedFamiliarIsRespawnedWithItsXPWhenARunContinues()
 		{
-			string data = TestGame.NewDataPath();
-			Directory.CreateDirectory(Path.Combine(data, "Saves"));
-			File.WriteAllText(Path.Combine(data, "Saves", "Save0.json"), "{ \"peonID\": \"pc-peon\", \"familiar\": \"4f2ebf67c2ab4103bba07ae33f8fce10\", "
+			string data = TestGame.NewDataPath("Save0.json", "{ \"peonID\": \"pc-peon\", \"familiar\": \"4f2ebf67c2ab4103bba07ae33f8fce10\", "
 				+ "\"autoSaveData\": { \"seed\": 77, \"zone\": \"zone-lobby\", \"timer\": 12, \"hp\": 6, \"familiarXP\": [{ \"id\": \"4f2ebf67c2ab4103bba07ae33f8fce10\", \"xp\": 15 }] } }");
 			Scenes.Room("TitleRoom");
 			Game game = TestGame.Boot(data);

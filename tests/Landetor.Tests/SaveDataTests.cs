@@ -92,10 +92,7 @@ namespace Landetor.Tests
 		[Fact]
 		public void ASaveMadeInTheLobbyContinuesWithItsGold()
 		{
-			string data = TestGame.NewDataPath();
-			Directory.CreateDirectory(Path.Combine(data, "Saves"));
-			File.WriteAllText(Path.Combine(data, "Saves", "Save0.json"),
-				"{ \"peonID\": \"pc-peon\", \"autoSaveData\": { \"seed\": 77, \"zone\": \"zone-lobby\", \"timer\": 12, \"hp\": 6, \"gold\": 55 } }");
+			string data = TestGame.NewDataPath("Save0.json", "{ \"peonID\": \"pc-peon\", \"autoSaveData\": { \"seed\": 77, \"zone\": \"zone-lobby\", \"timer\": 12, \"hp\": 6, \"gold\": 55 } }");
 			Scenes.Room("TitleRoom");
 			Scenes.Room("LobbyRoom");
 			Game game = TestGame.Boot(data);

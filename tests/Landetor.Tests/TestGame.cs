@@ -20,6 +20,17 @@ namespace Landetor.Tests
 			return path;
 		}
 
+		/// <summary>
+		/// A new data folder holding one save file, as an earlier run leaves it.
+		/// </summary>
+		public static string NewDataPath(string saveFile, string saveJson)
+		{
+			string path = NewDataPath();
+			Directory.CreateDirectory(Path.Combine(path, "Saves"));
+			File.WriteAllText(Path.Combine(path, "Saves", saveFile), saveJson);
+			return path;
+		}
+
 		public static Game Boot(string dataPath = null)
 		{
 			Host.Reset();

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using BehaviorDesigner.Runtime;
 using Landetor.Example;
 using UnityEngine;
@@ -69,13 +68,13 @@ namespace Landetor.Tests
 		}
 
 		/// <summary>
-		/// Waits for the title popup and confirms its Play button.
+		/// Waits for the title popup and confirms the named button.
 		/// </summary>
-		static void PressPlay()
+		static void PressTitleButton(string button)
 		{
 			TestGame.RunUntil(() => Object.FindObjectOfType<TitlePopup>() != null, 120);
 			TitlePopup popup = Object.FindObjectOfType<TitlePopup>();
-			EventSystem.current.SetSelectedGameObject(popup.transform.Find("Buttons/Play").gameObject);
+			EventSystem.current.SetSelectedGameObject(popup.transform.Find("Buttons/" + button).gameObject);
 			TestGame.Press(RewiredConsts.Action.menu_confirm);
 		}
 
@@ -94,7 +93,7 @@ namespace Landetor.Tests
 			int peons = GameData.Instance.GetUpgradeValue(Upgrade.peon_count);
 			int plays = GameData.Instance.GetUpgradeValue(Upgrade.play_count);
 
-			PressPlay();
+			PressTitleButton("Play");
 			Assert.Null(Object.FindObjectOfType<PlayPopup>());
 			RunUntilZone(game, game.StartingZone);
 
@@ -111,10 +110,7 @@ namespace Landetor.Tests
 			LayOutRooms();
 			Scenes.Room("CreditsRoom");
 			Game game = Scenes.Boot();
-			TestGame.RunUntil(() => Object.FindObjectOfType<TitlePopup>() != null, 120);
-			TitlePopup popup = Object.FindObjectOfType<TitlePopup>();
-			EventSystem.current.SetSelectedGameObject(popup.transform.Find("Buttons/Credits").gameObject);
-			TestGame.Press(RewiredConsts.Action.menu_confirm);
+			PressTitleButton("Credits");
 
 			RunUntilZone(game, GameData.Instance.GetZoneData("zone-credits"));
 			Assert.Equal("CreditsRoom", game.Simulation.Zone.CurrentRoom.name);
@@ -123,16 +119,13 @@ namespace Landetor.Tests
 		[Fact]
 		public void PlayWithASaveOpensTheSlotsAndTheChosenSlotContinuesItsAutoSave()
 		{
-			string data = TestGame.NewDataPath();
-			Directory.CreateDirectory(Path.Combine(data, "Saves"));
-			File.WriteAllText(Path.Combine(data, "Saves", "Save1.json"),
-				"{ \"peonName\": \"Ada\", \"peonID\": \"pc-peon\", \"autoSaveData\": { \"seed\": 4242, \"zone\": \"zone-credits\", \"timer\": 30 } }");
+			string data = TestGame.NewDataPath("Save1.json", "{ \"peonName\": \"Ada\", \"peonID\": \"pc-peon\", \"autoSaveData\": { \"seed\": 4242, \"zone\": \"zone-credits\", \"timer\": 30 } }");
 			LayOutRooms();
 			Scenes.Room("CreditsRoom");
 			Game game = TestGame.Boot(data);
 			RunUntilZone(game, game.TitleZone);
 
-			PressPlay();
+			PressTitleButton("Play");
 			PlayPopup play = Object.FindObjectOfType<PlayPopup>();
 			Assert.NotNull(play);
 			SaveSlotListItem slot = System.Array.Find(play.GetComponentsInChildren<SaveSlotListItem>(), s => s.SlotIndex == 1);
@@ -159,7 +152,7 @@ namespace Landetor.Tests
 			}
 			Game game = TestGame.Boot(data);
 			RunUntilZone(game, game.TitleZone);
-			PressPlay();
+			PressTitleButton("Play");
 			RunUntilZone(game, game.StartingZone);
 			game.Simulation.SpawnAvatars();
 			Entity avatar = game.Simulation.GetPlayerByIndex(0).Avatar;
@@ -181,7 +174,7 @@ namespace Landetor.Tests
 
 			game = TestGame.Boot(data);
 			RunUntilZone(game, game.TitleZone);
-			PressPlay();
+			PressTitleButton("Play");
 			SaveSlotListItem slot = System.Array.Find(Object.FindObjectOfType<PlayPopup>().GetComponentsInChildren<SaveSlotListItem>(), s => s.SlotIndex == 0);
 			EventSystem.current.SetSelectedGameObject(slot.gameObject);
 			TestGame.Press(RewiredConsts.Action.menu_confirm);

@@ -25,6 +25,17 @@ namespace Landetor.Tests
 			return game;
 		}
 
+		/// <summary>
+		/// Spawns player 0's avatar and lets the player's input reach it, as a room's start does.
+		/// </summary>
+		static Entity SpawnAvatarWithInput(Game game)
+		{
+			SimulationPlayer player = game.Simulation.GetPlayerByIndex(0);
+			player.SpawnAvatar(Vector3.zero, new SharedEntity());
+			player.EnableInput();
+			return player.Avatar;
+		}
+
 		static void Select(Component popup, string path)
 		{
 			EventSystem.current.SetSelectedGameObject(popup.transform.Find(path).gameObject);
@@ -34,10 +45,7 @@ namespace Landetor.Tests
 		public void PauseGiveUpAskedAndConfirmedEndsTheRun()
 		{
 			Game game = BootToTitle();
-			SimulationPlayer player = game.Simulation.GetPlayerByIndex(0);
-			player.SpawnAvatar(Vector3.zero, new SharedEntity());
-			player.EnableInput();
-			Entity avatar = player.Avatar;
+			Entity avatar = SpawnAvatarWithInput(game);
 			game.State = Game.GameState.Playing;
 			bool gameOver = false;
 			game.Simulation.RegisterEvent(SimulationEvent.EventType.GameOver, e => gameOver = true);
@@ -208,9 +216,7 @@ namespace Landetor.Tests
 		public void TheBookOpensOnlyOnceTheTomeIsUnlockedAndShowsTheChosenChapter()
 		{
 			Game game = BootToTitle();
-			SimulationPlayer player = game.Simulation.GetPlayerByIndex(0);
-			player.SpawnAvatar(Vector3.zero, new SharedEntity());
-			player.EnableInput();
+			SpawnAvatarWithInput(game);
 
 			TestGame.Press(RewiredConsts.Action.system_select);
 			Assert.Null(Object.FindObjectOfType<BookPopup>());
@@ -240,9 +246,7 @@ namespace Landetor.Tests
 		public void ZoomMapExpandsAndShrinksTheMinimapWithNoToggleSoundSet()
 		{
 			Game game = BootToTitle();
-			SimulationPlayer player = game.Simulation.GetPlayerByIndex(0);
-			player.SpawnAvatar(Vector3.zero, new SharedEntity());
-			player.EnableInput();
+			SpawnAvatarWithInput(game);
 
 			TestGame.Press(RewiredConsts.Action.zoom_map);
 			Assert.Equal(MiniMap.ModeType.Expanded, game.Hud.MiniMap.Mode);
@@ -273,9 +277,7 @@ namespace Landetor.Tests
 		public void InteractAtAPromptPromptsTheInteractable()
 		{
 			Game game = BootToTitle();
-			SimulationPlayer player = game.Simulation.GetPlayerByIndex(0);
-			player.SpawnAvatar(Vector3.zero, new SharedEntity());
-			player.EnableInput();
+			Entity avatar = SpawnAvatarWithInput(game);
 			Entity prefab = Prefabs.Entity("Sign", AllianceManager.Team.Team3, typeof(InteractableExt), typeof(BasicPromptContext));
 			Startup.Set(prefab.GetComponent<BasicPromptContext>(), "m_promptPopup", Resources.Load<Popup>("UI/Popups/Prompt/PromptPopup"));
 			LocID text = "PROMPT_TEST";
@@ -284,7 +286,7 @@ namespace Landetor.Tests
 			bool prompted = false;
 			sign.RegisterEvent(EntityEvent.EventType.Prompted, (target, entityEvent) => prompted = true);
 
-			sign.GetExtension<InteractableExt>().Interact(player.Avatar, InteractableExt.InteractionState.Interact);
+			sign.GetExtension<InteractableExt>().Interact(avatar, InteractableExt.InteractionState.Interact);
 			Prompt prompt = Object.FindObjectOfType<Prompt>();
 			Assert.True(prompt.GetComponentInChildren<LocalizedText>().LocID == text);
 			TestGame.Press(RewiredConsts.Action.interact);
