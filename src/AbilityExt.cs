@@ -262,8 +262,8 @@ namespace Landetor
 
 		public override void Shutdown()
 		{
-			// Re-enabling and ticking once lets the tree reach its end handler during shutdown.
-			mBehavior.EnableBehavior();
+			// Disabling lets a running tree reach its end handler during shutdown.
+			mBehavior.DisableBehavior();
 			BehaviorManager.instance.Tick(mBehavior);
 		}
 
