@@ -123,8 +123,8 @@ namespace Landetor
                 }
             }
 
-            // Hits count only once some hitting slice is warmed up. If no slice is warmed up, the
-            // sub-beam cleanup below is skipped as well.
+            // Hits count only once some hitting slice is warmed up. If there are hits but no slice
+            // is warmed up, the sub-beam cleanup below is skipped as well.
             if(mHits.Count > 0 & warmedUp)
             {
                 foreach (var hit in mHits)
@@ -187,6 +187,10 @@ namespace Landetor
                     }
                 }
 
+            }
+
+            if (mHits.Count == 0 || warmedUp)
+            {
                 // Sub-beams whose refractor was not hit this frame are destroyed. Removal is
                 // deferred so the dictionary isn't changed while it is being enumerated.
                 foreach(var kit in mSubBeams)
