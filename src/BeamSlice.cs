@@ -101,7 +101,7 @@ namespace Landetor
                 Hit = null;
 
                 RaycastHit hit;
-                if(Physics.SphereCast(start + Vector3.up * 0.5f, m_width, end - start + Vector3.up * 0.5f, out hit, Vector3.Distance(start, end), Beam.LayerMask, QueryTriggerInteraction.Collide))
+                if(Physics.SphereCast(start + Vector3.up * 0.5f, m_width, end - start, out hit, Vector3.Distance(start, end), Beam.LayerMask, QueryTriggerInteraction.Collide))
                 {
                     var hitDistance = Vector3.Distance(start, hit.point);
                     var maxDistance = Vector3.Distance(start, end);
