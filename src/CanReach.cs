@@ -60,8 +60,8 @@ namespace Landetor
 				{
 					Vector3 offset = m_offset.Value;
 					// A self-space offset is turned by the target entity's rotation, so it reads
-					// the entity target even for non-entity target types.
-					if (m_offsetSpace == Space.Self)
+					// the entity target, when one is set, even for non-entity target types.
+					if (m_offsetSpace == Space.Self && m_target.target.Value != null)
 					{
 						offset = m_target.target.Value.transform.TransformDirection(m_offset.Value);
 					}
