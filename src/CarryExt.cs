@@ -151,9 +151,9 @@ namespace Landetor
                 return true;
             }
 
-            // This returns true even when nothing was picked up, for example when already carrying
+            // This returns false when nothing was picked up, for example when already carrying
             // or when the payload is null.
-            return true;
+            return false;
         }
 
         /// <summary>
