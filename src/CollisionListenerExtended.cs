@@ -104,6 +104,10 @@ namespace Landetor
 						mEntity.FireEvent(new EntityEvent.ExitCollides(entry.Key.Position, entry.Key));
 					}
 				}
+				else
+				{
+					kDeletedCollisions.Add(entry.Key);
+				}
 
 				// Add to how long we've contiguously been in the collision and decrease the wait time
 				value.time += Time.deltaTime;
@@ -144,6 +148,10 @@ namespace Landetor
 						kDeletedTriggers.Add(entry.Key);
 						mEntity.FireEvent(new EntityEvent.ExitTriggers(entry.Key.Position, entry.Key));
 					}
+				}
+				else
+				{
+					kDeletedTriggers.Add(entry.Key);
 				}
 
 				// Step the time
