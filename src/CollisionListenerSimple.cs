@@ -29,8 +29,9 @@ namespace Landetor
 		public override void Initialize(Entity entity, float collisionInteval)
 		{
 			base.Initialize(entity, collisionInteval);
-			// Exit events fired on this entity, from here or from other code, remove the entry, so
-			// the count can be dropped without waiting for the physics callbacks to balance out.
+			// Exit events fired on this entity, from here or from other code, remove the entry (a queued
+			// exit keeps it if contact resumed before Process), so the count can be dropped
+			// without waiting for the physics callbacks to balance out.
 			mEntity.RegisterEvent(EntityEvent.EventType.ExitCollides, OnExitCollides);
 			mEntity.RegisterEvent(EntityEvent.EventType.ExitTriggers, OnExitTriggers);
 		}
@@ -80,12 +81,23 @@ namespace Landetor
 		private void OnExitCollides(Entity target, EntityEvent entityEvent)
 		{
 			EntityEvent.ExitCollides exitEvent = entityEvent as EntityEvent.ExitCollides;
+			int count;
+			// A queued exit followed by a re-entry before Process leaves a live contact that keeps its entry.
+			if (mEvents.Contains(entityEvent) && mCollisionMap.TryGetValue(exitEvent.Collider, out count) && count > 0)
+			{
+				return;
+			}
 			mCollisionMap.Remove(exitEvent.Collider);
 		}
 
 		private void OnExitTriggers(Entity target, EntityEvent entityEvent)
 		{
 			EntityEvent.ExitTriggers exitEvent = entityEvent as EntityEvent.ExitTriggers;
+			int count;
+			if (mEvents.Contains(entityEvent) && mTriggerMap.TryGetValue(exitEvent.Trigger, out count) && count > 0)
+			{
+				return;
+			}
 			mTriggerMap.Remove(exitEvent.Trigger);
 		}
 
