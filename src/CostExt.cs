@@ -108,8 +108,7 @@ namespace Landetor
 		{
 			InventoryExt inventory = entity.GetExtension<InventoryExt>();
 			HealthExt health = entity.GetExtension<HealthExt>();
-			// The first health or curse entry returns true at once, so costs listed after it are
-			// not checked. Entries of any other type never block.
+			// Health and curse entries never block, and neither do entries of any other type.
 			foreach (ResourceManager.Resource cost in costs)
 			{
 				ResourceData data = cost.Data;
@@ -131,8 +130,8 @@ namespace Landetor
 				}
 				else if (data.Type == ResourceData.ResourceType.Health)
 				{
-					// Always return true, so that player is not locked out from fight
-					return true;
+					// Never blocks, so that player is not locked out from fight
+					continue;
 				}
 				else if (data.Type == ResourceData.ResourceType.Upgrade)
 				{
@@ -145,8 +144,8 @@ namespace Landetor
 				}
 				else if ((data.Type == ResourceData.ResourceType.MinorCurse) || (data.Type == ResourceData.ResourceType.MajorCurse))
 				{
-					// Always return true, so that player is not locked out from items that curse you
-					return true;
+					// Never blocks, so that player is not locked out from items that curse you
+					continue;
 				}			
 			}
 
