@@ -158,7 +158,7 @@ namespace Landetor
 						// With no sprite set, the first SpriteRenderer on the visual is used, and
 						// its own matrix replaces the Entity's, so the pieces line up with what
 						// was drawn.
-						if ( deathData.sprite == null )
+						if ( deathData.sprite == null && visual != null )
 						{
 							// Need to find the first sprite
 							foreach ( Renderer r in visual.Renderers )
@@ -191,6 +191,7 @@ namespace Landetor
 							case DeathType.BlastAll:
 								{
 									Vector3 source = this.Entity.KillerOrigin != null ? this.Entity.KillerOrigin.Position : this.Entity.Position;
+									if ( visual == null ) break;
 									foreach ( Renderer r in visual.Renderers )
 									{
 										SpriteRenderer sr = r as SpriteRenderer;
@@ -208,9 +209,9 @@ namespace Landetor
 								}
 							case DeathType.Spawn:
 								{
-									// Needs a KillerSource; the spawned prefab faces away from the
-									// killer.
-									Quaternion rotation = Quaternion.LookRotation( this.Entity.Position - this.Entity.KillerSource.Position, Vector3.up );
+									// With a KillerSource, the spawned prefab faces away from the
+									// killer; otherwise it is not rotated.
+									Quaternion rotation = this.Entity.KillerSource != null ? Quaternion.LookRotation( this.Entity.Position - this.Entity.KillerSource.Position, Vector3.up ) : Quaternion.identity;
 									Game.Instance.Simulation.SpawnEntity( deathData.prefab, Entity.Position, rotation );
 									break;
 								}
