@@ -40,8 +40,12 @@ public class Delayed
         if (caller == null)
         {
             caller = new GameObject("DelayedCaller");
-            caller.AddComponent<MonoBehaviour>();
+            caller.AddComponent<DelayedCallerBehaviour>();
         }
+    }
+
+    private class DelayedCallerBehaviour : MonoBehaviour
+    {
     }
 
     private static IEnumerator DelayedCallInternal(float delay, DelayedCallback callback)
