@@ -41,9 +41,9 @@ namespace Landetor
 						zone = mPortalExt.Zone;
 					break;
 					case(PortalExt.PortalType.NextZone):
-						// The zone's own next zone wins; the override is used only when that is
+						// The override wins; the zone's own next zone is used only when that is
 						// null.
-						zone = Game.Instance.Simulation.Zone.Data.NextZone ?? Game.Instance.Simulation.Zone.NextZoneOverride;
+						zone = Game.Instance.Simulation.Zone.NextZoneOverride ?? Game.Instance.Simulation.Zone.Data.NextZone;
 					break;
 				}
 
