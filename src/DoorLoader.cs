@@ -64,9 +64,8 @@ namespace Landetor
 			// The first step is to toggle the wall / secret gameobjects and door objects to match the door type needed
 			if (Type == DoorExt.DoorType.None)
 			{
-				// SetActive(false) destroys objects outright, so after the first Initialize only
-				// the active option is left; calling it again with another type cannot bring back
-				// the wall, the secret passage or the door.
+				// SetActive(false) only deactivates objects, so calling Initialize again with
+				// another type can bring back the wall, the secret passage or the door.
 				SetActive(m_wall, true);
 				SetActive(m_secret, false);
 				SetActive(m_door, false);
@@ -222,7 +221,7 @@ namespace Landetor
 				}
 				else
 				{
-					DestroyImmediate(gameObject);
+					gameObject.SetActive(false);
 				}
 			}
 		}
