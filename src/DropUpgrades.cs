@@ -36,13 +36,14 @@ namespace Landetor
 		[SerializeField] private Entity m_templateOverride;
 
 		/// <summary>
-		/// Entries are added on every update and never cleared, so repeated runs build on earlier
+		/// Entries are cleared and added again on every update, so each run starts from fresh
 		/// tallies.
 		/// </summary>
 		private List<Data> mData = new List<Data>();
 
 		public override TaskStatus OnUpdate()
 		{
+			mData.Clear();
 			// Collections are indexed from zero, so a max of 5 tiers allows index 0 to 4.
 			mData.Add(new Data{max = m_maxWeapons - 1, collection = GameData.Instance.WeaponUpgrades});
 			mData.Add(new Data{max = m_maxGloves - 1, collection = GameData.Instance.GloveUpgrades});
@@ -59,6 +60,10 @@ namespace Landetor
 			{
 				while(m_points > 0)
 				{
+					if(!mData.Any(d => d.index < d.max))
+					{
+						break;
+					}
 					// A category already at its max is skipped and another is rolled.
 					var data = mData[Rand.Range(0, mData.Count)];
 					if(data.index < data.max)
