@@ -452,7 +452,7 @@ namespace Landetor
                                 // first, which may push it below zero. Example: budget 10, picks
                                 // costing 3 and 4 leave 3 for extra spawns.
                                 var diff = zoneData.Difficulty + settings.difficultyAdjustment;
-                                var needed = new int[selectedPossible.Count];
+                                var needed = new List<int>(new int[selectedPossible.Count]);
                                 for (int i = 0; i < selectedPossible.Count; ++i)
                                 {
                                     var entity = selectedPossible[i];
@@ -474,7 +474,10 @@ namespace Landetor
                                     var dif = data.GetDifficulty(Game.Instance.Mode);
                                     // A MaxPerEncounter of 0 means no cap.
                                     if (dif > diff || (data.MaxPerEncounter > 0 && data.MaxPerEncounter == needed[index]))
+                                    {
                                         selectedPossible.RemoveAt(index);
+                                        needed.RemoveAt(index);
+                                    }
                                     else
                                     {
                                         room.Spawner.Spawn(selectedPossible[index], room.Grid);
