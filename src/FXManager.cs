@@ -80,8 +80,8 @@ namespace Landetor
 
         public void Initialize()
         {
-            // The render texture and readback texture are sized once from the camera rect, so a
-            // later resize leaves them at the old size while Disperse still reads the new rect.
+            // The render texture and readback texture are sized from the camera rect here, and
+            // Disperse recreates them when the rect size changes.
             mViewRect = m_disperseCamera.pixelRect;
             mViewRectDownsampled = new Vector2(mViewRect.width, mViewRect.height);
             mRenderTexture = new RenderTexture((int)mViewRectDownsampled.x,
@@ -258,6 +258,17 @@ namespace Landetor
             mViewRect = m_disperseCamera.pixelRect;
             mViewRectDownsampled = new Vector2(
                 mViewRect.width, mViewRect.height);
+            if(mRenderTexture.width != (int)mViewRectDownsampled.x || mRenderTexture.height != (int)mViewRectDownsampled.y)
+            {
+                m_disperseCamera.targetTexture = null;
+                mRenderTexture.Release();
+                Destroy(mRenderTexture);
+                Destroy(mTexture);
+                mRenderTexture = new RenderTexture((int)mViewRectDownsampled.x,
+                    (int)mViewRectDownsampled.y, 0, RenderTextureFormat.ARGB32, RenderTextureReadWrite.sRGB);
+                mTexture = new Texture2D((int)mViewRectDownsampled.x,
+                    (int)mViewRectDownsampled.y, TextureFormat.RGBA32, false, true);
+            }
 
             var clone = Instantiate(m_disperseTemplate,
                 renderer.transform.position, renderer.transform.rotation, m_container);
@@ -297,7 +308,7 @@ namespace Landetor
 
                 ParticleSystem disperse = null;
                 // Only idle emitters are used; when all 25 are playing the clone is not dispersed
-                // and is dropped when the list is cleared.
+                // and is destroyed at once.
                 foreach(var d in mDisperseEmitters)
                 {
                     if(!d.isPlaying)
@@ -336,6 +347,10 @@ namespace Landetor
                     DOTween.To(() => { return dissolveHelper.Dissolve; }, x => dissolveHelper.Dissolve = x, -0.2f, m_fadeRate).OnComplete(() => {
                         Destroy(clone.gameObject);
                     });
+                }
+                else
+                {
+                    Destroy(clone.gameObject);
                 }
             }
             mDisperseClones.Clear();
