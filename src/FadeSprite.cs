@@ -25,9 +25,9 @@ namespace Landetor
         void Update()
         {
             m_sprite.color = m_gradient.Evaluate(m_timer / m_duration);
-            // The timer advances by deltaTime / duration yet is compared to the duration itself,
-            // so lifetime and gradient progress both depend on m_duration.
-            m_timer += Time.deltaTime / m_duration;
+            // The timer advances in seconds and is compared to the duration,
+            // so the sprite lives for m_duration and the gradient spans its full range.
+            m_timer += Time.deltaTime;
             if(m_timer >= m_duration)
             {
                 Destroy(gameObject);
