@@ -50,9 +50,10 @@ namespace Landetor
             else
             {
                 // Each step moves forward by at most stepSize. The end point itself is never
-                // added, and if distance is no more than stepSize the list stays empty. For
-                // example, a distance of 1 with a step of 0.3 gives points at 0.3, 0.6 and 0.9.
-                while(distance > m_stepSize.Value)
+                // added, and if distance is no more than stepSize, or stepSize is not above zero,
+                // the list stays empty. For example, a distance of 1 with a step of 0.3 gives
+                // points at 0.3, 0.6 and 0.9.
+                while(m_stepSize.Value > 0.0f && distance > m_stepSize.Value)
                 {
                     begin = Vector3.MoveTowards(begin, end, m_stepSize.Value);
                     if (begin == end)
