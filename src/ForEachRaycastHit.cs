@@ -172,8 +172,8 @@ namespace Landetor
                 m_entityOutput.SetValue(mEntities[mIndex]);
             }
 
-            // The positions list is checked separately, because entities can be removed by the
-            // input filter while their positions are not.
+            // The positions list is checked separately, so that each list is only indexed within
+            // its own length.
             if (mIndex < mPositions.Count)
             {
                 m_positionOutput.SetValue(mPositions[mIndex]);
@@ -242,7 +242,7 @@ namespace Landetor
                 {
                     var collider = sColliderResults[i];
                     var entity = collider.transform.GetComponentInParent<Entity>();
-                    if (entity != null && mEntities.Contains(entity) == false)
+                    if (entity != null && mEntities.Contains(entity) == false && m_input.Contains(entity))
                     {
                         mEntities.Add(entity);
                         mPositions.Add(collider.ClosestPoint(mPosition));
@@ -260,7 +260,7 @@ namespace Landetor
             {
                 var hitInfo = sRaycastResults[i];
                 var entity = hitInfo.transform.GetComponentInParent<Entity>();
-                if (entity != null && mEntities.Contains(entity) == false)
+                if (entity != null && mEntities.Contains(entity) == false && m_input.Contains(entity))
                 {
                     mEntities.Add(entity);
                     mPositions.Add(hitInfo.collider.ClosestPoint(startPosition));
