@@ -12,8 +12,8 @@ namespace Landetor
     public class GameOverManager : MonoBehaviour
     {
         /// <summary>
-        /// Static scratch lists live across runs and are only emptied at the very end of the
-        /// coroutine.
+        /// Static scratch lists live across runs; the dropped list is emptied for each player and
+        /// both are emptied at the very end of the coroutine.
         /// </summary>
         static List<ItemData> sDroppableItems = new List<ItemData>();
         static List<Entity> sDroppedItems = new List<Entity>();
@@ -77,6 +77,7 @@ namespace Landetor
                     camera.enabled = true;
                 }
 
+                sDroppedItems.Clear();
                 foreach (var item in sDroppableItems)
                 {
                     if (!item.IsUnlocked)
