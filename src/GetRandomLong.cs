@@ -19,7 +19,7 @@ namespace Landetor
 
 		public override TaskStatus OnUpdate()
 		{
-			m_output.SetValue((long)Rand.Range((float)m_min.Value, (float)m_max.Value));
+			m_output.SetValue(System.Math.Min((long)Rand.Range((float)m_min.Value, (float)m_max.Value + 1f), m_max.Value));
 			return TaskStatus.Success;
 		}
 	}
