@@ -473,9 +473,9 @@ namespace Landetor
 						{
 							if (j >= 0 && j < Width && k >= 0 && k < Height)
 							{
-								// XOR removes bits that the merge added, but would also clear bits
-								// the cell already had before the merge, or set them if absent.
-								mGrid[j, k] ^= sTypes[i];
+								// Bits the merge added are cleared; the cell's own source bits are kept.
+								long num = (m_source[j, k] != null) ? (m_source[j, k].Type | m_source[j, k].SubType) : 0L;
+								mGrid[j, k] &= ~(sTypes[i] & ~num);
 							}
 						}
 					}
