@@ -261,8 +261,8 @@ namespace Landetor
         }
 
         /// <summary>
-        /// Spreads only through cells that already carry a type bit; row and column 0 are never
-        /// entered.
+        /// Spreads only through cells that already carry a type bit; every cell inside the grid
+        /// may be entered.
         /// </summary>
         private void FloodFill(Vector2Int coordinate, long type, float duration, List<Vector2Int> filledCoordinates)
         {
@@ -276,7 +276,7 @@ namespace Landetor
             {
                 coordinate = sStack.Pop();
 
-                if (coordinate.x < Width && coordinate.x > 0 && coordinate.y < Height && coordinate.y > 0)
+                if (coordinate.x < Width && coordinate.x >= 0 && coordinate.y < Height && coordinate.y >= 0)
                 {
                     if ((mGrid[coordinate.x, coordinate.y] & type) != 0 && !mFillTracker[coordinate.x, coordinate.y])
                     {
@@ -317,7 +317,7 @@ namespace Landetor
 
             foreach (var aCoordinate in coordinates)
             {
-                if (aCoordinate.x < Width && aCoordinate.x > 0 && aCoordinate.y < Height && aCoordinate.y > 0)
+                if (aCoordinate.x < Width && aCoordinate.x >= 0 && aCoordinate.y < Height && aCoordinate.y >= 0)
                 {
                     if ((mGrid[aCoordinate.x, aCoordinate.y] & type) != 0 && !mFillTracker[aCoordinate.x, aCoordinate.y])
                     {
