@@ -28,6 +28,8 @@ namespace Landetor
 
 		public override TaskStatus OnUpdate()
 		{
+			if (Game.Instance.Simulation.Zone.CurrentRoom == null)
+				return TaskStatus.Success;
 			foreach (HazardExt hazard in Game.Instance.Simulation.Zone.CurrentRoom.Hazards)
 			{
 				if (hazard.Type == m_type)

@@ -17,6 +17,10 @@ namespace Landetor
 
 		public override void Process()
 		{
+			if ( Game.Instance.Simulation.Zone.CurrentRoom == null )
+			{
+				return;
+			}
 			foreach ( HazardExt hazard in Game.Instance.Simulation.Zone.CurrentRoom.Hazards )
 			{
 				if ( hazard.Type == m_type )
