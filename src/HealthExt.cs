@@ -190,7 +190,7 @@ namespace Landetor
         public float HPRatio { get { return Mathf.Clamp01((float) CurrentHP / MaxHP); } }
 
         [BehaviorProperty]
-        public float PaddingRatio { get { return Mathf.Clamp01((float) Padding / MaxPadding); } }
+        public float PaddingRatio { get { return MaxPadding > 0 ? Mathf.Clamp01((float) Padding / MaxPadding) : 0f; } }
 
         [BehaviorProperty]
         public bool CanHeal     { get { return CurrentHP < MaxHP;       } }
@@ -373,17 +373,19 @@ namespace Landetor
             if (lootTable != null)
             {
                 ItemData itemData = null;
-                // Keeps drawing until a pick-up behavior succeeds or the table returns null; the
-                // same item may be drawn more than once.
+                var tried = new HashSet<ItemData>();
+                // Keeps drawing until a pick-up behavior succeeds or the table returns null; an
+                // item whose pick-up fails is not drawn again.
                 do
                 {
                     itemData = lootTable.GetItem(delegate (ItemData item)
                     {
                         ItemData.DropResult ignore;
-                        return item.CanDrop(out ignore);
+                        return tried.Contains(item) == false && item.CanDrop(out ignore);
                     });
                     if (itemData != null)
                     {
+                        tried.Add(itemData);
                         var result = Game.Instance.BehaviorTreeRunner.Run(itemData.PickedUpBehavior, source, Entity);
                         if (result == TaskStatus.Success)
                         {
@@ -410,15 +412,17 @@ namespace Landetor
             if (lootTable != null)
             {
                 ItemData itemData = null;
+                var tried = new HashSet<ItemData>();
                 do
                 {
                     itemData = lootTable.GetItem(delegate (ItemData item)
                     {
                         ItemData.DropResult ignore;
-                        return item.CanDrop(out ignore);
+                        return tried.Contains(item) == false && item.CanDrop(out ignore);
                     });
                     if (itemData != null)
                     {
+                        tried.Add(itemData);
                         var result = Game.Instance.BehaviorTreeRunner.Run(itemData.PickedUpBehavior, source, Entity);
                         if (result == TaskStatus.Success)
                         {
@@ -742,7 +746,7 @@ namespace Landetor
                     // Every matching entry applies in turn, so percents multiply: two 0.5 entries
                     // turn -8 into -4 and then -2.
                     if ((item.armorType == Armor.ArmorType.DamageType && item.damageType == damageType) ||
-                        (item.armorType == Armor.ArmorType.DamageTag && (origin.HasTag(item.tag) == true ||  source.HasTag(item.tag) == true))
+                        (item.armorType == Armor.ArmorType.DamageTag && ((origin != null && origin.HasTag(item.tag) == true) || (source != null && source.HasTag(item.tag) == true)))
                     )
                     {
                         // Delta is negative, so rounding up goes toward zero: -5 at 0.5 gives
@@ -822,9 +826,9 @@ namespace Landetor
                             Entity.FireEvent(new EntityEvent.HitExplosive(transform.position, origin, source, -delta));
                             break;
                     }
-                    // The last argument is the smaller of the damage and the HP left after the
+                    // The last argument is the smaller of the damage and the HP before the
                     // hit.
-                    Entity.FireEvent(new EntityEvent.TakesDamage(transform.position, source, -delta, Mathf.Min(-delta, m_currentHP), damageType));
+                    Entity.FireEvent(new EntityEvent.TakesDamage(transform.position, source, -delta, Mathf.Min(-delta, previousHP), damageType));
                 }
                 if (source != null)
                 {
