@@ -43,6 +43,14 @@ namespace Landetor
             }
 		}
 
+		public override void OnBehaviorRestart()
+		{
+            if (m_resetOnRestart)
+            {
+    			mCurrentChildIndex = 0;
+            }
+		}
+
 		public override void OnEnd()
 		{
             mExecutionStatus = TaskStatus.Inactive;
