@@ -166,9 +166,11 @@ namespace Landetor
             switch (m_tickType)
             {
                 case TickType.Time:
-                    // Time ticks derive progress from m_duration even in Speed mode.
+                    // Time ticks derive progress from speed or duration per interpolation type.
                     m_lastTickTime += m_tick.Value;
-                    pct = m_lastTickTime / m_duration.Value;
+                    pct = (m_interpolationType == InterpolationType.Speed)
+                        ? (m_lastTickTime * m_speed.Value) / m_distanceToEndPoint
+                        : m_lastTickTime / m_duration.Value;
 
                     // Populate distance traveled
                     Vector3 curPosition = GetPositionAtPercentDone(pct);
