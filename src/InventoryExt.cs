@@ -628,7 +628,7 @@ namespace Landetor
                     // find active potion slot
                     foreach (var equipmentSlot in mEquipmentSlots)
                     {
-                        if (equipmentSlot.equipment == ActivePotion)
+                        if (equipmentSlot.equipment != null && equipmentSlot.equipment == ActivePotion)
                         {
                             UnequipEquipment(equipmentSlot.slot, equipmentSlot.groupIndex, out var dropped);
                             LaunchDropped(dropped);
@@ -654,7 +654,7 @@ namespace Landetor
 
             foreach (var equipmentSlot in mEquipmentSlots)
             {
-                if (equipmentSlot.equipment == ActivePotion)
+                if (equipmentSlot.equipment != null && equipmentSlot.equipment == ActivePotion)
                 {
                     // With AutoDrop off, nothing is dropped into the world and the potion is
                     // discarded.
