@@ -53,10 +53,9 @@ namespace Landetor
                 if (endPos != null)
                 {
                     var offset = m_offset.Value;
-                    // In Self space the offset is turned by the target entity's transform, not the
-                    // mover's, so the target entity must be set even for Position or direction
-                    // targets.
-                    if(m_offsetSpace == Space.Self)
+                    // In Self space the offset is turned by the target entity's transform, when
+                    // one is set, even for Position or direction targets.
+                    if(m_offsetSpace == Space.Self && m_target.target.Value != null)
                     {
                         offset = m_target.target.Value.transform.TransformDirection(m_offset.Value);
                     }
