@@ -292,9 +292,9 @@ namespace Landetor
 					var blueprint = GameData.Instance.GetBlueprintData( m_data );
 					if ( blueprint != null )
 					{
-						// m_icon is dereferenced here without the null check used in the unlocked
-						// branch.
-						m_icon.sprite = blueprint.Icon;
+						// As in the unlocked branch, a prefab may leave the icon renderer unset.
+						if ( m_icon != null )
+							m_icon.sprite = blueprint.Icon;
 					}
 					else
 					{
