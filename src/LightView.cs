@@ -238,8 +238,7 @@ namespace Landetor
                     light.Point = Vector3.Scale(light.Point, m_size);
                 }
 
-                // CopyTo needs mLightsThread to be at least as long as mLights, and it never
-                // shrinks, so removed lights stay at the tail.
+                // The thread reads its own copy of the light list, refreshed each pass.
                 mLights.CopyTo(mLightsThread);
                 mThreadRunning = true;
             }
