@@ -55,6 +55,10 @@ namespace Landetor
 
 		public void Link()
 		{	
+			if ( Entity.Link != null )
+			{
+				return;
+			}
 			Entity.RegisterEvent( EntityEvent.EventType.Dies, OnDies );
 			Entity.Link = Game.Instance.Simulation.SpawnEntity( m_link, Entity.Position, Quaternion.identity,
 				Entity.PlayerID, Owner, transform.parent );
