@@ -28,9 +28,14 @@ namespace Landetor
 
         protected virtual void Awake()
         {
-            // The handler is added here and never removed in this class, so the Localizer keeps a
-            // reference to this component.
+            // The handler is added here and removed in OnDestroy, so the Localizer holds a
+            // reference to this component only while it exists.
             Localizer.instance.OnReloaded += Reload;
+        }
+
+        protected virtual void OnDestroy()
+        {
+            Localizer.instance.OnReloaded -= Reload;
         }
 
 		protected virtual void Start()
