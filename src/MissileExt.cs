@@ -111,9 +111,9 @@ namespace Landetor
                 RigidBody.MoveRotation(Quaternion.RotateTowards(RigidBody.rotation, desiredRotation, m_trackingSpeed));
                 RigidBody.AddRelativeForce(Vector3.forward * m_speed, ForceMode.Force);
 
-                // tempTargetPos is normalized, so its squared length is about 1 whenever the
-                // target is not reached exactly.
-                if(tempTargetPos.sqrMagnitude < m_killDistance)
+                // tempTargetPos is normalized, so the distance is measured on the raw offset
+                // to the target instead.
+                if((mTargetPosition - transform.position).sqrMagnitude < m_killDistance * m_killDistance)
                 {
                     RigidBody.Sleep();
                     RigidBody.isKinematic = true;    //Stops weird bouncy behavior
