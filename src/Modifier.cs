@@ -310,8 +310,12 @@ namespace Landetor {
                     m.Delta = Mathf.Abs(old - current);
                     old = current;
                 }
-                else if (m.operatorName == TimesEq || m.operatorName == OverEq) {
+                else if (m.operatorName == TimesEq) {
                     old = old + m.GetModifiedValue(current);
+                    m.Delta = Mathf.Abs(old - current);
+                }
+                else if (m.operatorName == OverEq) {
+                    old = old - m.GetModifiedValue(current);
                     m.Delta = Mathf.Abs(old - current);
                 }
             }
