@@ -245,7 +245,15 @@ namespace Landetor
 		public bool IsMovementDirectionLocked
 		{
 			get { return mIsMovementDirectionLocked; }
-			set { mIsMovementDirectionLocked = value; }
+			set
+			{
+				if (!value)
+				{
+					mLockedMoveDir = Vector3.zero;
+				}
+
+				mIsMovementDirectionLocked = value;
+			}
 		}
 
 		public Vector3? MoveTarget
@@ -654,7 +662,7 @@ namespace Landetor
 				mColliderExt.ResetConstraints();
 			}
 
-			if (mIsMovementDirectionLocked)
+			if (mIsMovementDirectionLocked && mLockedMoveDir.sqrMagnitude == 0.0f)
 			{
 				mLockedMoveDir = HasMoveTarget ? (mMoveTarget.Value - Entity.transform.position).normalized : mMoveDirection;
 			}
