@@ -37,16 +37,16 @@ namespace Landetor
 		public override void Tick(SimulationPlayer player) {
 			// The else-if chain handles at most one action per tick, and avatar control runs only
 			// when none fired.
-			if (player.Input.GetButtonDown(m_interactPrimaryAction)) {
+			if (mPrompt != null && player.Input.GetButtonDown(m_interactPrimaryAction)) {
 				mPrompt.ButtonPrimary.DoPointerDown();
 			}
-			else if (player.Input.GetButtonUp(m_interactPrimaryAction) && mPrompt.ButtonPrimary.DoPointerUp()) {
+			else if (mPrompt != null && player.Input.GetButtonUp(m_interactPrimaryAction) && mPrompt.ButtonPrimary.DoPointerUp()) {
 				mPrompt.ButtonPrimary.DoClick();
 			}
-			else if (player.Input.GetButtonDown(m_interactSecondaryAction)) {
+			else if (mPrompt != null && player.Input.GetButtonDown(m_interactSecondaryAction)) {
 				mPrompt.ButtonSecondary.DoPointerDown();
 			}
-			else if (player.Input.GetButtonUp(m_interactSecondaryAction) && mPrompt.ButtonSecondary.DoPointerUp()) {
+			else if (mPrompt != null && player.Input.GetButtonUp(m_interactSecondaryAction) && mPrompt.ButtonSecondary.DoPointerUp()) {
 				mPrompt.ButtonSecondary.DoClick();
 			}
 			else if (player.Input.GetButtonDown(m_cancelAction)) {
