@@ -56,9 +56,9 @@ namespace Landetor
 
                     // When padding drops, the pip at the old top position plays its loss effect,
                     // for example going from 3 to 2 plays pip index 2.
-                    if (mCurrentPadding > mHealthExt.Padding)
+                    if (mCurrentPadding > mHealthExt.Padding && mHealthExt.Padding < mPips.Count)
                     {
-                        mPips[mCurrentPadding - 1].Lose();
+                        mPips[Mathf.Min(mCurrentPadding, mPips.Count) - 1].Lose();
                     }
 
                     mCurrentPadding = mHealthExt.Padding;
