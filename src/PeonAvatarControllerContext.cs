@@ -211,7 +211,7 @@ namespace Landetor
 
 			ActivationStage triggerDodgeStage = player.Input.GetButtonDown(4) ? ActivationStage.Stage1 : (player.Input.GetButtonUp(4) ? ActivationStage.Stage2 : ActivationStage.Disabled);
 
-			if (triggerDodgeStage != ActivationStage.Disabled && weapon != null) {
+			if (triggerDodgeStage != ActivationStage.Disabled && gloves != null) {
 				TargetData target = TargetData.kEmptyTarget;
 
 				if (!lockFacing && player.Input.controllers.Mouse.GetAnyButton() && GameData.Instance.MouseAim) {
@@ -222,7 +222,7 @@ namespace Landetor
 				}
 
 				// Dodge cancels the primary attack before using the gloves.
-				weapon.Stop("primary");
+				if (weapon != null) weapon.Stop("primary");
 				gloves.Use("secondary", triggerDodgeStage, target);
 			}
 
@@ -230,8 +230,8 @@ namespace Landetor
 
 			// Jump cancels both the attack and the dodge first.
 			if (triggerJumpStage != ActivationStage.Disabled) {
-				weapon.Stop("primary");
-				gloves.Stop("secondary");
+				if (weapon != null) weapon.Stop("primary");
+				if (gloves != null) gloves.Stop("secondary");
 				
 				caster.UseAbility("jump", triggerJumpStage, TargetData.kEmptyTarget);
 			}
