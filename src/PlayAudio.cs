@@ -19,13 +19,16 @@ namespace Landetor
 		private AudioExt.AudioEventOperation m_operation;
 
 		/// <summary>
-		/// Debug.Break only pauses the editor, so execution continues and a null target still
-		/// throws on the next line.
+		/// Debug.Break only pauses the editor, so a null target also returns Failure
+		/// instead of continuing.
 		/// </summary>
 		public override TaskStatus OnUpdate()
 		{
 			if(m_target == null || m_target.Value == null)
+			{
 				Debug.Break();
+				return TaskStatus.Failure;
+			}
 
 			AudioExt audioExt = m_target.Value.GetExtension<AudioExt>();
 			if(audioExt != null)
