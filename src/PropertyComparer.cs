@@ -98,7 +98,7 @@ namespace Landetor
 
             try
             {
-                mRhsFloatValue = float.Parse(rhsValue);
+                mRhsFloatValue = float.Parse(rhsValue, System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {
@@ -156,13 +156,14 @@ namespace Landetor
             if (rt.IsGenericType)
                 rt = rt.GenericTypeArguments[0];
 
-            // First converts the right side to the left's type; only if that throws is the left
-            // converted to the right's type.
+            // For comparisons that take a right-hand value, first converts the right side to the
+            // left's type; only if that throws is the left converted to the right's type.
+            if (RequiresComparator())
             try
             {
                 if (lt.IsEnum)
                     rhsv = Enum.Parse(lt, Convert.ToString(rhsv));
-                else rhsv = Convert.ChangeType(rhsv, lt);
+                else rhsv = Convert.ChangeType(rhsv, lt, System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {
@@ -170,7 +171,7 @@ namespace Landetor
                 {
                     if (rt.IsEnum)
                         lhsv = Enum.Parse(rt, Convert.ToString(lhsv));
-                    else lhsv = Convert.ChangeType(lhsv, rt);
+                    else lhsv = Convert.ChangeType(lhsv, rt, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 catch (Exception)
                 {
