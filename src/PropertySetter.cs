@@ -48,6 +48,7 @@ namespace Landetor
         private int mTypeNameHash;
         private int mMemberNameHash;
         private int mOperatorNameHash;
+        private string mValue;
 
         /// <summary>
         /// Hashes of the pet mode fast path, matched against those computed in Initialize.
@@ -71,15 +72,14 @@ namespace Landetor
             if (entity == null)
                 return false;
 
-            if (!string.IsNullOrEmpty(stringValue.Value))
-                value = stringValue.Value;
+            mValue = string.IsNullOrEmpty(stringValue.Value) ? value : stringValue.Value;
 
             // Fast path for setting pet mode by name without reflection; unknown names leave the
             // mode unchanged but still return true.
             if (mTypeNameHash == kPetExtHash && mMemberNameHash == kModeHash && mOperatorNameHash == kEqualsHash)
             {
                 var ext = entity.GetExtension<PetExt>();
-                switch (value)
+                switch (mValue)
                 {
                     case "None": ext.Mode        = PetExt.ModeType.None; break;
                     case "Follow": ext.Mode      = PetExt.ModeType.Follow; break;
@@ -111,7 +111,7 @@ namespace Landetor
                         // members take their typed shared variable; anything else converts the
                         // text.
                         if (info.FieldType.IsEnum)
-                            info.SetValue(obj, Enum.Parse(info.FieldType, value));
+                            info.SetValue(obj, Enum.Parse(info.FieldType, mValue));
                         else if (info.FieldType.IsBool())
                             info.SetValue(obj, boolValue.Value);
                         else if (info.FieldType.IsInteger())
@@ -124,7 +124,7 @@ namespace Landetor
                             info.SetValue(obj, entityValue.Value);
                         else if (info.FieldType.IsDataObject())
                             info.SetValue(obj, dataObjectValue.Value);
-                        else info.SetValue(obj, Convert.ChangeType(value, info.FieldType));
+                        else info.SetValue(obj, Convert.ChangeType(mValue, info.FieldType));
                         break;
                     // For a collection member, calls its Add or Remove method on the stored
                     // instance.
@@ -151,7 +151,7 @@ namespace Landetor
                 {
                     case "=":
                         if (info.PropertyType.IsEnum)
-                            info.SetValue(obj, Enum.Parse(info.PropertyType, value), null);
+                            info.SetValue(obj, Enum.Parse(info.PropertyType, mValue), null);
                         else if (info.PropertyType.IsBool())
                             info.SetValue(obj, boolValue.Value, null);
                         else if (info.PropertyType.IsInteger())
@@ -164,7 +164,7 @@ namespace Landetor
                             info.SetValue(obj, entityValue.Value, null);
                         else if (info.PropertyType.IsDataObject())
                             info.SetValue(obj, dataObjectValue.Value, null);
-                        else info.SetValue(obj, Convert.ChangeType(value, info.PropertyType), null);
+                        else info.SetValue(obj, Convert.ChangeType(mValue, info.PropertyType), null);
                         return true;
                     case "+=":
                         // Vector3 supports only +=; types matching none of these branches are left
@@ -226,12 +226,12 @@ namespace Landetor
             try
             {
                 if (sourceType.IsEnum)
-                    type.GetMethod(operatorName).Invoke(memberValue, new[] { Enum.Parse(sourceType, value) });
-                else type.GetMethod(operatorName).Invoke(memberValue, new[] { Convert.ChangeType(value, sourceType) });
+                    type.GetMethod(operatorName).Invoke(memberValue, new[] { Enum.Parse(sourceType, mValue) });
+                else type.GetMethod(operatorName).Invoke(memberValue, new[] { Convert.ChangeType(mValue, sourceType) });
             }
             catch (Exception)
             {
-                Debug.LogErrorFormat("Unable to convert {0} to type {1} while performing '{2}' operation!", value, type, operatorName);
+                Debug.LogErrorFormat("Unable to convert {0} to type {1} while performing '{2}' operation!", mValue, type, operatorName);
                 return false;
             }
 
