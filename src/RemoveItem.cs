@@ -32,7 +32,7 @@ namespace Landetor
             if (data != null)
             {
                 // Test if the item is a status effect
-                var statusEffect = health.GetStatusEffect(data);
+                var statusEffect = health != null ? health.GetStatusEffect(data) : null;
                 if (statusEffect != null)
                 {
                     Entity newEntity;
