@@ -156,8 +156,8 @@ namespace Landetor
                         int count = 0;
                         foreach(var player in Game.Instance.Simulation.Players)
                         {
-                            // Unlike the other totals, Avatar is not checked for null here.
-                            count += player.Avatar.GetItemCount(ItemData.ItemHint.Relic);
+                            // Players without an avatar are skipped, as in the other totals.
+                            if (player.Avatar != null) count += player.Avatar.GetItemCount(ItemData.ItemHint.Relic);
                         }
                         return Compare(count);
                     }
@@ -166,7 +166,7 @@ namespace Landetor
                         int count = 0;
                         foreach (var player in Game.Instance.Simulation.Players)
                         {
-                            count += player.Avatar.GetItemCount(ItemData.ItemHint.Blessing);
+                            if (player.Avatar != null) count += player.Avatar.GetItemCount(ItemData.ItemHint.Blessing);
                         }
                         return Compare(count);
                     }
@@ -175,7 +175,7 @@ namespace Landetor
                         int count = 0;
                         foreach (var player in Game.Instance.Simulation.Players)
                         {
-                            count += player.Avatar.GetItemCount(ItemData.ItemHint.Curse);
+                            if (player.Avatar != null) count += player.Avatar.GetItemCount(ItemData.ItemHint.Curse);
                         }
                         return Compare(count);
                     }
