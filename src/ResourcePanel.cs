@@ -213,6 +213,7 @@ namespace Landetor
 			destroyData.Avatar.UnregisterEvent(EntityEvent.EventType.LosesPet, OnLosesPet);
 			destroyData.Avatar.UnregisterEvent(EntityEvent.EventType.DataChange, OnDataChange);
 
+			if (mInventoryExt != null)
 			foreach (var res in mResources)
 			{
 				// This relies on mInventoryExt still being the one set by the last spawn.
