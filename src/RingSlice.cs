@@ -119,6 +119,9 @@ namespace Landetor
             
             foreach (var h in hits)
             {
+                hasHit = true;
+                hit = h;
+
                 if (m_emitter != null)
                 {
                     ParticleSystem.EmitParams emitParams = new ParticleSystem.EmitParams();
