@@ -555,7 +555,8 @@ namespace Landetor
             }
             List<Vector3> vertsList = verts.ToList();
             // Builds a path by greedy nearest neighbor over the unique navmesh vertices, starting
-            // at the first one. Vertices 1000 units or more away are never chosen as next.
+            // at the first one. Vertices 1000 units or more away are never chosen as next, so the
+            // path ends where none is nearer.
             Vector3 current = vertsList[0];
 
             List<Vector3> path = new List<Vector3>();
@@ -573,6 +574,10 @@ namespace Landetor
                         nearestDistance = distance;
                         next = vert;
                     }
+                }
+                if (nearestDistance >= 1000.0f)
+                {
+                    break;
                 }
                 current = next;
             }
