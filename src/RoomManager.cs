@@ -97,9 +97,10 @@ namespace Landetor
 
 		public void ClearRooms()
 		{
-			// This destroys every cached template, but the map still holds the destroyed
-			// references.
+			// This destroys every cached template and empties the map, so later loads read the
+			// scenes again.
 			transform.ClearChildren();
+			mRoomMap.Clear();
 		}
 
 		public void Shutdown()
