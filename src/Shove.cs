@@ -40,13 +40,13 @@ namespace Landetor {
 
 		public override TaskStatus OnUpdate() {
 			MoverExt mover = m_shovee.Value.GetExtension<MoverExt>();
-			if ( mover != null ) {
+			if ( mover != null && m_shover != null && m_shover.Value != null ) {
 				// Only the x parts of the two angles are used, as a random turn about Y. For
 				// example, -30 and 30 aim within 30 degrees either side of the shover's facing.
 				Quaternion angle = Quaternion.Euler(new Vector3(0, Rand.Range(m_minAngle.Value.x, m_maxAngle.Value.x), 0));
 				// Flattening keeps the push horizontal even if the shover is tilted.
 				Vector3 direction = angle * m_shover.Value.transform.forward.Flatten(Axis.Y);
-				// The task fails when the mover has no MoverExt or refuses the shove.
+				// The task fails when the shovee has no MoverExt, there is no shover, or the mover refuses the shove.
 				if ( mover.Shove(direction, m_speed.Value, m_duration.Value) ) {
 					return TaskStatus.Success;
 				}
