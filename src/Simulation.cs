@@ -343,6 +343,7 @@ namespace Landetor
 
       if (entity != null)
       {
+        entity.transform.rotation = rotation;
         entity.Prefab = prefab;
 
         // setup the instance
