@@ -376,6 +376,7 @@ namespace Landetor
 					{
 						SetPiece setPiece = (SetPiece)UnityEngine.Object.Instantiate(Spawnable, ((!(Transform != null)) ? position : Transform.position) + Offset, Quaternion.identity, parent);
 						setPiece.Initialize();
+						PostSpawnCallback(setPiece);
 						results.Add(setPiece);
 					}
 					else if (Spawnable is Entity)
@@ -540,7 +541,11 @@ namespace Landetor
 			{
 				// The grid on this object takes precedence, then a master Grid among the parents,
 				// including inactive ones. The result is cached after the first lookup.
-				mGrid = (GetComponent<Grid>() ?? Array.Find(gameObject.GetComponentsInParent<Grid>(true), (Grid element) => element.Master));
+				mGrid = GetComponent<Grid>();
+				if (mGrid == null)
+				{
+					mGrid = Array.Find(gameObject.GetComponentsInParent<Grid>(true), (Grid element) => element.Master);
+				}
 			}
 			SpawnInternal(mGrid);
 		}
@@ -591,7 +596,7 @@ namespace Landetor
 			{
 				parent = ((!(spawnData.Transform != null)) ? transform : spawnData.Transform);
 				// A false result from GetPosition, meaning no free spot, skips this spawn.
-				return grid.GetPosition(spawnData.Spawnable.GetComponent<Grid>(), out position);
+				return grid.GetPosition((!(spawnData.Spawnable != null)) ? null : spawnData.Spawnable.GetComponent<Grid>(), out position);
 			}, delegate(Spawnable spawnable)
 			{
 				// Each placed spawnable's grid is merged in, so later placements in the same pass
@@ -638,8 +643,8 @@ namespace Landetor
 		    if(spawnable is SetPiece setPiece)
 		    {
 		        setPiece = (SetPiece) Instantiate(spawnable, position, Quaternion.identity, transform);
-		        grid.Merge(setPiece.GetComponent<Grid>());
 		        setPiece.Initialize();
+		        grid.Merge(setPiece.GetComponent<Grid>());
 		        return setPiece;
 		    }
 
