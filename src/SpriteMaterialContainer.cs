@@ -182,7 +182,7 @@ namespace Landetor
 		const int RAMP = 4;
 		const int COLOR = 5;
 		const int OCCLUDE = 6;
-		const int kMaterialCount = 6;
+		const int kMaterialCount = 7;
 
 		static int kPaletteTexID = Shader.PropertyToID("_PaletteTex");
 		static int kRampTexID = Shader.PropertyToID("_RampTex");
@@ -254,10 +254,9 @@ namespace Landetor
 		private SpriteRenderer						mSpriteRenderer		= null;
 
 		/// <summary>
-		/// Starting at Default means a renderer using only the default pass never has its materials
-		/// assigned here.
+		/// Starting with no passes means the first LateUpdate always assigns the materials.
 		/// </summary>
-		private PassType							mPassType			= PassType.Default;
+		private PassType							mPassType			= 0;
 
 		private List<Material>						mMaterialStore		= null;
 		private Material[][]						mMaterialMap		= null;
