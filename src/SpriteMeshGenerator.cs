@@ -17,8 +17,8 @@ namespace Landetor
 			if (mSprite != m_spriteRenderer.sprite)
 			{
 				mSprite = m_spriteRenderer.sprite;
-				Mesh mesh;
-				if (!sMeshLookup.TryGetValue(mSprite, out mesh))
+				Mesh mesh = null;
+				if (mSprite != null && !sMeshLookup.TryGetValue(mSprite, out mesh))
 				{
 					Vector3[] vertices = new Vector3[mSprite.vertices.Length];
 					int[] triangles = new int[mSprite.triangles.Length];
