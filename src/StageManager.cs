@@ -65,6 +65,7 @@ namespace Landetor
 		public void ClearStages()
 		{
 			transform.ClearChildren();
+			mStageMap.Clear();
 		}
 
 		public void Shutdown()
