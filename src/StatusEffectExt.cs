@@ -249,8 +249,11 @@ namespace Landetor
       public override void Enable()
       {
          // A value of -1 counts as active, because it is not 0, but Process never counts it down.
-         // It stays until Apply sets a real duration.
-         mRemainingDuration = -1.0f;
+         // It stays until Apply sets a real duration. A duration already set while disabled is kept.
+         if(mRemainingDuration == 0.0f)
+         {
+            mRemainingDuration = -1.0f;
+         }
          foreach(ExtendedBehaviorTree behaviorTree in mBehaviorTrees)
          {
             // The tree is restarted before it is enabled, so it runs from its first task.
