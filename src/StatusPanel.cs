@@ -167,8 +167,49 @@ namespace Landetor
 						break;
 					}
 				}
+				// Another held instance of the same item takes the freed slot.
+				var remaining = FindOtherInstance(item, entity);
+				if (remaining != null)
+				{
+					AddListItem(remaining);
+				}
 				CalculateSize(); 
             }
+		}
+
+		//--------------------------------------------------
+		// Find Other Instance:
+		//--------------------------------------------------
+		private Entity FindOtherInstance(ItemData item, Entity removed)
+		{
+			if (mEntity == null)
+			{
+				return null;
+			}
+			var healthExt = mEntity.GetExtension<HealthExt>();
+			if (healthExt != null)
+			{
+				foreach (var status in healthExt.StatusEffects)
+				{
+					if (status != null && status.ShowInUI && !status.Complete && status.Entity != null && status.Entity != removed && status.Entity.Data == item)
+					{
+						return status.Entity;
+					}
+				}
+			}
+			var invExt = mEntity.GetExtension<InventoryExt>();
+			if (invExt != null)
+			{
+				foreach (var equip in invExt.EquipmentSlots)
+				{
+					var ext = equip.equipment;
+					if (ext != null && ext.ShowInUI && ext.Entity != null && ext.Entity != removed && ext.Entity.Data == item)
+					{
+						return ext.Entity;
+					}
+				}
+			}
+			return null;
 		}
 
         //--------------------------------------------------
