@@ -168,9 +168,9 @@ namespace Landetor
                 mover.FollowOffset = new Vector3(0f, 10, -0.4f);
                 // A running return tween would keep raising FollowSpeed toward 20 and fight the
                 // ramp below, so it is killed first.
-                if (mTween != null)
+                DOTween.Kill(mover, false);
+                if (mTween != null && mTween.target == (object)mover)
                 {
-                    mTween.Kill(false);
                     mTween = null;
                 }
                 mover.FollowSpeed = 0f;
@@ -213,7 +213,7 @@ namespace Landetor
             mover.FollowTarget = arm.Link;
             mover.FollowOffset = Vector3.zero;
             mover.FollowSpeed = 0f;
-            mTween = DOTween.To(() => mover.FollowSpeed, x => mover.FollowSpeed = x, 20f, m_returnSpeed).SetUpdate(false);
+            mTween = DOTween.To(() => mover.FollowSpeed, x => mover.FollowSpeed = x, 20f, m_returnSpeed).SetUpdate(false).SetTarget(mover);
             arm.FireEvent(new EntityEvent.Custom(arm.Position, "return"));
         }
 

@@ -14,7 +14,7 @@ namespace DG.Tweening
 	/// </summary>
 	public abstract class Tween : ABSSequentiable
 	{
-		internal object target;
+		public object target;
 		internal float duration;
 		internal float delay;
 		internal int loops = 1;

@@ -38,6 +38,15 @@ namespace DG.Tweening
 			return t;
 		}
 
+		/// <summary>The object DOTween.Kill(target) finds the tween by.</summary>
+		public static T SetTarget<T>(this T t, object target) where T : Tween
+		{
+			if (t == null || !t.active)
+				return t;
+			t.target = target;
+			return t;
+		}
+
 		/// <summary>With true the tween moves with unscaled time, so it runs while the game is paused.</summary>
 		public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
 		{
