@@ -19,9 +19,10 @@ namespace Landetor
             if (m_target == null || m_target.Value == null)
             {
                 Debug.Break();
+                return TaskStatus.Failure;
             }
-            // Debug.Break only pauses the editor and does not return, so a missing target still
-            // reaches this dereference.
+            // Debug.Break only pauses the editor, so a missing target returns failure above
+            // before this dereference.
             var audio = m_target.Value.GetExtension<AudioExt>();
             if (audio != null)
             {
