@@ -126,6 +126,10 @@ namespace Landetor
 				return TaskStatus.Success;
 			}
 
+			if (m_casterExt == null)
+			{
+				return TaskStatus.Running;
+			}
 			// Costs per second build up until a whole point is due. At 3 per second and 0.1 s
 			// frames, four frames give 1.2, so 1 is charged and 0.2 is kept.
 			m_partialMana += Time.deltaTime * m_abilityExt.ChannelingManaCost;
@@ -192,6 +196,7 @@ namespace Landetor
 		{
 			mAbilityExt.ChargeTimer = 0.0f;
 			mAbilityExt.CurrentChargeLevel = 0.0f;
+			mLastUpdate = Time.time;
 		}
 
 		public override TaskStatus OnUpdate()
