@@ -117,7 +117,7 @@ namespace Landetor
 
             if (room.LoadEncounter() == false)
             {
-                Destroy(room);
+                Destroy(room.gameObject);
                 yield break;
             }
 
