@@ -22,9 +22,13 @@ namespace Landetor.Tests
 			Startup.Set(prefab.GetComponent<ShieldExt>(), "m_shield", new List<ShieldExt.Shield> { new ShieldExt.Shield { shieldType = ShieldExt.Shield.ShieldType.DamageType, damageType = DamageType.Physical } });
 			Startup.Set(prefab.GetComponent<ShieldExt>(), "m_charges", 1);
 			Startup.Set(prefab.GetComponent<ShieldExt>(), "m_showImmuneKicker", false);
+			// A blast of all the visual's sprites, on a golem that has no visual.
+			Startup.Set(prefab.GetComponent<DeathExt>(), "m_deaths", new List<DeathExt.DeathData> { new DeathExt.DeathData { type = DeathExt.DeathType.BlastAll } });
 			Entity golem = Spawn(game, prefab);
 			HealthExt health = golem.GetExtension<HealthExt>();
 			List<EntityEvent.EventType> golemEvents = Record(golem, EntityEvent.EventType.Shield, EntityEvent.EventType.TakesDamage, EntityEvent.EventType.Dies, EntityEvent.EventType.Despawns);
+			List<int> hpDeltas = new List<int>();
+			golem.RegisterEvent(EntityEvent.EventType.TakesDamage, (target, entityEvent) => hpDeltas.Add(((EntityEvent.TakesDamage)entityEvent).HPDelta));
 			List<EntityEvent.EventType> heroEvents = Record(hero, EntityEvent.EventType.DealsDamage, EntityEvent.EventType.Kills);
 			List<SimulationEvent.EventType> events = Scenes.Record(game, SimulationEvent.EventType.EntityDies, SimulationEvent.EventType.EntityDestroyed);
 
@@ -34,6 +38,7 @@ namespace Landetor.Tests
 			Assert.Equal(8, health.CurrentHP);
 			Assert.Equal(Result.Success, health.ChangeHP(hero, hero, DamageType.Physical, false, -20, out result));
 			Assert.Equal(0, health.CurrentHP);
+			Assert.Equal(new[] { 2, 8 }, hpDeltas);
 			Assert.False(golem.Alive);
 			Assert.Same(hero, golem.KillerSource);
 
@@ -281,6 +286,23 @@ namespace Landetor.Tests
 			Assert.Single(jumps);
 			Assert.False(collider.IsGrounded);
 			Assert.True(collider.Velocity.y > 0f);
+		}
+
+		[Fact]
+		public void DestroyingTheAvatarLeavesItsIdleJumpUnused()
+		{
+			Game game = Scenes.Boot();
+			game.Simulation.SpawnAvatars();
+			Entity avatar = game.Simulation.GetPlayerByIndex(0).Avatar;
+			Entity jump = avatar.GetExtension<CasterExt>().GetAbility("jump").Entity;
+			List<EntityEvent.EventType> jumps = Record(avatar, EntityEvent.EventType.Jumps);
+			List<EntityEvent.EventType> begins = Record(jump, EntityEvent.EventType.Begin);
+			TestGame.Frames(1);
+
+			game.Simulation.DestroyAvatars();
+			Assert.True(jump.IsShutdown);
+			Assert.Empty(begins);
+			Assert.Empty(jumps);
 		}
 
 		[Fact]

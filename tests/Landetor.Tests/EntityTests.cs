@@ -18,7 +18,7 @@ namespace Landetor.Tests
 			Entity prefab = Prefabs.Entity("Crate", AllianceManager.Team.Team3, typeof(PoolExt), typeof(HealthExt));
 			Startup.Set(prefab.GetComponent<PoolExt>(), "m_id", "crate");
 
-			Entity crate = game.Simulation.SpawnEntity(prefab, new Vector3(2, 0, 1), Quaternion.identity);
+			Entity crate = game.Simulation.SpawnEntity(prefab, new Vector3(2, 0, 1), Quaternion.Euler(0, 90, 0));
 			Assert.Same(prefab, crate.Prefab);
 			Assert.Same(game.Simulation.Zone.CurrentRoom.transform, crate.transform.parent);
 			TestGame.Frames(2);
@@ -39,6 +39,7 @@ namespace Landetor.Tests
 			Assert.False(health.Invulnerable);
 			Assert.False(again.HasTag("marked"));
 			Assert.Equal(0f, again.Age);
+			Assert.Equal(0f, Quaternion.Angle(Quaternion.identity, again.transform.rotation), 3);
 			Assert.Equal(new[] { SimulationEvent.EventType.EntitySpawned, SimulationEvent.EventType.EntityDestroyed, SimulationEvent.EventType.EntitySpawned }, events);
 		}
 

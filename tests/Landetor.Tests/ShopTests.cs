@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Landetor.Example;
 using UnityEngine;
 using Xunit;
 
@@ -27,6 +28,16 @@ namespace Landetor.Tests
 			TestGame.Frames(2);
 			Assert.False(first.Entity.IsValid);
 			Assert.True(second.Entity.IsValid);
+
+			ResourceData blood = Kit.Data<ResourceData>("resource-health-test");
+			Startup.Set(blood, "m_type", ResourceData.ResourceType.Health);
+			var bloodThenGold = new List<ResourceManager.Resource> { new ResourceManager.Resource(blood, 1), new ResourceManager.Resource(gold, 10) };
+			ItemData stew = Kit.Item("stew-test", ItemData.ItemHint.Health, new ItemData.CostGroup { type = CostExt.CostType.Purchase, costs = bloodThenGold });
+			ItemExt third = Kit.Spawn(Kit.ItemTemplate(stew, CostExt.CostType.Purchase)).GetExtension<ItemExt>();
+			int hp = avatar.GetExtension<HealthExt>().CurrentHP;
+			Assert.False(third.Pickup(avatar, true, InventoryExt.slot_food));
+			Assert.Equal(2, inventory.GetResource(gold));
+			Assert.Equal(hp, avatar.GetExtension<HealthExt>().CurrentHP);
 		}
 
 		[Fact]

@@ -183,5 +183,27 @@ namespace Landetor.Tests
 			Assert.Equal(42, avatar.GetExtension<InventoryExt>().GetResource(GameData.Instance.GoldResource));
 			Assert.Equal(hp, avatar.GetExtension<HealthExt>().CurrentHP);
 		}
+
+		[Fact]
+		public void ANextZoneOverrideSendsTheLobbysNextZonePortalToTheOverridingZone()
+		{
+			LayOutRooms();
+			Scenes.Room("DetourRoom");
+			Game game = Scenes.Boot();
+			PressTitleButton("Play");
+			RunUntilZone(game, game.StartingZone);
+			game.Simulation.SpawnAvatars();
+			Entity avatar = game.Simulation.GetPlayerByIndex(0).Avatar;
+			Assert.NotNull(game.Simulation.Zone.Data.NextZone);
+
+			ZoneData detour = Scenes.Zone("Detour", ZoneData.ZoneLayoutType.Fixed, new[] { "DetourRoom" });
+			game.Simulation.Zone.SetNextZoneOverride(detour);
+			Entity prefab = Prefabs.Entity("Portal", AllianceManager.Team.Team3, typeof(PortalExt));
+			prefab.GetExtension<PortalExt>().Type = PortalExt.PortalType.NextZone;
+			Entity portal = game.Simulation.SpawnEntity(prefab, Vector3.zero, Quaternion.identity);
+			game.BehaviorTreeRunner.Run(Prefabs.Tree(new DoPortal().Ref("m_target", "Self")), portal, avatar);
+			RunUntilZone(game, detour);
+			Assert.Equal("DetourRoom", game.Simulation.Zone.CurrentRoom.name);
+		}
 	}
 }
