@@ -122,14 +122,14 @@ namespace Landetor
 			float verticalNormalizedPosition = 1f;
 			// The distance the item's bottom edge sits below the first viewport height. It is
 			// positive only when the item is out of view from the top.
-			float num = 0f - (component.offsetMin.y + m_scrollRect.viewport.sizeDelta.y);
-			if (num > 0f)
+			float distanceBelow = 0f - (component.offsetMin.y + m_scrollRect.viewport.sizeDelta.y);
+			if (distanceBelow > 0f)
 			{
 				// Maps that distance into the scrollable range, plus 0.2 so the item lands inside
 				// the view. For example, with content 1000, viewport 400 and a distance of 300,
 				// this gives 300/600 + 0.2 = 0.7, so the position is 0.3.
-				float num2 = Mathf.Clamp01(num / (m_scrollRect.content.sizeDelta.y - m_scrollRect.viewport.sizeDelta.y) + 0.2f);
-				verticalNormalizedPosition = 1f - num2;
+				float scrollFraction = Mathf.Clamp01(distanceBelow / (m_scrollRect.content.sizeDelta.y - m_scrollRect.viewport.sizeDelta.y) + 0.2f);
+				verticalNormalizedPosition = 1f - scrollFraction;
 			}
 			m_scrollRect.DOVerticalNormalizedPos(verticalNormalizedPosition, 0.1f);
 		}
@@ -282,90 +282,90 @@ namespace Landetor
 
 		public override void Initialize(Entity avatar)
 		{
-			VisualExt extension = avatar.GetExtension<VisualExt>();
-			InventoryExt extension2 = avatar.GetExtension<InventoryExt>();
-			HealthExt extension3 = avatar.GetExtension<HealthExt>();
-			DamageExt extension4 = avatar.GetExtension<DamageExt>();
-			StatsExt extension5 = avatar.GetExtension<StatsExt>();
-			PetOwnerExt extension6 = avatar.GetExtension<PetOwnerExt>();
+			VisualExt visual = avatar.GetExtension<VisualExt>();
+			InventoryExt inventory = avatar.GetExtension<InventoryExt>();
+			HealthExt health = avatar.GetExtension<HealthExt>();
+			DamageExt damage = avatar.GetExtension<DamageExt>();
+			StatsExt stats = avatar.GetExtension<StatsExt>();
+			PetOwnerExt petOwner = avatar.GetExtension<PetOwnerExt>();
 			m_nameText.Text = Localizer.instance.GetLocString(avatar.Data.DisplayName);
 			m_bodyIcon.sprite = avatar.Data.Icon;
 			m_body.SetColor(GameData.Instance.PeonColor);
-			EquipmentExt equipment = extension2.GetEquipment("weapon", 0);
-			m_weapon.gameObject.SetActive(equipment != null);
-			EquipmentExt equipment2 = extension2.GetEquipment("sack", 0);
-			m_sack.gameObject.SetActive(equipment2 != null);
+			EquipmentExt weapon = inventory.GetEquipment("weapon", 0);
+			m_weapon.gameObject.SetActive(weapon != null);
+			EquipmentExt sack = inventory.GetEquipment("sack", 0);
+			m_sack.gameObject.SetActive(sack != null);
 			// Padding is shown only when the max padding is above zero; otherwise the text is
 			// plain current/max HP.
-			if (extension3.MaxPadding > 0)
+			if (health.MaxPadding > 0)
 			{
-				m_healthText.Text = string.Format("{0}/{1} <color=#31D6A5>+{2}</color>", extension3.CurrentHP, extension3.MaxHP, extension3.Padding);
+				m_healthText.Text = string.Format("{0}/{1} <color=#31D6A5>+{2}</color>", health.CurrentHP, health.MaxHP, health.Padding);
 			}
 			else
 			{
-				m_healthText.Text = $"{extension3.CurrentHP}/{extension3.MaxHP}";
+				m_healthText.Text = $"{health.CurrentHP}/{health.MaxHP}";
 			}
-			m_meleeDamageText.Text = $"{extension4.DamageCategory1}";
-			m_rangedDamageText.Text = $"{extension4.DamageCategory3}";
-			m_bombDamageText.Text = $"{extension4.DamageCategory4}";
+			m_meleeDamageText.Text = $"{damage.DamageCategory1}";
+			m_rangedDamageText.Text = $"{damage.DamageCategory3}";
+			m_bombDamageText.Text = $"{damage.DamageCategory4}";
 			m_goldIntegrityText.Text = $"{Game.Instance.ResourceManager.GoldKeepPercent}%";
-			int resource = extension2.GetResource(GameData.Instance.GoldResource);
-			int resource2 = extension2.GetResource(GameData.Instance.ThoriumResource);
-			int resource3 = extension2.GetResource(GameData.Instance.NetherResource);
-			int goldRetainAmount = Game.Instance.ResourceManager.GetGoldRetainAmount(resource);
+			int gold = inventory.GetResource(GameData.Instance.GoldResource);
+			int thorium = inventory.GetResource(GameData.Instance.ThoriumResource);
+			int nether = inventory.GetResource(GameData.Instance.NetherResource);
+			int goldRetainAmount = Game.Instance.ResourceManager.GetGoldRetainAmount(gold);
 			// A negative gold value is treated as debt. The retained amount is shown only in Story
 			// mode and only when there is no debt.
-			m_goldText.Text = ((resource >= 0 && Game.Instance.Mode == Game.GameMode.Story) ? $"{resource} ({goldRetainAmount})" : resource.ToString());
-			m_thoriumText.Text = $"{resource2}";
-			m_netherText.Text = $"{resource3}";
+			m_goldText.Text = ((gold >= 0 && Game.Instance.Mode == Game.GameMode.Story) ? $"{gold} ({goldRetainAmount})" : gold.ToString());
+			m_thoriumText.Text = $"{thorium}";
+			m_netherText.Text = $"{nether}";
 			m_integrityIndicator.SetActive(Game.Instance.Mode == Game.GameMode.Story);
-			m_rogueModeGoldLabel.SetActive(Game.Instance.Mode == Game.GameMode.Rogue && resource >= 0);
+			m_rogueModeGoldLabel.SetActive(Game.Instance.Mode == Game.GameMode.Rogue && gold >= 0);
 			m_timeLabel.SetActive(Game.Instance.Mode == Game.GameMode.Story);
 			m_rogueModeTimeLabel.SetActive(Game.Instance.Mode == Game.GameMode.Rogue);
-			m_goldLabel.SetActive(Game.Instance.Mode == Game.GameMode.Story && resource >= 0);
-			m_debtLabel.SetActive(resource < 0);
+			m_goldLabel.SetActive(Game.Instance.Mode == Game.GameMode.Story && gold >= 0);
+			m_debtLabel.SetActive(gold < 0);
 			m_netherIndicator.SetActive(GameData.Instance.GetUpgradeValue(Upgrade.othermine_unlocked) > 0);
-			Entity pet = extension6.GetPet(PetOwnerExt.PetSlotType.Primary);
+			Entity pet = petOwner.GetPet(PetOwnerExt.PetSlotType.Primary);
 			if (pet != null)
 			{
-				FamiliarData obj = pet.Data as FamiliarData;
-				m_bird.sprite = obj.Portrait;
+				FamiliarData familiar = pet.Data as FamiliarData;
+				m_bird.sprite = familiar.Portrait;
 				m_bird.SetNativeSize();
-				InventoryExt extension7 = pet.GetExtension<InventoryExt>();
-				if (extension7 != null)
+				InventoryExt petInventory = pet.GetExtension<InventoryExt>();
+				if (petInventory != null)
 				{
-					int resource4 = extension7.GetResource(GameData.Instance.XPResource);
-					if (obj != null)
+					int xp = petInventory.GetResource(GameData.Instance.XPResource);
+					if (familiar != null)
 					{
-						int num = 1;
-						int num2 = 1;
-						int num3 = 0;
-						// The levels hold ascending XP thresholds. num ends as the current level
-						// (starting at 1), num2 as the next threshold and num3 as the last
+						int currentLevel = 1;
+						int nextThreshold = 1;
+						int lastThreshold = 0;
+						// The levels hold ascending XP thresholds. currentLevel ends as the current level
+						// (starting at 1), nextThreshold as the next threshold and lastThreshold as the last
 						// threshold reached. For example, with levels {10, 30} and 15 XP, this
 						// gives level 2, the bar goes from 10 to 30, and the fill is 5/20 = 0.25.
-						foreach (int level in obj.Levels)
+						foreach (int level in familiar.Levels)
 						{
-							num2 = level;
-							if (resource4 < level)
+							nextThreshold = level;
+							if (xp < level)
 							{
 								break;
 							}
-							num++;
-							num3 = level;
+							currentLevel++;
+							lastThreshold = level;
 						}
 						// Past every threshold means max level: the XP text is blanked and the bar
 						// is filled to 1.
-						bool flag = num == obj.Levels.Count + 1;
-						m_maxLevelText.gameObject.SetActive(flag);
-						m_levelText.Text = $"{Localizer.instance.GetLocString(obj.DisplayName)} - {Localizer.instance.FormatLocString(m_levelLocID, num)}";
-						m_xpText.Text = ((!flag) ? $"{resource4}/{num2}" : string.Empty);
-						m_xpBar.DOFillAmount((float)(flag ? 1.0 : ((float)(resource4 - num3) / (float)(num2 - num3))), m_fillSpeed);
+						bool isMaxLevel = currentLevel == familiar.Levels.Count + 1;
+						m_maxLevelText.gameObject.SetActive(isMaxLevel);
+						m_levelText.Text = $"{Localizer.instance.GetLocString(familiar.DisplayName)} - {Localizer.instance.FormatLocString(m_levelLocID, currentLevel)}";
+						m_xpText.Text = ((!isMaxLevel) ? $"{xp}/{nextThreshold}" : string.Empty);
+						m_xpBar.DOFillAmount((float)(isMaxLevel ? 1.0 : ((float)(xp - lastThreshold) / (float)(nextThreshold - lastThreshold))), m_fillSpeed);
 					}
 				}
 			}
 			m_petIndicator.SetActive(pet != null);
-			System.TimeSpan timeSpan = System.TimeSpan.FromSeconds(extension5.Timer);
+			System.TimeSpan timeSpan = System.TimeSpan.FromSeconds(stats.Timer);
 			string timeFormatString = Util.GetTimeFormatString(timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
 			// Hours are passed only when there are any, so the format string and the argument
 			// count must match.
@@ -377,73 +377,73 @@ namespace Landetor
 			{
 				m_timeText.FormatText(timeFormatString, timeSpan.Minutes, timeSpan.Seconds);
 			}
-			List<ItemData> list = new List<ItemData>();
-			InventoryExt.GetItems(avatar, list);
-			EntityListItem entityListItem = null;
-			foreach (ItemData item in list)
+			List<ItemData> items = new List<ItemData>();
+			InventoryExt.GetItems(avatar, items);
+			EntityListItem relicItem = null;
+			foreach (ItemData item in items)
 			{
 				if ((item.Hint & ItemData.ItemHint.Relic) != 0)
 				{
 					// The first match reuses the template itself; later matches are clones. This
 					// way, an empty list leaves only the template, and it gets hidden.
-					entityListItem = ((!(entityListItem == null)) ? Object.Instantiate(m_relicTemplate, m_relicLayout, false) : m_relicTemplate);
-					entityListItem.Initialize(item);
-					entityListItem.OnFocused.AddListener(OnFocus);
+					relicItem = ((!(relicItem == null)) ? Object.Instantiate(m_relicTemplate, m_relicLayout, false) : m_relicTemplate);
+					relicItem.Initialize(item);
+					relicItem.OnFocused.AddListener(OnFocus);
 				}
 			}
 			// The template is hidden and made non-interactable when nothing matched, and the
 			// "none" label is shown instead.
-			m_relicTemplate.gameObject.SetActive(entityListItem != null);
-			m_relicTemplate.interactable = entityListItem != null;
-			m_noRelics.SetActive(entityListItem == null);
-			EntityListItem entityListItem2 = null;
-			foreach (ItemData item2 in list)
+			m_relicTemplate.gameObject.SetActive(relicItem != null);
+			m_relicTemplate.interactable = relicItem != null;
+			m_noRelics.SetActive(relicItem == null);
+			EntityListItem potionItem = null;
+			foreach (ItemData item in items)
 			{
-				if ((item2.Hint & ItemData.ItemHint.Potion) != 0)
+				if ((item.Hint & ItemData.ItemHint.Potion) != 0)
 				{
-					entityListItem2 = ((!(entityListItem2 == null)) ? Object.Instantiate(m_potionTemplate, m_potionLayout, false) : m_potionTemplate);
-					entityListItem2.Initialize(item2);
-					entityListItem2.OnFocused.AddListener(OnFocus);
+					potionItem = ((!(potionItem == null)) ? Object.Instantiate(m_potionTemplate, m_potionLayout, false) : m_potionTemplate);
+					potionItem.Initialize(item);
+					potionItem.OnFocused.AddListener(OnFocus);
 				}
 			}
-			m_potionTemplate.gameObject.SetActive(entityListItem2 != null);
-			m_potionTemplate.interactable = entityListItem2 != null;
-			m_noPotions.SetActive(entityListItem2 == null);
+			m_potionTemplate.gameObject.SetActive(potionItem != null);
+			m_potionTemplate.interactable = potionItem != null;
+			m_noPotions.SetActive(potionItem == null);
 			BlessingListItem blessingListItem = null;
 			// Blessings, then major curses, then minor curses, all share one list in this order.
 			// The chain keeps going from the last item, so the template is reused only once across
 			// all three.
-			foreach (ItemData item3 in list)
+			foreach (ItemData item in items)
 			{
-				if (item3.IsBlessing)
+				if (item.IsBlessing)
 				{
 					blessingListItem = ((!(blessingListItem == null)) ? Object.Instantiate(m_blessingTemplate, m_blessingLayout, false) : m_blessingTemplate);
-					blessingListItem.Initialize(item3);
-					StatusEffectExt statusEffect = extension3.GetStatusEffect(item3);
+					blessingListItem.Initialize(item);
+					StatusEffectExt statusEffect = health.GetStatusEffect(item);
 					blessingListItem.SetMetaData(statusEffect.Level, statusEffect.Sticky);
 					blessingListItem.OnFocused.AddListener(OnFocus);
 				}
 			}
-			foreach (ItemData item4 in list)
+			foreach (ItemData item in items)
 			{
-				if (item4.IsCurse && !item4.IsMinor)
+				if (item.IsCurse && !item.IsMinor)
 				{
 					blessingListItem = ((!(blessingListItem == null)) ? Object.Instantiate(m_blessingTemplate, m_blessingLayout, false) : m_blessingTemplate);
-					blessingListItem.Initialize(item4);
-					StatusEffectExt statusEffect2 = extension3.GetStatusEffect(item4);
+					blessingListItem.Initialize(item);
+					StatusEffectExt statusEffect = health.GetStatusEffect(item);
 					// Major curses always show level 0.
-					blessingListItem.SetMetaData(0, statusEffect2.Sticky);
+					blessingListItem.SetMetaData(0, statusEffect.Sticky);
 					blessingListItem.OnFocused.AddListener(OnFocus);
 				}
 			}
-			foreach (ItemData item5 in list)
+			foreach (ItemData item in items)
 			{
-				if (item5.IsCurse && item5.IsMinor)
+				if (item.IsCurse && item.IsMinor)
 				{
 					blessingListItem = ((!(blessingListItem == null)) ? Object.Instantiate(m_blessingTemplate, m_blessingLayout, false) : m_blessingTemplate);
-					blessingListItem.Initialize(item5);
-					StatusEffectExt statusEffect3 = extension3.GetStatusEffect(item5);
-					blessingListItem.SetMetaData(statusEffect3.Level, statusEffect3.Sticky);
+					blessingListItem.Initialize(item);
+					StatusEffectExt statusEffect = health.GetStatusEffect(item);
+					blessingListItem.SetMetaData(statusEffect.Level, statusEffect.Sticky);
 					blessingListItem.OnFocused.AddListener(OnFocus);
 				}
 			}
@@ -466,13 +466,13 @@ namespace Landetor
 				// The crown collection is ordered by UserData thresholds. This picks the last
 				// crown whose threshold does not pass the count, and it needs at least one entry
 				// at or below the count.
-				foreach (ItemData item6 in GameData.Instance.CrownCollection)
+				foreach (ItemData crown in GameData.Instance.CrownCollection)
 				{
-					if (item6.UserData > upgradeValue)
+					if (crown.UserData > upgradeValue)
 					{
 						break;
 					}
-					itemData = item6;
+					itemData = crown;
 				}
 				m_crown.sprite = itemData.Icon;
 				if (upgradeValue > 0)
@@ -491,9 +491,8 @@ namespace Landetor
 
 		private void SetSprite(RectTransform transform, Sprite sprite)
 		{
-			Image[] componentsInChildren = transform.GetComponentsInChildren<Image>();
-			Image[] array = componentsInChildren;
-			foreach (Image image in array)
+			Image[] images = transform.GetComponentsInChildren<Image>();
+			foreach (Image image in images)
 			{
 				image.sprite = sprite;
 				image.SetNativeSize();
@@ -513,18 +512,18 @@ namespace Landetor
 
 		private void OnFocus(UIButton button)
 		{
-			RectTransform component = button.GetComponent<RectTransform>();
-			GridLayoutGroup componentInParent = button.GetComponentInParent<GridLayoutGroup>();
-			RectTransform component2 = componentInParent.GetComponent<RectTransform>();
+			RectTransform itemRect = button.GetComponent<RectTransform>();
+			GridLayoutGroup grid = button.GetComponentInParent<GridLayoutGroup>();
+			RectTransform gridRect = grid.GetComponent<RectTransform>();
 			float verticalNormalizedPosition = 1f;
 			// Works like the list chapters' scroll, but it adds the parent grid's offset, because
 			// items sit inside grids within the scrolled content. The position is set at once,
 			// with no tween.
-			float num = 0f - (component2.offsetMax.y + component.offsetMin.y + m_scrollRect.viewport.sizeDelta.y);
-			if (num > 0f)
+			float distanceBelow = 0f - (gridRect.offsetMax.y + itemRect.offsetMin.y + m_scrollRect.viewport.sizeDelta.y);
+			if (distanceBelow > 0f)
 			{
-				float num2 = Mathf.Clamp01(num / (m_scrollRect.content.sizeDelta.y - m_scrollRect.viewport.sizeDelta.y) + 0.2f);
-				verticalNormalizedPosition = 1f - num2;
+				float scrollFraction = Mathf.Clamp01(distanceBelow / (m_scrollRect.content.sizeDelta.y - m_scrollRect.viewport.sizeDelta.y) + 0.2f);
+				verticalNormalizedPosition = 1f - scrollFraction;
 			}
 			m_scrollRect.verticalNormalizedPosition = verticalNormalizedPosition;
 		}
@@ -577,11 +576,11 @@ namespace Landetor
 		{
 			RectTransform component = button.GetComponent<RectTransform>();
 			float verticalNormalizedPosition = 1f;
-			float num = 0f - (component.offsetMin.y + m_scrollRect.viewport.sizeDelta.y);
-			if (num > 0f)
+			float distanceBelow = 0f - (component.offsetMin.y + m_scrollRect.viewport.sizeDelta.y);
+			if (distanceBelow > 0f)
 			{
-				float num2 = Mathf.Clamp01(num / (m_scrollRect.content.sizeDelta.y - m_scrollRect.viewport.sizeDelta.y) + 0.2f);
-				verticalNormalizedPosition = 1f - num2;
+				float scrollFraction = Mathf.Clamp01(distanceBelow / (m_scrollRect.content.sizeDelta.y - m_scrollRect.viewport.sizeDelta.y) + 0.2f);
+				verticalNormalizedPosition = 1f - scrollFraction;
 			}
 			m_scrollRect.DOVerticalNormalizedPos(verticalNormalizedPosition, 0.1f);
 		}
@@ -633,11 +632,11 @@ namespace Landetor
 		{
 			RectTransform component = button.GetComponent<RectTransform>();
 			float verticalNormalizedPosition = 1f;
-			float num = 0f - (component.offsetMin.y + m_scrollRect.viewport.sizeDelta.y);
-			if (num > 0f)
+			float distanceBelow = 0f - (component.offsetMin.y + m_scrollRect.viewport.sizeDelta.y);
+			if (distanceBelow > 0f)
 			{
-				float num2 = Mathf.Clamp01(num / (m_scrollRect.content.sizeDelta.y - m_scrollRect.viewport.sizeDelta.y) + 0.2f);
-				verticalNormalizedPosition = 1f - num2;
+				float scrollFraction = Mathf.Clamp01(distanceBelow / (m_scrollRect.content.sizeDelta.y - m_scrollRect.viewport.sizeDelta.y) + 0.2f);
+				verticalNormalizedPosition = 1f - scrollFraction;
 			}
 			m_scrollRect.DOVerticalNormalizedPos(verticalNormalizedPosition, 0.1f);
 		}
