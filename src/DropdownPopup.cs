@@ -28,16 +28,16 @@ namespace Landetor
     public override void Initialize(object data, Entity owner)
     {
       base.Initialize(data, owner);
-      UIDropdown data1 = this.Data as UIDropdown;
+      UIDropdown dropdown = this.Data as UIDropdown;
       // Matches the dropdown's own width and its Height value.
-      this.m_container.sizeDelta = new Vector2(data1.RectTransform.rect.width, data1.Height);
+      this.m_container.sizeDelta = new Vector2(dropdown.RectTransform.rect.width, dropdown.Height);
       UIButton uiButton = (UIButton) null;
-      for (int index = 0; index < data1.Options.Count; ++index)
+      for (int index = 0; index < dropdown.Options.Count; ++index)
       {
         // The first option reuses the template itself; later ones are clones of it placed in the
         // layout.
         uiButton = !((Object) uiButton == (Object) null) ? Object.Instantiate<UIButton>(this.m_listItemTemplate, (Transform) this.m_layout, false) : this.m_listItemTemplate;
-        uiButton.Selected = data1.SelectedIndex == index;
+        uiButton.Selected = dropdown.SelectedIndex == index;
         uiButton.name = string.Format("ListItem{0}", (object) index);
         uiButton.OnClicked.AddListener(new UnityEngine.Events.UnityAction<UIButton>(this.OnClick));
         uiButton.OnFocused.AddListener(new UnityEngine.Events.UnityAction<UIButton>(this.OnFocus));
@@ -45,7 +45,7 @@ namespace Landetor
         LocalizedText componentInChildren = uiButton.GetComponentInChildren<LocalizedText>();
         if ((Object) componentInChildren != (Object) null)
         {
-          UIDropdown.Option option = data1.Options[index];
+          UIDropdown.Option option = dropdown.Options[index];
           if (option.locID != Localizer.InvalidLocID)
             componentInChildren.LocID = option.locID;
           else
@@ -72,12 +72,12 @@ namespace Landetor
     private void OnFocus(UIButton button)
     {
       RectTransform component = button.GetComponent<RectTransform>();
-      float num1 = 1f;
+      float scrollPosition = 1f;
       // A positive value means the item sits below the visible area, padding included.
-      float num2 = (float) -((double) component.offsetMin.y + (double) this.m_scrollRect.viewport.rect.height - (double) this.m_scrollPadding);
-      if ((double) num2 > 0.0)
-        num1 = 1f - Mathf.Clamp01(num2 / (this.m_scrollRect.content.sizeDelta.y - this.m_scrollRect.viewport.rect.height - this.m_scrollPadding));
-      this.m_scrollRect.DOVerticalNormalizedPos(num1, this.mScrollSpeed, false);
+      float distanceBelow = (float) -((double) component.offsetMin.y + (double) this.m_scrollRect.viewport.rect.height - (double) this.m_scrollPadding);
+      if (distanceBelow > 0.0)
+        scrollPosition = 1f - Mathf.Clamp01(distanceBelow / (this.m_scrollRect.content.sizeDelta.y - this.m_scrollRect.viewport.rect.height - this.m_scrollPadding));
+      this.m_scrollRect.DOVerticalNormalizedPos(scrollPosition, this.mScrollSpeed, false);
     }
   }
 }
