@@ -123,14 +123,14 @@ namespace Landetor
     /// </summary>
     public void Layout()
     {
-      float num1 = this.m_invert ? 1f : -1f;
+      float sign = this.m_invert ? 1f : -1f;
       // Max with 1 avoids dividing by zero when there are no children; with 6 children the step is
       // about 1.047 radians (60 degrees).
-      float num2 = 6.28318548f / (float) Mathf.Max(1, this.transform.childCount);
+      float angleStep = 6.28318548f / (float) Mathf.Max(1, this.transform.childCount);
       for (int index = 0; index < this.transform.childCount; ++index)
       {
         Transform child = this.transform.GetChild(index);
-        child.localPosition = new Vector3(Mathf.Sin(num2 * (float) index) * this.m_radius * num1, Mathf.Cos(num2 * (float) index) * this.m_radius * num1, 0.0f);
+        child.localPosition = new Vector3(Mathf.Sin(angleStep * (float) index) * this.m_radius * sign, Mathf.Cos(angleStep * (float) index) * this.m_radius * sign, 0.0f);
       }
       this.mSelectedIndex = 0;
     }
