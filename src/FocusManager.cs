@@ -24,8 +24,7 @@ namespace Landetor
       if (index >= this.Events.Length)
         return;
       FocusManager.EventHandler[] events = this.Events;
-      int num = index;
-      events[num] = events[num] + handler;
+      events[index] = events[index] + handler;
     }
 
     public void UnregisterEvent(UIEvent.EventType type, FocusManager.EventHandler handler)
@@ -34,8 +33,7 @@ namespace Landetor
       if (index >= this.Events.Length)
         return;
       FocusManager.EventHandler[] events = this.Events;
-      int num = index;
-      events[num] = events[num] - handler;
+      events[index] = events[index] - handler;
     }
 
     public void FireEvent(UIEvent uiEvent)
@@ -90,8 +88,8 @@ namespace Landetor
     /// </summary>
     public void ChangeFocus(Direction direction)
     {
-      List<UIComponent> list = this.GetComponentsInChildren<UIComponent>().ToList<UIComponent>();
-      list.RemoveAll((System.Predicate<UIComponent>) (control =>
+      List<UIComponent> candidates = this.GetComponentsInChildren<UIComponent>().ToList<UIComponent>();
+      candidates.RemoveAll((System.Predicate<UIComponent>) (control =>
       {
         // Needs a focused control, since positions are compared against it.
         if (!control.focusable || (Object) control == (Object) this.m_focusedControl)
@@ -101,23 +99,23 @@ namespace Landetor
           case Direction.North:
             // North keeps only controls higher in world y; South lower, East to the right, West to
             // the left. Ties are dropped.
-            return (double) control.transform.position.y <= (double) this.m_focusedControl.transform.position.y;
+            return control.transform.position.y <= this.m_focusedControl.transform.position.y;
           case Direction.South:
-            return (double) control.transform.position.y >= (double) this.m_focusedControl.transform.position.y;
+            return control.transform.position.y >= this.m_focusedControl.transform.position.y;
           case Direction.East:
-            return (double) control.transform.position.x <= (double) this.m_focusedControl.transform.position.x;
+            return control.transform.position.x <= this.m_focusedControl.transform.position.x;
           case Direction.West:
-            return (double) control.transform.position.x >= (double) this.m_focusedControl.transform.position.x;
+            return control.transform.position.x >= this.m_focusedControl.transform.position.x;
           default:
             return true;
         }
       }));
-      if (list.Count <= 0)
+      if (candidates.Count <= 0)
         return;
       // Truncating the difference to whole units makes distances within one unit compare as equal,
       // so their order is not defined.
-      list.Sort((System.Comparison<UIComponent>) ((lhs, rhs) => Mathf.FloorToInt(Vector3.Distance(this.m_focusedControl.transform.position, lhs.transform.position) - Vector3.Distance(this.m_focusedControl.transform.position, rhs.transform.position))));
-      this.focusedControl = list[0];
+      candidates.Sort((System.Comparison<UIComponent>) ((lhs, rhs) => Mathf.FloorToInt(Vector3.Distance(this.m_focusedControl.transform.position, lhs.transform.position) - Vector3.Distance(this.m_focusedControl.transform.position, rhs.transform.position))));
+      this.focusedControl = candidates[0];
     }
 
     public void ClickFocusedControl()
