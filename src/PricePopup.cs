@@ -56,10 +56,10 @@ namespace Landetor
 				return;
 			}
 			m_costText.Text = ResourceManager.ToString(mCostExt.Costs, mCostExt.CostMultiplier, mCostExt.CostModifierKeys, mCostExt.CostModifierKeys);
-			int num = ResourceManager.CompareCosts(mCostExt.Costs, mCostExt.CostMultiplier, mCostExt.CostModifierKeys, mCostExt.CostModifierKeys);
+			int costComparison = ResourceManager.CompareCosts(mCostExt.Costs, mCostExt.CostMultiplier, mCostExt.CostModifierKeys, mCostExt.CostModifierKeys);
 			// Negative compare means the price went up from base, positive means it went down.
-			m_increaseIndicator.SetActive(num < 0);
-			m_decreaseIndicator.SetActive(num > 0);
+			m_increaseIndicator.SetActive(costComparison < 0);
+			m_decreaseIndicator.SetActive(costComparison > 0);
 		}
 	}
 }
