@@ -22,14 +22,14 @@ namespace Landetor
 		{
 			EnemyData.AttackData attackData = data.Attacks[index];
 			m_nameText.LocID = attackData.displayName;
-			int num = attackData.amount;
+			int amount = attackData.amount;
 			if (Game.Instance.Mode == Game.GameMode.Rogue && index < data.DamageCategories.Count)
 			{
 				EnemyData.DamageCategoryPair damageCategoryPair = data.DamageCategories[index];
 				// The zone scale times the tier damage is floored. For example, 1.5 × 7 gives 10.
-				num = Mathf.FloorToInt(Game.Instance.Simulation.Zone.Data.RogueModeDamageScale * GameData.Instance.GetRogueModeDamage(damageCategoryPair.tier));
+				amount = Mathf.FloorToInt(Game.Instance.Simulation.Zone.Data.RogueModeDamageScale * GameData.Instance.GetRogueModeDamage(damageCategoryPair.tier));
 			}
-			m_damageAmountText.Text = string.Format("{0}", num);
+			m_damageAmountText.Text = string.Format("{0}", amount);
 			m_damageTypeText.LocID = attackData.damageType;
 		}
 	}
