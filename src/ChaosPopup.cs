@@ -194,9 +194,9 @@ namespace Landetor
         private float GetAngle()
         {
             // Angles under 20 get 360 added, giving a range of 20 to 380; e.g. 5 becomes 365.
-            float num = m_dial.eulerAngles.z % 360f;
-            num += (num < 20f) ? 360f : 0f;
-            return num;
+            float angle = m_dial.eulerAngles.z % 360f;
+            angle += (angle < 20f) ? 360f : 0f;
+            return angle;
         }
     }
 }
