@@ -231,13 +231,13 @@ namespace Landetor
 			{
 				// Position is rounded to the nearest multiple of the snap, halves away from zero:
 				// x = 1.25 with snap 0.5 becomes 1.5.
-				double num = (double)(base.transform.position.x * (1f / m_snap.x));
-				num = Math.Round(num, MidpointRounding.AwayFromZero);
-				num /= (double)(1f / m_snap.x);
-				double num2 = (double)(base.transform.position.z * (1f / m_snap.y));
-				num2 = Math.Round(num2, MidpointRounding.AwayFromZero);
-				num2 /= (double)(1f / m_snap.y);
-				base.transform.position = new Vector3((float)num, base.transform.position.y, (float)num2);
+				double snappedX = (double)(base.transform.position.x * (1f / m_snap.x));
+				snappedX = Math.Round(snappedX, MidpointRounding.AwayFromZero);
+				snappedX /= (double)(1f / m_snap.x);
+				double snappedZ = (double)(base.transform.position.z * (1f / m_snap.y));
+				snappedZ = Math.Round(snappedZ, MidpointRounding.AwayFromZero);
+				snappedZ /= (double)(1f / m_snap.y);
+				base.transform.position = new Vector3((float)snappedX, base.transform.position.y, (float)snappedZ);
 			}
 			m_source.Initialize();
 			mGrid = new long[Width, Height];
@@ -296,35 +296,35 @@ namespace Landetor
 			if (grid != null)
 			{
 				mCoordinates.Shuffle();
-				bool flag = false;
+				bool requireAdjacent = false;
 				// The adjacency filter only applies when some cell in this grid already has all
 				// adjacent bits; otherwise the requirement is dropped.
 				if (grid.Data.Adjacent != 0)
 				{
-					flag = mCoordinates.FindIndex((Vector2Int element) => (mGrid[element.x, element.y] & grid.Data.Adjacent) == grid.Data.Adjacent) != -1;
+					requireAdjacent = mCoordinates.FindIndex((Vector2Int element) => (mGrid[element.x, element.y] & grid.Data.Adjacent) == grid.Data.Adjacent) != -1;
 				}
-				foreach (Vector2Int mCoordinate in mCoordinates)
+				foreach (Vector2Int coordinate in mCoordinates)
 				{
-					if (flag && !IsAdjacent(mCoordinate, grid.Data.Adjacent))
+					if (requireAdjacent && !IsAdjacent(coordinate, grid.Data.Adjacent))
 					{
 						continue;
 					}
-					Vector2Int vector2Int = new Vector2Int(grid.Width, grid.Height);
-					Vector2Int vector2Int2 = new Vector2Int(mCoordinate.x, mCoordinate.y);
+					Vector2Int footprintSize = new Vector2Int(grid.Width, grid.Height);
+					Vector2Int cell = new Vector2Int(coordinate.x, coordinate.y);
 					// All top-left corners whose footprint still covers the current cell are
 					// tried, clamped at 0.
-					Vector2Int vector2Int3 = new Vector2Int(Math.Max(0, vector2Int2.x - (vector2Int.x - 1)), Math.Max(0, vector2Int2.y - (vector2Int.y - 1)));
-					List<List<Vector2Int>> list = new List<List<Vector2Int>>();
-					for (int i = vector2Int3.x; i <= vector2Int2.x; i++)
+					Vector2Int start = new Vector2Int(Math.Max(0, cell.x - (footprintSize.x - 1)), Math.Max(0, cell.y - (footprintSize.y - 1)));
+					List<List<Vector2Int>> footprints = new List<List<Vector2Int>>();
+					for (int i = start.x; i <= cell.x; i++)
 					{
-						for (int j = vector2Int3.y; j <= vector2Int2.y; j++)
+						for (int j = start.y; j <= cell.y; j++)
 						{
-							List<Vector2Int> list2 = new List<Vector2Int>();
-							for (int k = i; k < Math.Min(Width, i + vector2Int.x); k++)
+							List<Vector2Int> footprint = new List<Vector2Int>();
+							for (int k = i; k < Math.Min(Width, i + footprintSize.x); k++)
 							{
-								for (int l = j; l < Math.Min(Height, j + vector2Int.y); l++)
+								for (int l = j; l < Math.Min(Height, j + footprintSize.y); l++)
 								{
-									int num = 0;
+									int score = 0;
 									// A cell is usable when it has some required bit (if any are
 									// set) and no forbidden bit.
 									if (grid.Data.Require != 0)
@@ -333,44 +333,44 @@ namespace Landetor
 										{
 											if ((mGrid[k, l] & grid.Data.Forbid) == 0)
 											{
-												num++;
+												score++;
 											}
 										}
 										else
 										{
-											num--;
+											score--;
 										}
 									}
 									else if ((mGrid[k, l] & grid.Data.Forbid) == 0)
 									{
-										num++;
+										score++;
 									}
 									else
 									{
-										num--;
+										score--;
 									}
-									if (num > 0)
+									if (score > 0)
 									{
-										list2.Add(new Vector2Int(k, l));
+										footprint.Add(new Vector2Int(k, l));
 									}
 								}
 							}
 							// Footprints clipped by the grid edge have fewer cells than needed and
 							// are rejected.
-							if (list2.Count == vector2Int.x * vector2Int.y)
+							if (footprint.Count == footprintSize.x * footprintSize.y)
 							{
-								list.Add(list2);
+								footprints.Add(footprint);
 							}
 						}
 					}
-					if (list.Count <= 0)
+					if (footprints.Count <= 0)
 					{
 						continue;
 					}
-					List<Vector2Int> list3 = list[Rand.Range(0, list.Count)];
+					List<Vector2Int> chosen = footprints[Rand.Range(0, footprints.Count)];
 					// The placed grid's offset is subtracted so its own centre, not its transform,
 					// lands on the footprint.
-					position = GetAverageWorldPosition(list3) - grid.Offset;
+					position = GetAverageWorldPosition(chosen) - grid.Offset;
 					return true;
 				}
 			}
@@ -380,10 +380,10 @@ namespace Landetor
 
 		public bool GetPosition(Grid grid, out Vector3 position)
 		{
-			Vector2 position2;
-			if (GetPosition(grid, out position2))
+			Vector2 planarPosition;
+			if (GetPosition(grid, out planarPosition))
 			{
-				position = new Vector3(position2.x, 0f, position2.y);
+				position = new Vector3(planarPosition.x, 0f, planarPosition.y);
 				return true;
 			}
 			position = Vector3.zero;
@@ -392,11 +392,11 @@ namespace Landetor
 
 		public Vector2Int GetCoordinate(Vector2 position)
 		{
-			float num = (position.x - XMin) / m_cellSize;
-			float num2 = (position.y - YMin) / m_cellSize;
+			float cellX = (position.x - XMin) / m_cellSize;
+			float cellY = (position.y - YMin) / m_cellSize;
 			// The small fudge keeps positions exactly on a cell border from falling into the lower
 			// cell through float error.
-			return new Vector2Int(Mathf.FloorToInt(num + 0.0001f), Mathf.FloorToInt(num2 + 0.0001f));
+			return new Vector2Int(Mathf.FloorToInt(cellX + 0.0001f), Mathf.FloorToInt(cellY + 0.0001f));
 		}
 
 		public Vector2Int GetCoordinate(Vector3 position)
@@ -406,8 +406,8 @@ namespace Landetor
 
 		public Vector3 GetPosition(Vector2Int coordinate)
 		{
-			Vector2 vector = Origin + new Vector2((float)coordinate.x * m_cellSize, (float)coordinate.y * m_cellSize);
-			return new Vector3(vector.x, 0f, vector.y);
+			Vector2 centre = Origin + new Vector2((float)coordinate.x * m_cellSize, (float)coordinate.y * m_cellSize);
+			return new Vector3(centre.x, 0f, centre.y);
 		}
 
 		public void Merge(Grid grid)
@@ -421,12 +421,12 @@ namespace Landetor
 				for (int i = 0; i < sRects.Count; i++)
 				{
 					Rect rect = sRects[i];
-					Vector2Int coordinate = GetCoordinate(rect.min);
-					Vector2Int coordinate2 = GetCoordinate(rect.max);
+					Vector2Int minCoordinate = GetCoordinate(rect.min);
+					Vector2Int maxCoordinate = GetCoordinate(rect.max);
 					// Rect max is exclusive, so a one-cell rect covers exactly one coordinate.
-					for (int j = coordinate.x; j < coordinate2.x; j++)
+					for (int j = minCoordinate.x; j < maxCoordinate.x; j++)
 					{
-						for (int k = coordinate.y; k < coordinate2.y; k++)
+						for (int k = minCoordinate.y; k < maxCoordinate.y; k++)
 						{
 							if (j < 0 || j >= Width || k < 0 || k >= Height)
 							{
@@ -465,17 +465,17 @@ namespace Landetor
 				for (int i = 0; i < sRects.Count; i++)
 				{
 					Rect rect = sRects[i];
-					Vector2Int coordinate = GetCoordinate(rect.min);
-					Vector2Int coordinate2 = GetCoordinate(rect.max);
-					for (int j = coordinate.x; j < coordinate2.x; j++)
+					Vector2Int minCoordinate = GetCoordinate(rect.min);
+					Vector2Int maxCoordinate = GetCoordinate(rect.max);
+					for (int j = minCoordinate.x; j < maxCoordinate.x; j++)
 					{
-						for (int k = coordinate.y; k < coordinate2.y; k++)
+						for (int k = minCoordinate.y; k < maxCoordinate.y; k++)
 						{
 							if (j >= 0 && j < Width && k >= 0 && k < Height)
 							{
 								// Bits the merge added are cleared; the cell's own source bits are kept.
-								long num = (m_source[j, k] != null) ? (m_source[j, k].Type | m_source[j, k].SubType) : 0L;
-								mGrid[j, k] &= ~(sTypes[i] & ~num);
+								long sourceBits = (m_source[j, k] != null) ? (m_source[j, k].Type | m_source[j, k].SubType) : 0L;
+								mGrid[j, k] &= ~(sTypes[i] & ~sourceBits);
 							}
 						}
 					}
@@ -498,17 +498,17 @@ namespace Landetor
 		{
 			rects.Clear();
 			types.Clear();
-			foreach (Vector2Int mCoordinate in mCoordinates)
+			foreach (Vector2Int coordinate in mCoordinates)
 			{
-				long num = mGrid[mCoordinate.x, mCoordinate.y];
-				if (num != 0)
+				long cellType = mGrid[coordinate.x, coordinate.y];
+				if (cellType != 0)
 				{
 					rects.Add(new Rect
 					{
 						size = Vector2.one * m_cellSize,
-						center = GetWorldPosition(mCoordinate)
+						center = GetWorldPosition(coordinate)
 					});
-					types.Add(num);
+					types.Add(cellType);
 				}
 			}
 			return rects.Count > 0;
@@ -521,12 +521,12 @@ namespace Landetor
 
 		protected Vector2 GetAverageWorldPosition(List<Vector2Int> coordinates)
 		{
-			Vector2 zero = Vector2.zero;
+			Vector2 sum = Vector2.zero;
 			foreach (Vector2Int coordinate in coordinates)
 			{
-				zero += GetWorldPosition(coordinate);
+				sum += GetWorldPosition(coordinate);
 			}
-			return zero / (float)coordinates.Count;
+			return sum / (float)coordinates.Count;
 		}
 
 		protected bool GetAdjacentCoordinates(Vector2Int coordinate, List<Vector2Int> results)
@@ -553,17 +553,17 @@ namespace Landetor
 
 		protected bool IsAdjacent(Vector2Int coordinate, long type)
 		{
-			long num = 0L;
+			long neighbourBits = 0L;
 			if (GetAdjacentCoordinates(coordinate, sCoordinates))
 			{
-				foreach (Vector2Int sCoordinate in sCoordinates)
+				foreach (Vector2Int neighbour in sCoordinates)
 				{
-					num |= mGrid[sCoordinate.x, sCoordinate.y];
+					neighbourBits |= mGrid[neighbour.x, neighbour.y];
 				}
 			}
 			// Neighbours' bits are pooled, so the type bits may be spread across several
 			// neighbours; a zero type always passes.
-			return (num & type) == type;
+			return (neighbourBits & type) == type;
 		}
 
 		public Grid()
