@@ -333,11 +333,11 @@ namespace Landetor
 					mRenderers.Remove(shadowRenderer);
 				}
 			}
-			foreach (Renderer mRenderer in mRenderers)
+			foreach (Renderer renderer in mRenderers)
 			{
-				if (mRenderer is SpriteRenderer)
+				if (renderer is SpriteRenderer)
 				{
-					SpriteMaterialContainer component = mRenderer.gameObject.GetComponent<SpriteMaterialContainer>();
+					SpriteMaterialContainer component = renderer.gameObject.GetComponent<SpriteMaterialContainer>();
 					if (component != null)
 					{
 						component.Occlude = m_occlude;
@@ -368,15 +368,15 @@ namespace Landetor
 				return;
 			}
 			bool isRecycleable = Entity.IsRecycleable;
-			foreach (ParticleSystem mEmitter in mEmitters)
+			foreach (ParticleSystem emitter in mEmitters)
 			{
 				// An emitter that keeps playing after its entity shuts down is no longer rendered
 				// by this entity, so its renderer is dropped and the entity is kept out of
 				// recycling until RestoreEmitter hands it back.
-				if (Game.Instance.FxManager.KillGracefully(this, mEmitter, isRecycleable))
+				if (Game.Instance.FxManager.KillGracefully(this, emitter, isRecycleable))
 				{
-					Renderer item = mEmitter.GetComponent<Renderer>();
-					mRenderers.Remove(item);
+					Renderer emitterRenderer = emitter.GetComponent<Renderer>();
+					mRenderers.Remove(emitterRenderer);
 					Entity.IsRecycleable = false;
 				}
 			}
@@ -408,34 +408,34 @@ namespace Landetor
 			if (m_shadow != null)
 			{
 				m_shadow.transform.position = Entity.Position.Flatten(Axis.Y);
-				int num = 0;
+				int hitCount = 0;
 				int index = 0;
 				if (!m_simpleShadow)
 				{
 					// The cast starts one unit above the entity so floors level with or just under
 					// it are still hit; triggers are ignored.
-					num = Physics.SphereCastNonAlloc(base.transform.position + Vector3.up, 0.25f, Vector3.down, sShadowCastHitInfos, float.PositiveInfinity, kShadowCastMask, QueryTriggerInteraction.Ignore);
-					if (num > 0)
+					hitCount = Physics.SphereCastNonAlloc(base.transform.position + Vector3.up, 0.25f, Vector3.down, sShadowCastHitInfos, float.PositiveInfinity, kShadowCastMask, QueryTriggerInteraction.Ignore);
+					if (hitCount > 0)
 					{
-						float num2 = float.NegativeInfinity;
-						// With a single hit the loop is skipped and num2 stays negative infinity,
+						float floorHeight = float.NegativeInfinity;
+						// With a single hit the loop is skipped and floorHeight stays negative infinity,
 						// so no floor is chosen and the shadow is not offset.
-						if (num > 1)
+						if (hitCount > 1)
 						{
-							for (int i = 0; i < num; i++)
+							for (int i = 0; i < hitCount; i++)
 							{
 								RaycastHit raycastHit = sShadowCastHitInfos[i];
 								// Hits on the entity's own colliders are skipped, and of the rest
 								// the highest point wins.
-								if (!(raycastHit.transform.GetComponentInParent<Entity>() == Entity) && raycastHit.point.y > num2)
+								if (!(raycastHit.transform.GetComponentInParent<Entity>() == Entity) && raycastHit.point.y > floorHeight)
 								{
-									num2 = raycastHit.point.y;
+									floorHeight = raycastHit.point.y;
 									index = i;
 								}
 							}
 						}
 						// Floors at or below height zero are treated as no floor.
-						if (num2 > 0f)
+						if (floorHeight > 0f)
 						{
 							mFloor = sShadowCastHitInfos[index].transform;
 							m_shadow.transform.position += Vector3.forward * sShadowCastHitInfos[index].point.y * m_shadowOffset;
@@ -445,8 +445,8 @@ namespace Landetor
 				// Shadow shrinks linearly with height over 20 units: 5 units above the floor gives
 				// scale 0.75, 20 or more gives 0. Index stays 0 when no floor was picked, so the
 				// first hit is used as the reference.
-				float num3 = Mathf.Clamp(1f - ((num > 0) ? (Entity.Position.y - sShadowCastHitInfos[index].point.y) : Entity.Position.y) / 20f, 0f, 1f);
-				m_shadow.transform.localScale = new Vector3(num3, num3, num3);
+				float shadowScale = Mathf.Clamp(1f - ((hitCount > 0) ? (Entity.Position.y - sShadowCastHitInfos[index].point.y) : Entity.Position.y) / 20f, 0f, 1f);
+				m_shadow.transform.localScale = new Vector3(shadowScale, shadowScale, shadowScale);
 				m_shadow.transform.SetLayer(Visual.gameObject.layer);
 			}
 		}
@@ -469,8 +469,8 @@ namespace Landetor
 			emitter.transform.SetParent(Visual.transform, false);
 			emitter.transform.localPosition = Vector3.zero;
 			emitter.transform.localRotation = Quaternion.identity;
-			Renderer item = emitter.GetComponent<Renderer>();
-			mRenderers.Add(item);
+			Renderer emitterRenderer = emitter.GetComponent<Renderer>();
+			mRenderers.Add(emitterRenderer);
 		}
 
 		private void SetVisualPosition()
@@ -489,11 +489,11 @@ namespace Landetor
 			{
 				// Objects lower on screen get a higher order and draw in front; a viewport y of
 				// 0.25 on a 1080 pixel screen gives 810 before the height and fudge terms.
-				Vector3 vector = Camera.main.WorldToViewportPoint(((mFloor == null) ? base.transform.position : mFloor.position) + m_pivot);
+				Vector3 viewportPoint = Camera.main.WorldToViewportPoint(((mFloor == null) ? base.transform.position : mFloor.position) + m_pivot);
 				// On a floor the sort point is the floor, so height adds ten order steps per unit
 				// to keep raised entities above the floor they stand on.
-				int num = ((mFloor != null) ? ((int)(base.transform.position.y * 10f)) : 0);
-				m_visual.sortingOrder = Mathf.FloorToInt((float)Screen.height * (1f - vector.y)) + num + m_sortOrderFudge;
+				int heightOrder = ((mFloor != null) ? ((int)(base.transform.position.y * 10f)) : 0);
+				m_visual.sortingOrder = Mathf.FloorToInt((float)Screen.height * (1f - viewportPoint.y)) + heightOrder + m_sortOrderFudge;
 			}
 		}
 
