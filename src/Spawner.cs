@@ -31,8 +31,8 @@ namespace Landetor
 				{
 					// Rand.Range with integer bounds is called with max + 1, so the count is
 					// min..max inclusive; min = 1, max = 3 yields 1, 2 or 3 spawns.
-					int num = Rand.Range(min, max + 1);
-					for (int i = 0; i < num; i++)
+					int count = Rand.Range(min, max + 1);
+					for (int i = 0; i < count; i++)
 					{
 						SpawnData weightedSpawnData = GetWeightedSpawnData();
 						if (weightedSpawnData != null)
@@ -55,8 +55,8 @@ namespace Landetor
 			{
 				if (enabled)
 				{
-					int num = Rand.Range(min, max + 1);
-					for (int i = 0; i < num; i++)
+					int count = Rand.Range(min, max + 1);
+					for (int i = 0; i < count; i++)
 					{
 						SpawnData wsd = GetWeightedSpawnData();
 						if (wsd != null)
@@ -98,15 +98,15 @@ namespace Landetor
 				// 30 and 20 a roll of 51..100 falls through and returns null, meaning nothing
 				// spawns. Otherwise the roll is 1..sum; if every adjusted weight is zero, the
 				// range is 1..0.
-				int num = Rand.RangeInclusive(1, (!percent) ? spawnDatas.Sum((SpawnData element) => element.adjustedWeight) : 100);
-				foreach (SpawnData spawnData2 in spawnDatas)
+				int roll = Rand.RangeInclusive(1, (!percent) ? spawnDatas.Sum((SpawnData element) => element.adjustedWeight) : 100);
+				foreach (SpawnData spawnData in spawnDatas)
 				{
 					// Subtracting weights in list order maps the roll onto cumulative ranges: with
 					// weights 2 and 3, rolls 1-2 pick the first entry and 3-5 pick the second.
-					num -= spawnData2.adjustedWeight;
-					if (num <= 0)
+					roll -= spawnData.adjustedWeight;
+					if (roll <= 0)
 					{
-						return spawnData2;
+						return spawnData;
 					}
 				}
 				return null;
@@ -408,15 +408,15 @@ namespace Landetor
 								Entity entity = Simulation.Spawn(Spawnable as Entity, ((!(Transform != null)) ? position : Transform.position) + Offset, Quaternion.identity, -1, owner, parent);
 								if (entity != null)
 								{
-									BehaviorExt extension = entity.GetExtension<BehaviorExt>();
-									if (extension != null && Behavior != null)
+									BehaviorExt behaviorExt = entity.GetExtension<BehaviorExt>();
+									if (behaviorExt != null && Behavior != null)
 									{
-										extension.ExternalBehaviors = Behavior;
+										behaviorExt.ExternalBehaviors = Behavior;
 									}
-									LootExt extension2 = entity.GetExtension<LootExt>();
-									if (extension2 != null && Loot != null)
+									LootExt lootExt = entity.GetExtension<LootExt>();
+									if (lootExt != null && Loot != null)
 									{
-										extension2.ExternalLoot = Loot;
+										lootExt.ExternalLoot = Loot;
 									}
 								}
 								// The callback and results receive the entity even when
@@ -563,9 +563,9 @@ namespace Landetor
 				}
 				if (m_useMasterGridData)
 				{
-					Grid grid2 = Array.Find(gameObject.GetComponentsInParent<Grid>(true), (Grid element) => element.Master);
+					Grid masterGrid = Array.Find(gameObject.GetComponentsInParent<Grid>(true), (Grid element) => element.Master);
 					// Master grid data is merged into the local grid on every call.
-					grid.Merge(grid2);
+					grid.Merge(masterGrid);
 				}
 				// All plain tables run first, then at most one weighted table is picked.
 				Spawn(m_spawnTables, grid);
@@ -612,10 +612,10 @@ namespace Landetor
 					// units; Range with integer bounds excludes the upper value.
 					if (spawnable.transform.position.y > 0f)
 					{
-						MoverExt extension = entity.GetExtension<MoverExt>();
-						if (extension != null)
+						MoverExt mover = entity.GetExtension<MoverExt>();
+						if (mover != null)
 						{
-							extension.Jump(Vector3.up * (float)Rand.Range(1, 10), false);
+							mover.Jump(Vector3.up * (float)Rand.Range(1, 10), false);
 						}
 					}
 					if (m_link != null)
