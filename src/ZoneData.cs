@@ -323,20 +323,20 @@ namespace Landetor
 				// the zone number selects a stable group.
 				if (m_mode == Game.GameMode.Rogue && m_nextZone == null)
 				{
-					List<string> list = new List<string>
+					List<string> groupNames = new List<string>
 					{
 						"Mine",
 						"Dungeon",
 						"Hall",
 						"Cavern"
 					};
-					list.Shuffle(Game.Instance.Simulation.MasterSeed);
+					groupNames.Shuffle(Game.Instance.Simulation.MasterSeed);
 					// Zone numbers at or past the list length fall through and return the unset
 					// next zone, which is null.
-					if (m_zoneNumber < list.Count)
+					if (m_zoneNumber < groupNames.Count)
 					{
-						ZoneData[] array = UnityEngine.Resources.LoadAll<ZoneData>($"Data/ZoneData/OtherMine/OM_{list[m_zoneNumber]}");
-						foreach (ZoneData zoneData in array)
+						ZoneData[] zones = UnityEngine.Resources.LoadAll<ZoneData>($"Data/ZoneData/OtherMine/OM_{groupNames[m_zoneNumber]}");
+						foreach (ZoneData zoneData in zones)
 						{
 							// The next zone must be exactly one zone and one floor on from this
 							// one. If no asset matches, null is returned.
@@ -529,7 +529,7 @@ namespace Landetor
 		{
 			if (m_mode == Game.GameMode.Rogue && m_isBossZone)
 			{
-				List<string> list = new List<string>
+				List<string> roomNames = new List<string>
 				{
 					"SandRoom",
 					"StoneRoom",
@@ -538,12 +538,12 @@ namespace Landetor
 				};
 				// The seed is offset by 1 so this shuffle does not repeat the order used by
 				// NextZone.
-				list.Shuffle(Game.Instance.Simulation.MasterSeed + 1);
+				roomNames.Shuffle(Game.Instance.Simulation.MasterSeed + 1);
 				// Zone numbers here are treated as 1-based. A zone number of 0 gives index -1,
 				// which passes this check and then fails when indexing the list.
-				if (m_zoneNumber - 1 < list.Count)
+				if (m_zoneNumber - 1 < roomNames.Count)
 				{
-					Game.Instance.Simulation.Zone.LoadRoom(list[m_zoneNumber - 1], string.Empty, null);
+					Game.Instance.Simulation.Zone.LoadRoom(roomNames[m_zoneNumber - 1], string.Empty, null);
 				}
 			}
 		}
@@ -571,11 +571,11 @@ namespace Landetor
 			// Picks an index with probability proportional to its weight, so the result is an
 			// index, not a weight. With weights {0,1,1,1} the roll is 1..3 and returns 1, 2 or 3
 			// with equal chance; index 0 is never chosen while its weight is 0.
-			int num = Rand.RangeInclusive(1, m_enemyTypeCountWeights.Sum((int element) => element));
+			int roll = Rand.RangeInclusive(1, m_enemyTypeCountWeights.Sum((int element) => element));
 			for (int i = 0; i < m_enemyTypeCountWeights.Count; i++)
 			{
-				num -= m_enemyTypeCountWeights[i];
-				if (num <= 0)
+				roll -= m_enemyTypeCountWeights[i];
+				if (roll <= 0)
 				{
 					return i;
 				}
