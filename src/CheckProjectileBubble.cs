@@ -34,8 +34,8 @@ namespace Landetor
 
 			// Triggers are included, unlike the throw check, so trigger-shaped bubbles count as
 			// hits.
-			int num = Physics.RaycastNonAlloc(position, forward, sRaycastResults, 5f, m_layerMask, QueryTriggerInteraction.Collide);
-			if (num > 0)
+			int hitCount = Physics.RaycastNonAlloc(position, forward, sRaycastResults, 5f, m_layerMask, QueryTriggerInteraction.Collide);
+			if (hitCount > 0)
 			{
 				ColliderExt colliderExt = m_target.Value.GetExtension<ColliderExt>();
 
@@ -43,7 +43,7 @@ namespace Landetor
 				{
 					// Each ray hit is compared with every target collider; any one match is
 					// enough.
-					for (int i = 0; i < num; i++)
+					for (int i = 0; i < hitCount; i++)
 					{
 						foreach (Collider collider in colliderExt.Colliders)
 						{
