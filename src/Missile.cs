@@ -60,10 +60,10 @@ namespace Landetor
     private void FixedUpdate()
     {
       // A timer of -1 marks the burst as done; from then on only homing runs.
-      if ((double) this.mTimer != -1.0)
+      if (this.mTimer != -1f)
       {
         this.mTimer += Time.deltaTime;
-        if ((double) this.mTimer > (double) this.m_delay)
+        if (this.mTimer > this.m_delay)
         {
           // The push points from the target toward the missile, turned a random amount around Y,
           // and has a random strength between the min and max explosion values.
@@ -71,13 +71,13 @@ namespace Landetor
           this.mTimer = -1f;
         }
       }
-      if ((double) this.mTimer != -1.0 || this.RigidBody.IsSleeping())
+      if (this.mTimer != -1f || this.RigidBody.IsSleeping())
         return;
       Vector2 normalized = (this.m_target - this.RectTransform.anchoredPosition).normalized;
       // The pull grows every step because the accelerator keeps adding delta time, so a missile
       // circling the target speeds up.
       this.RigidBody.AddForce(normalized * this.m_speed * (this.mAccelerator += Time.deltaTime), ForceMode2D.Force);
-      if ((double) Vector2.Distance(this.m_target, this.RectTransform.anchoredPosition) >= (double) this.m_killDistance)
+      if (Vector2.Distance(this.m_target, this.RectTransform.anchoredPosition) >= this.m_killDistance)
         return;
       this.m_emitter.Stop(true, ParticleSystemStopBehavior.StopEmitting);
       // Sleeping the body stops further homing, so the callback runs only once.
