@@ -874,12 +874,12 @@ namespace Landetor
 
 								if (mMoves.Count > 0)
 								{
-									Move[] array = mMoves.ToArray();
-									currentCost += Vector3.Distance(transform.position, array[0].Position);
+									Move[] queuedMoves = mMoves.ToArray();
+									currentCost += Vector3.Distance(transform.position, queuedMoves[0].Position);
 
-									for (int i = 0; i < array.Length-1; i++)
+									for (int i = 0; i < queuedMoves.Length-1; i++)
 									{
-										currentCost += Vector3.Distance(array[i].Position, array[i+1].Position);
+										currentCost += Vector3.Distance(queuedMoves[i].Position, queuedMoves[i+1].Position);
 									}
 								}
 
