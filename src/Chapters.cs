@@ -340,10 +340,10 @@ namespace Landetor
 						int currentLevel = 1;
 						int nextThreshold = 1;
 						int lastThreshold = 0;
-						// The levels hold ascending XP thresholds. currentLevel ends as the current level
-						// (starting at 1), nextThreshold as the next threshold and lastThreshold as the last
-						// threshold reached. For example, with levels {10, 30} and 15 XP, this
-						// gives level 2, the bar goes from 10 to 30, and the fill is 5/20 = 0.25.
+						// The levels hold ascending XP thresholds. currentLevel ends as the level
+						// (starting at 1), nextThreshold as the next threshold and lastThreshold as
+						// the last threshold reached. For example, with levels {10, 30} and 15 XP,
+						// this gives level 2, the bar goes from 10 to 30, and the fill is 5/20 = 0.25.
 						foreach (int level in familiar.Levels)
 						{
 							nextThreshold = level;
