@@ -83,6 +83,14 @@ namespace Landetor.Tests
 			TestGame.RunUntil(() => game.Simulation.Zone.Data == zone && game.Simulation.Zone.CurrentRoom != null && !game.Simulation.IsPaused, 600);
 		}
 
+		static void TakeNextZonePortal(Game game, Entity avatar)
+		{
+			Entity prefab = Prefabs.Entity("Portal", AllianceManager.Team.Team3, typeof(PortalExt));
+			prefab.GetExtension<PortalExt>().Type = PortalExt.PortalType.NextZone;
+			Entity portal = game.Simulation.SpawnEntity(prefab, Vector3.zero, Quaternion.identity);
+			game.BehaviorTreeRunner.Run(Prefabs.Tree(new DoPortal().Ref("m_target", "Self")), portal, avatar);
+		}
+
 		[Fact]
 		public void PlayWithNoSaveStartsAStoryRunFromTheHeadOfThePeonLine()
 		{
@@ -163,10 +171,7 @@ namespace Landetor.Tests
 			Assert.True(hp < health.MaxHP);
 
 			// The lobby's NextZone portal leads to the first mine floor, which autosaves on its load.
-			Entity prefab = Prefabs.Entity("Portal", AllianceManager.Team.Team3, typeof(PortalExt));
-			prefab.GetExtension<PortalExt>().Type = PortalExt.PortalType.NextZone;
-			Entity portal = game.Simulation.SpawnEntity(prefab, Vector3.zero, Quaternion.identity);
-			game.BehaviorTreeRunner.Run(Prefabs.Tree(new DoPortal().Ref("m_target", "Self")), portal, avatar);
+			TakeNextZonePortal(game, avatar);
 			ZoneData mine = GameData.Instance.GetZoneData("zone-mine-1");
 			RunUntilZone(game, mine);
 			Assert.Contains(Object.FindObjectsOfType<Popup>(), popup => popup.name.StartsWith("AutoSavePopup"));
@@ -198,10 +203,7 @@ namespace Landetor.Tests
 
 			ZoneData detour = Scenes.Zone("Detour", ZoneData.ZoneLayoutType.Fixed, new[] { "DetourRoom" });
 			game.Simulation.Zone.SetNextZoneOverride(detour);
-			Entity prefab = Prefabs.Entity("Portal", AllianceManager.Team.Team3, typeof(PortalExt));
-			prefab.GetExtension<PortalExt>().Type = PortalExt.PortalType.NextZone;
-			Entity portal = game.Simulation.SpawnEntity(prefab, Vector3.zero, Quaternion.identity);
-			game.BehaviorTreeRunner.Run(Prefabs.Tree(new DoPortal().Ref("m_target", "Self")), portal, avatar);
+			TakeNextZonePortal(game, avatar);
 			RunUntilZone(game, detour);
 			Assert.Equal("DetourRoom", game.Simulation.Zone.CurrentRoom.name);
 		}
