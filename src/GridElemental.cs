@@ -67,8 +67,7 @@ namespace Landetor
                     for (int aX = 0; aX <= Width; aX++)
                     {
                         aVertexArray[aIndex] = new Vector3(LocalOrigin.x + aX * m_cellSize - (m_cellSize / 2), 0, LocalOrigin.y + aY * m_cellSize - (m_cellSize / 2));
-                        // Integer division: every UV is 0 except 1 on the last row or column.
-                        aUVArray[aIndex] = new Vector2(aX / Width, aY / Height);
+                        aUVArray[aIndex] = new Vector2((float)aX / Width, (float)aY / Height);
                         aIndex++;
                     }
                 }

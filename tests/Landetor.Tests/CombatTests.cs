@@ -265,6 +265,10 @@ namespace Landetor.Tests
 			});
 			Zone zone = Scenes.Load(game, Scenes.Zone("Embers", ZoneData.ZoneLayoutType.Fixed, new[] { "EmberRoom" }));
 			Assert.Single(zone.CurrentRoom.Hazards);
+			// The 4x4 corners of the 3x3 patch map a third of the texture per cell.
+			Vector2 uv = zone.CurrentRoom.Hazards[0].GetComponent<MeshFilter>().mesh.uv[5];
+			Assert.Equal(1f / 3f, uv.x, 3);
+			Assert.Equal(1f / 3f, uv.y, 3);
 			Entity prefab = Target(10, typeof(HazardAgentExt));
 			HealthExt health = Spawn(game, prefab).GetExtension<HealthExt>();
 
