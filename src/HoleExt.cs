@@ -130,6 +130,11 @@ namespace Landetor
                 // Damage is delayed after the respawn, and the entity stays inactive until then.
                 yield return new WaitForSeconds(m_damageDelay);
                 faller.RemoveModifier(modifierActiveDisable.id);
+                // enable player controller and ai controller, as they were disabled for the fall
+                if (faller.Player != null)
+                    faller.Player.EnableInput();
+                else if (behaviorTree != null)
+                    behaviorTree.IsEnabled = true;
                 Entity.FireEvent(new EntityEvent.Custom(faller.transform.position, "damage", faller));
             }
         }

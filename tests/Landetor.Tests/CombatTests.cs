@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
 using Landetor.Example;
@@ -242,21 +243,8 @@ namespace Landetor.Tests
 			Game game = Scenes.Boot();
 			Scenes.Room("EmberRoom", build: root =>
 			{
-				// A 3x3 patch of fire at the room's centre, filled from its own cells, whose tree
-				// damages whatever triggers it.
-				GridData fire = ScriptableObject.CreateInstance<GridData>();
-				Startup.Set(fire, "m_type64", 2L);
-				GridData empty = Resources.Load<GridData>("Data/GridData/Empty");
-				HazardExt hazard = Startup.Add<HazardExt>(root, "Fire");
-				GridElemental grid = hazard.GetComponent<GridElemental>();
-				Startup.Set(grid, "m_source", new Grid.GridMap { size = new Vector2Int(3, 3), map = new[] { fire, fire, fire, fire, fire, fire, fire, fire, fire } });
-				Startup.Set(grid, "m_forbid", empty);
-				Startup.Set(grid, "m_forbid2", empty);
-				Startup.Set(grid, "m_meshFilter", hazard.gameObject.AddComponent<MeshFilter>());
-				Startup.Set(hazard, "m_type", HazardExt.HazardType.Fire);
-				Startup.Set(hazard, "m_grid", grid);
-				Startup.Set(hazard, "m_fillData", fire);
-				Startup.Set(hazard, "m_autoFill", true);
+				// A 3x3 patch of fire at the room's centre, whose tree damages whatever triggers it.
+				HazardExt hazard = Hazard(Startup.Add<GridElemental>(root, "Fire"), HazardExt.HazardType.Fire);
 				hazard.gameObject.AddComponent<BehaviorExt>().Behaviors.Add(Prefabs.Tree(new WaitForTriggersEvent
 				{
 					new DamageTarget().Ref("m_source", "Self").Ref("m_target", "Target").With("m_addVariance", false)
@@ -274,6 +262,36 @@ namespace Landetor.Tests
 
 			TestGame.RunUntil(() => health.CurrentHP < 10, 10);
 			Assert.Equal(7, health.CurrentHP);
+		}
+
+		[Fact]
+		public void ACreatureThatSurvivesAFallIntoAHoleRespawnsAtTheStartWithItsControlBack()
+		{
+			Game game = Scenes.Boot();
+			Scenes.Room("PitRoom", build: root =>
+			{
+				GridElementalHole pit = Startup.Add<GridElementalHole>(root, "Pit");
+				pit.transform.localPosition = new Vector3(8f, 0f, 0f);
+				Hazard(pit, HazardExt.HazardType.Hole, 7).gameObject.AddComponent<HoleExt>();
+			});
+			Scenes.Load(game, Scenes.Zone("Pits", ZoneData.ZoneLayoutType.Fixed, new[] { "PitRoom" }));
+			Entity prefab = Target(10, typeof(HazardAgentExt), typeof(MoverExt), typeof(ColliderExt), typeof(BehaviorExt));
+			Startup.Set(prefab.GetComponent<HealthExt>(), "m_fallFatal", false);
+			Startup.Set(prefab.GetComponent<MoverExt>(), "m_moveType", MoverExt.MovementType.Move | MoverExt.MovementType.Teleport | MoverExt.MovementType.Fall);
+			Entity creature = game.Simulation.SpawnEntity(prefab, new Vector3(8f, 0f, 0f), Quaternion.identity);
+			SimulationPlayer player = game.Simulation.GetPlayerByIndex(0);
+			Entity controlled = game.Simulation.SpawnEntity(prefab, new Vector3(8f, 0f, 0f), Quaternion.identity, player.ID);
+			player.EnableInput();
+			int respawns = 0;
+			Object.FindObjectOfType<HoleExt>().Entity.RegisterEvent(EntityEvent.EventType.Custom, (target, entityEvent) => respawns++);
+
+			TestGame.RunUntil(() => !creature.Active && !player.InputEnabled, 10);
+			Assert.False(creature.GetExtension<BehaviorExt>().IsEnabled);
+			TestGame.RunUntil(() => respawns == 2, 300);
+			Assert.True(creature.Active && controlled.Active);
+			Assert.Equal(Vector3.zero, creature.Position);
+			Assert.True(creature.GetExtension<BehaviorExt>().IsEnabled);
+			Assert.True(player.InputEnabled);
 		}
 
 		[Fact]
@@ -338,6 +356,26 @@ namespace Landetor.Tests
 			Startup.Set(health, "m_maxHP", maxHP);
 			Startup.Set(health, "m_currentHP", maxHP);
 			return prefab;
+		}
+
+		/// <summary>
+		/// A hazard over a square grid whose cells are all of its own type, filled as the room loads.
+		/// </summary>
+		static HazardExt Hazard(GridElemental grid, HazardExt.HazardType type, int size = 3)
+		{
+			GridData data = ScriptableObject.CreateInstance<GridData>();
+			Startup.Set(data, "m_type64", (long)type);
+			GridData empty = Resources.Load<GridData>("Data/GridData/Empty");
+			Startup.Set(grid, "m_source", new Grid.GridMap { size = new Vector2Int(size, size), map = Enumerable.Repeat(data, size * size).ToArray() });
+			Startup.Set(grid, "m_forbid", empty);
+			Startup.Set(grid, "m_forbid2", empty);
+			Startup.Set(grid, "m_meshFilter", grid.gameObject.AddComponent<MeshFilter>());
+			HazardExt hazard = grid.gameObject.AddComponent<HazardExt>();
+			Startup.Set(hazard, "m_type", type);
+			Startup.Set(hazard, "m_grid", grid);
+			Startup.Set(hazard, "m_fillData", data);
+			Startup.Set(hazard, "m_autoFill", true);
+			return hazard;
 		}
 
 		static Entity Spawn(Game game, Entity prefab)
