@@ -360,8 +360,8 @@ namespace Landetor
         }
 
         /// <summary>
-        /// Shows the reset confirmation and waits for any answer; every non-empty hint just closes
-        /// it.
+        /// Shows the reset confirmation and waits for any answer; only the confirm hint loads the
+        /// video, audio and gameplay defaults before it closes.
         /// </summary>
         private IEnumerator ResetCoroutine()
         {
@@ -371,6 +371,12 @@ namespace Landetor
             while (string.IsNullOrEmpty(popup.Hint))
             {
                 yield return null;
+            }
+            if (popup.Hint == Popup.ConfirmHint)
+            {
+                LoadVideoDefaults();
+                LoadAudioDefaults();
+                LoadGameplayDefaults();
             }
             popup.Close(string.Empty);
         }

@@ -118,9 +118,17 @@ namespace Landetor.Tests
 			TestGame.Quit();
 			string config = File.ReadAllText(Path.Combine(data, "Config.json"));
 			Assert.Contains("\"screenShake\": false", config);
-			TestGame.Boot(data);
+			game = BootToTitle(data);
 			Assert.Equal(0.4f, GameData.Instance.MusicVolume, 3);
 			Assert.False(GameData.Instance.ScreenShake);
+
+			// Reset, once confirmed, puts the defaults back.
+			options = (OptionsPopup)game.PopupManager.CreatePopup(Resources.Load<Popup>("UI/Popups/Options/OptionsPopup"), null, Entity.kNone, Vector3.zero);
+			options.OnResetClicked();
+			Select(Object.FindObjectOfType<ConfirmationPopup>(), "Confirm");
+			TestGame.Press(RewiredConsts.Action.menu_confirm);
+			Assert.Equal(1f, game.AudioManager.MusicVolume, 3);
+			Assert.True(GameData.Instance.ScreenShake);
 		}
 
 		[Fact]
