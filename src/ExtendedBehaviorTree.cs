@@ -46,9 +46,10 @@ namespace Landetor
         public void Setup(Entity entity)
         {
             // Events are registered only when the entity changes, so calling Setup again with the
-            // same entity adds no duplicate handlers.
+            // same entity adds no duplicate handlers; the previous entity's handlers are removed.
             if (mEntity != entity)
             {
+                UnregisterEvents();
                 mEntity = entity;
 
                 mEntity.RegisterEvent(EntityEvent.EventType.OwnerChange, OnOwnerChange);
@@ -76,6 +77,24 @@ namespace Landetor
         {
             mOwner.SetValue(mEntity.Owner);
             mRoot.SetValue(mEntity.Root);
+        }
+
+        /// <summary>
+        /// Handlers left on the entity would keep calling into this tree after it is destroyed.
+        /// </summary>
+        private new void OnDestroy()
+        {
+            UnregisterEvents();
+            base.OnDestroy();
+        }
+
+        private void UnregisterEvents()
+        {
+            if (mEntity != null)
+            {
+                mEntity.UnregisterEvent(EntityEvent.EventType.OwnerChange, OnOwnerChange);
+                mEntity.UnregisterEvent(EntityEvent.EventType.Linked, OnLinked);
+            }
         }
 
         private void OnLinked(Entity target, EntityEvent entityEvent)

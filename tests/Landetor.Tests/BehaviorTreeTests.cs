@@ -30,13 +30,19 @@ namespace Landetor.Tests
 			Game game = Boot();
 			string key = NewKey();
 
-			Assert.Equal(TaskStatus.Success, game.BehaviorTreeRunner.Run(Tree(new Sequence { new Wait(0.1f, 0.1f, false), Increment(key, 1) }), Spawn(), null));
+			Entity self = Spawn();
+
+			Assert.Equal(TaskStatus.Success, game.BehaviorTreeRunner.Run(Tree(new Sequence { new Wait(0.1f, 0.1f, false), Increment(key, 1) }), self, null));
 			Assert.Equal(0, GameData.Instance.GetUpgradeValue(key));
 			Assert.Equal(1, game.BehaviorTreeRunner.transform.childCount);
+			ExtendedBehaviorTree tree = game.BehaviorTreeRunner.GetComponentInChildren<ExtendedBehaviorTree>();
 
 			TestGame.RunUntil(() => GameData.Instance.GetUpgradeValue(key) == 1, 30);
 			TestGame.Frames(1);
 			Assert.Equal(0, game.BehaviorTreeRunner.transform.childCount);
+			// The destroyed tree no longer hears its entity's events.
+			self.Owner = Spawn();
+			Assert.Null(tree.GetVariable("Owner").GetValue());
 		}
 
 		[Fact]

@@ -320,7 +320,7 @@ namespace BehaviorDesigner.Runtime
 			}
 		}
 
-		void OnDestroy()
+		public void OnDestroy()
 		{
 			if (mTreeEnabled)
 			{
